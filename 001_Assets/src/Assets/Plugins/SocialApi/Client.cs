@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using P31RestKit;
-
 namespace Veltalia.SocialApi {
     /// <summary>
     /// Social API Client encapsulates all integration with the Social API.
@@ -24,6 +22,7 @@ namespace Veltalia.SocialApi {
         Queue<Action> _dispatchQueue = new Queue<Action>();
 
         bool _operationInProgress = false;
+        volatile bool _stopping = false;
 
         public Client() {
             _startProcessThread();
@@ -66,17 +65,20 @@ namespace Veltalia.SocialApi {
         void _startProcessThread() {
             _processThread = new Thread (() => { _threadProc(); });
             _processThread.Name = "SocialApi";
+            _processThread.IsBackground = true;
             _processThread.Start ();
         }
 
         void _stopProcessThread() {
-            _processThread.Abort ();
+            _stopping = true;
+            _EnqueueRequest (() => {});
             _processThread.Join();
+            _stopping = false;
             _processThread = null;
         }
 
         void _threadProc() {
-            for (;;) {
+            while (!_stopping) {
                 Action request = null;
                 lock(_requestQueue) {
                     _hasWork.Reset();
@@ -304,7 +306,7 @@ namespace Veltalia.SocialApi {
                 (timeDelta) => {
                     _EnqueueDispatch(() => success(timeDelta));
                 },
-                (error) => { failed(error); }
+                (error) => { _EnqueueDispatch(() => failed(error)); }
             ));
         }
 
@@ -318,7 +320,7 @@ namespace Veltalia.SocialApi {
                 (time) => {
                     _EnqueueDispatch(() => success(time));
                 },
-                (error) => { failed(error); }
+                (error) => { _EnqueueDispatch(() => failed(error)); }
             ));
         }
 

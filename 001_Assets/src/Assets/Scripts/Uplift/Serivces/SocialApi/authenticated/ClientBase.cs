@@ -121,6 +121,10 @@ namespace Veltalia.SocialApi
             {
                 _TemporaryError(retry);
             }
+            else if (e.StatusCode == System.Net.HttpStatusCode.Unauthorized) 
+            {
+                if (e.ErrorCode == RestErrorCode.SessionExpired) _SessionExpired(retry); else _SessionLost(retry);
+            }
             else 
             {
                 UnityEngine.Debug.Log("Status code: " + e.StatusCode + ", " + e);
@@ -561,7 +565,7 @@ namespace Veltalia.SocialApi
                 UnityEngine.Debug.Log("Authenticated Facebook login id: " + FBID);
                 _LinkFacebook_UpdateAccount(FBID, FBToken, FirstName, LastName, () => {
                     UnityEngine.Debug.Log("Facebook login id linked to account successfully: " + FBID);
-                    success();
+                    _RequestFacebookFriends((friends) => _LinkFacebook_UpdateFriends(friends, success));
                 }, (ClientError error) => {
                     failed(error);
                 });

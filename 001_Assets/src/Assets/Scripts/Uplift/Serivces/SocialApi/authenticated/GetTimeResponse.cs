@@ -1,0 +1,9 @@
+using System;
+
+namespace Veltalia.SocialApi
+{
+    internal class GetTimeResponse
+    {
+        public DateTime serverTime;
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Veltalia.SocialApi
+{
+    internal enum HttpMethod
+    {
+        GET,
+        POST,
+        PUT,
+        DELETE
+    }
+}

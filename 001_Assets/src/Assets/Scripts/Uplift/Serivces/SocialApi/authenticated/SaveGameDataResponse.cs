@@ -1,0 +1,9 @@
+using System;
+
+namespace Veltalia.SocialApi
+{
+    internal class SaveGameDataResponse
+    {
+        public String hash;
+    }
+}
