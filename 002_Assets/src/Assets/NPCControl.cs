@@ -9,26 +9,19 @@ public partial class NPCControl : MonoBehaviour
     public CharacterGeneration cg;
     public CharacterGeneration cgMale;
     public CharacterGeneration cgFemale;
-    public enum gender { MALE, FEMALE };
     public gender npcGender;
 
-    public enum childCommands { NONE, CLEANCLOTHES };
     public childCommands currentChildCommand;
 
-    public enum characterType { FEMALE_COLLARED, FEMALE_LEGGINGS, FEMALE_SAILORTOP, FEMALE_STRIPY, FEMALE_TSHIRT, FEMALE_MAMA, FEMALE_PYJAMAS, MALE_DENIM,
-    MALE_DUNGAREES, MALE_SAILORTOP, MALE_STRIPY, MALE_TSHIRT, MALE_MAMA, MALE_PYJAMAS, ONEIROI_WHISPERER, ONEIROI_GLOWKID, ONEIROI_SQUARESHOULDERS, ONEIROI_TAKATLAKA,
-    ONEIROI_BUBBLE, FEMALE_OVERALLS_1, FEMALE_OVERALLS_2, MALE_OVERALLS_1, MALE_OVERALLS_2 };
     public characterType characterID;
 
     public BuildingPlotControl bp;
-    public enum personalityType { HYPER, CRANKY, BRAGGY, SILLY };
     public personalityType personality;
     public Texture[] chatIcons;
     public Texture thoughtBubble;
     int chatAboutSubject;
     public bool atHome;
     int nextAction;
-    public enum favourTypes { BUG, FLOWER, WEED, MINERAL, HOLE, OBJECT };
     public int favourPref;
     public int payoutPref;
     public int childNeedsToLearn;
@@ -37,11 +30,6 @@ public partial class NPCControl : MonoBehaviour
     float delayBeforeNextBugHunt;
     float holdBug;
 
-    public enum behaviours { WALKTOPOINT, RUNTOPOINT, LOOKINGFORSOMETHING, GOHOME, WALKTOPLAZA, ASKAFAVOUR, FOLLOWPLAYER,
-        EXAMINEFLOWER, EXAMINEWEED, EXAMINEMINERAL, EXAMINEHOLE, EXAMINEBUG, DRAGHOLE, STARINGATTHECLOUDS, PICKWEEDS, CHASINGBUG,
-        GOTOBANK, GOTOSTORE, HAPPY, ADMIRINGTREES, ENJOYINGTHEBEECH, EXAMINEOBJECT, REQUESTFEATURE, GOTOSITDOWN, LOOKINGATTHEMOONORSUNSET,
-        DEPRESSED, FEELINGLONELY, RUNINCIRCLE, GOTOSITDOWNBYLAKE, ADMIRINGGRASS, WHISTLING, WALKTOPENALIZED, FOLLOWNPC, ALLERGIES, ARGUMENT, JOG, TAICHI,
-        CHAT, EXPLORING, HIPS, JUMP, KICK, RUNONSPOT, WAVE };
     public behaviours currentBehaviour;
 
     int diggingPhase;
@@ -49,10 +37,6 @@ public partial class NPCControl : MonoBehaviour
     int holePos;
     string activityText2;
 
-    public enum npcAnimations { IDLE, TURN, WALKFORWARD, WALKBACKWARD, WALKLEFT, WALKRIGHT, WALKLEFTBACK, WALKRIGHTBACK, STRAFERIGHT, STRAFELEFT, RUN, LEAP, CRAWL,
-        CLIMBBANK, BUGPOUNCE, BUGPICKUP, BUGPUTINJAR, COLLAPSE, DIG, DRAGHOLE, FILLHOLE, FLOWERPICK, HUG, LIE, LOOK, LPOINT, MINERALCHISEL, MINERALPICK, MINERALSIT,
-        POINTDOWN, POINTUPDOWN, POINTUPWARD, REACH, RUBEYES, SITDOWN, SITDOWNFLOOZY, RETRIEVE, HANDON, HANDOVER, HANDOVERLEFT, POINTLEFT, POINTRIGHT, HEADSHAKE,
-        HEADSHAKESEATED, WEEDING, WEEDINGSITTING, WAVE, CROUCH, STANDFROMCROUCH};
     public npcAnimations currentAnimation;
     int currentLayer;
 

@@ -34,7 +34,7 @@ public class HouseControl : MonoBehaviour
 		};
 	private int lightsStatus; // 0 = day, 1 = night, 2 = late night.
 
-	public enum houseStyles {CASTLE, ITALIAN, LOGCABIN, TOON, TUDOR};
+	public enum houseStyles {CASTLE, ITALIAN, LOGCABIN, TOON, TUDOR, End};
 
 	// Initialization
 	void Start ()

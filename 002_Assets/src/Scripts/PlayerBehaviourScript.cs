@@ -57,7 +57,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
                     {
                         this.playerDialog[0] = string.Empty;
                     }
-                    else if (this.npcTarget.GetComponent<NPCControl>().characterID != NPCControl.characters.MELB)
+                    else if (this.npcTarget.GetComponent<NPCControl>().characterID != NPCControl.characterType.NPC)
                     {
                         this.playerDialog[0] = string.Empty;
                     }

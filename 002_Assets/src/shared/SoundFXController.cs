@@ -559,7 +559,7 @@ public class SoundFXController : MonoBehaviour {
 
 	public void playVoice(NPCControl npc)
 	{
-		if(npc.npcGender == CharGen.gender.male)
+		if(npc.npcGender == NPCControl.gender.MALE)
 		{
 			if(npc.cg.age < 14.0f)
 			{
@@ -585,7 +585,7 @@ public class SoundFXController : MonoBehaviour {
 
 	public void stopVoice(NPCControl npc)
 	{
-		if(npc.npcGender == CharGen.gender.male)
+		if(npc.npcGender == NPCControl.gender.MALE)
 		{
 			if(npc.cg.age < 14.0f)
 			{
@@ -611,7 +611,7 @@ public class SoundFXController : MonoBehaviour {
 
 	public void playPlayerVoice()
 	{
-		if(pbs.playerOPC.cg.npcGender == CharGen.gender.male)
+		if(pbs.playerOPC.cg.npcGender == CharacterGeneration.gender.MALE)
 		{
 			soundfx[(int)fx.SFX_MALE_VOICE].Play();
 		}
@@ -623,7 +623,7 @@ public class SoundFXController : MonoBehaviour {
 
 	public void stopPlayerVoice()
 	{
-		if(pbs.playerOPC.cg.npcGender == CharGen.gender.male)
+		if(pbs.playerOPC.cg.npcGender == CharacterGeneration.gender.MALE)
 		{
 			soundfx[(int)fx.SFX_MALE_VOICE].Stop();
 		}

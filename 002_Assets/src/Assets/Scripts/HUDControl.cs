@@ -31,6 +31,13 @@ public class HUDControl : MonoBehaviour {
         LOTTERY_TICKET,
         LUCKY_CHARM,
         GLASSES_CASE,
+        SHOES,
+        ACCESSORY,
+        SOIL,
+        POTION,
+        FURNITURE_BILLBOARD,
+        FERTILIZER,
+        FISHING_POND,
         TOTAL
     }
 
@@ -1500,7 +1507,7 @@ public class HUDControl : MonoBehaviour {
 					if(iconsPosY[dragAndDropIcon] > (uiYPos + actualUIHeight) || iconsPosX[dragAndDropIcon] < (xs - 38f * xoff) || 
 							iconsPosX[dragAndDropIcon] > (xs + uiWidth)) {
 						
-						if(pbs.isInside && pbs.insideRoomID == PlayerBehaviourScript.ROOMIDS.HOUSE_LIVING) {
+						if(pbs.isInside && pbs.insideRoomID == PlayerBehaviourScript.ROOMIDS.ROOM) {
 							closeTheUI();
 						}
                         if(pbs.objectHandOver) {
@@ -2498,7 +2505,7 @@ public class HUDControl : MonoBehaviour {
     }
 
     
-    public int addObjectToInventory(UIObjectID tool, int type, bool restoring, int col) {
+    public int addObjectToInventory(UIObjectID tool, int type, bool restoring = false, int col = 0) {
         int i = findSpareGridPos(tool, type);
         int n = 0;
         int rp = -1;
@@ -3174,7 +3181,7 @@ public class HUDControl : MonoBehaviour {
 		}
 		return false;
 	}
-    public void showMessage(string mes, float time, bool flash) {
+    public void showMessage(string mes, float time, bool flash = false) {
         string ln2 = string.Empty;
         actiontext2.text = string.Empty;
         mes = pbs.dialogControl.getSplitString(mes, 32);
@@ -3531,7 +3538,7 @@ public class HUDControl : MonoBehaviour {
         pbs.resetMouse();
         pbs.menuControl.delayBeforeInput = Time.time + 2f;
         pbs.menuControl.resetButtons();
-        menuActivated = (int)MenuControl.Menus.FACEBOOK;
+        menuActivated = (int)MenuControl.Menus.FACEBOOK_MENU;
     }
 
 	void updateMenuControl() {
@@ -3571,12 +3578,12 @@ public class HUDControl : MonoBehaviour {
             if(pbs.getIsIpad()) {
                 if(beautyButtonX > 0 && testAreaTappedOnce(0, 250 * yoff, 100 * xoff, 200 * yoff)) {
                     pbs.townFeatureUI.closeUI();
-                    menuActivated = (int)MenuControl.Menus.BEAUTY_MENU;
+                    menuActivated = (int)MenuControl.Menus.TOWN_BEAUTY_MENU;
                     setHudActive();
                 }
             } else if(beautyButtonX > 0 && testAreaTappedOnce(0, 150 * yoff, 100 * xoff, 200 * yoff)) {
                 pbs.townFeatureUI.closeUI();
-                menuActivated = (int)MenuControl.Menus.BEAUTY_MENU;
+                menuActivated = (int)MenuControl.Menus.TOWN_BEAUTY_MENU;
                 setHudActive();
             }
             if(testIconTapped(foodIcon, 32f)) {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 using System.Text;
 
 public class MuseumCollections : MonoBehaviour

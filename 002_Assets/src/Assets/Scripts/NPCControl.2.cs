@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Text;
-using SwrveUnity;
 
 public partial class NPCControl : MonoBehaviour {
 
@@ -94,7 +93,7 @@ public partial class NPCControl : MonoBehaviour {
 	};
 	public enum gender {MALE, FEMALE};
 	public enum favourTypes {TOOL, SEED, PLANT, FURNITURE, WALLPAPER, FLOORING, CLOTHES, BUG, MINERAL, COIN, SCROLL, GARDENING, PAINTING, DEED, ADOPT, DEMOLITION, MISCROOM, FEMALECLOTHES, STOLEN_BANKNOTES, QUEST_OBJECTS, TOTAL};
-	public enum personalityType {SILLY, CRANKY, BRAGGY, HYPER};
+	public enum personalityType {SILLY, CRANKY, BRAGGY, HYPER, TALKATIVE};
 
 	public enum childCommands {STAY_CLOSE, GO_PLAY, GO_INSIDE, HELP_GROW_FOOD, HELP_FIND_BUGS, HELP_MAINTAIN_TOWN, LEARN_FARMING, LEARN_BUG_CATCHING, LEARN_TOWN_MAINTENANCE, WHATS_UP};
 	public enum characterType {NPC, FORTUNE_TELLER, BANK_TELLER, MUSEUM_CURATOR, REAL_ESTATE_AGENT, SHOPKEEPER, SELLKEEPER, MRSMOTTERSHEAD, CLOTHESSTOREKEEPER, ARTIST_TRAVELLER, BOTANIST_TRAVELLER, FLEA_MARKET_TRAVELLER, ADOPTION_WOMAN};
@@ -227,7 +226,7 @@ public partial class NPCControl : MonoBehaviour {
 		
 		if(Vector3.Distance(transform.position, pathTarget) > 20f
 		   && !cg.npcBody.GetComponent<Renderer>().isVisible
-		   && pbs.mrsMottershead.currentAction == MrsMottersheadControl.mmActions. RETURN_DROPPING_AT_BUG_REPAIR_SPOT) {
+		   && pbs.mrsMottershead.currentAction == MrsMottersheadControl.mmActions.RETURN_DROPPING_AT_BUG_REPAIR_SPOT) {
 			currentSpeed = 20f;
 			cg.gameObject.SetActive(false);
 			mmc.locatorRing.SetActive(false);

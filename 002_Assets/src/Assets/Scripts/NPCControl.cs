@@ -3,9 +3,6 @@ using System;
 
 public partial class NPCControl : MonoBehaviour {
 	
-	public enum characterType	{
-		FARMER,MRSMOTTERSHEAD,WOMAN,MAN
-	}
 
 	private void showExclaimation (bool flash)	{
 		cg.urgentContainer.SetActive (true);
@@ -62,16 +59,7 @@ public partial class NPCControl : MonoBehaviour {
 		cg.urgentid2.SetActive (false);
 	}
 	
-	public enum behaviours
-	{
-		IDLE, CHAT, WALK, DIGHOLE, FILLHOLE, PULLWEED, RUN, ARGUMENT ,TALKTOPLAYER, JOINGROUP, WAVE, USEPIC
-	}
 	
-	public enum npcAnimations {		
-		IDLE, TAICHI, WHISTLE, SNEAKUPWITHNET, IDLEWITHNET, SWINGNET,  WORKONBRIDGE, RUNONSPOT, WAVE,KICK,HIPS,JUMP,
-		ARGUMENT, TALK, IDLE2, IDLE3, WALK, DIG, FILL, PULLWEED, USEPICKAXE, WORKONBEACH, RUN,
-		CELEBRATE1,CELEBRATE2,CELEBRATE3,CELEBRATE4
-	}
 
 	void OnGUI()
 	{
@@ -84,7 +72,7 @@ public partial class NPCControl : MonoBehaviour {
 		    )	{
 			return;
 		}
-		if (pbs.hudcontrol.fading != HUDControl.FADEMODES.NONE)	{
+		if (pbs.hudcontrol.fading != 0)	{
 			return;
 		}
 			

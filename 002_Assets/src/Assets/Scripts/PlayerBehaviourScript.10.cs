@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using System.Text;
 using JsonFx.Json;
-using P31RestKit;
 using PreviewLabs;
-using ICSharpCode.SharpZipLib.Zip;
 
 public partial class PlayerBehaviourScript : MonoBehaviour {
 	public bool updateDebugInterface()
@@ -659,7 +657,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 		totalWalkToPositions=i;
 	}
 
-	public int[] getRandomWalkToPosition(bool init)
+	public int[] getRandomWalkToPosition(bool init = false)
 	{
 		int[] posia=new int[2];
 		int pos=(int)(UnityEngine.Random.value*256);

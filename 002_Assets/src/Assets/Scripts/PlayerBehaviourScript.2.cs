@@ -270,10 +270,10 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 		}
 		if (Physics.Raycast (ray, out hit)) {
 			if (hit.collider.gameObject.layer==(int)Layers.TERRAIN && weather!=weatherType.SNOWING) {
-				sfx.playSoundFX (SoundFXController.fx.SFX_STEP_TERRAIN1+nextfootstep%5);
+				sfx.playSoundFX (SoundFXController.fx.SFX_FOOTSTEP_SOFT1+nextfootstep%5);
 			}
 			else {
-				sfx.playSoundFX (SoundFXController.fx.SFX_STEP_SNOW1+nextfootstep%5);
+				sfx.playSoundFX (SoundFXController.fx.SFX_FOOTSTEP_HARD1+nextfootstep%5);
 			}
 			nextfootstep++;
 			if (hit.collider.gameObject.layer!=(int)Layers.PATH) {

@@ -654,7 +654,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 			}
 			if (isInside)
 			{
-				if (insideRoomID == ROOMIDS.LIVING_ROOM || insideRoomID == ROOMIDS.NPC_ROOM) // living room
+				if (insideRoomID == ROOMIDS.ROOM || insideRoomID == ROOMIDS.NPC_ROOM) // living room
 				{ 
 					
 					
@@ -751,7 +751,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 				
 			}
 			Debug.Log ("VT: testInteractWithFurniture () " + townFeatureUI.getFurnitureItemName (fId));
-			if (insideRoomID == ROOMIDS.LIVING_ROOM) // living room
+			if (insideRoomID == ROOMIDS.ROOM) // living room
 			{
 				if (townFeatureUI.getFurnitureItemName (fId).Contains ("Safe") || 
 				    townFeatureUI.getFurnitureItemName (fId).Contains ("Dresser") || 

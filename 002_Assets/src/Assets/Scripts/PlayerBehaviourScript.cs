@@ -1,11 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ICSharpCode.SharpZipLib.Zip;
 using System;
 using JsonFx.Json;
-using UnityEngine.UI;
-using P31RestKit;
-using P31RestKit.MiniJSON;
 
 
 [RequireComponent(typeof(HUDControl))]
@@ -308,7 +304,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 	int leftPlayerRoomSize;
 	int rightPlayerRoomSize;
 	int topPlayerRoomSize;
-	animationType playerAnimationType = animationType.idle;
+	animationType playerAnimationType = animationType.IDLE;
 	
 	/* for double taps */
 	bool playertappedonce; 

@@ -683,7 +683,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 					Vector3 center = new Vector3(1f,1f,1f);
 					Bounds chk = new Bounds(tempLocPos,center);
 					j=0;
-					if(insideRoomID==ROOMIDS.PLAYER){
+					if(insideRoomID==ROOMIDS.ROOM){
 						int pRoomNumber = getPlayerRoomNumber();
 						playerRoomLeftLimitX = GameObject.FindGameObjectWithTag("Left Wall"+(pRoomNumber+1)).GetComponent<Collider>().bounds.center.x;
 						playerRoomRightLimitX = GameObject.FindGameObjectWithTag("Right Wall"+(pRoomNumber+1)).GetComponent<Collider>().bounds.center.x;

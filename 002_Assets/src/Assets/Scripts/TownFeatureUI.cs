@@ -1099,7 +1099,7 @@ public partial class TownFeatureUI : MonoBehaviour
                             SwrveComponent.Instance.SDK.Purchase("Lottery Ticket", "coins", cost, 1);
                         }
 
-                        if (categoryItemID[currentCat, uiBoxID[vizEntry]] == (int)HUDControl.UIObjectID.WALL_PAPER)
+                        if (categoryItemID[currentCat, uiBoxID[vizEntry]] == (int)HUDControl.UIObjectID.WALLPAPER)
                         {
                             pbs.swrve.sendCustomEvent("VT.ECONOMY.BUY_WALLPAPER", "itemId", iname);
                             SwrveComponent.Instance.SDK.Purchase(iname, "coins", cost, 1);
@@ -1117,7 +1117,7 @@ public partial class TownFeatureUI : MonoBehaviour
                             SwrveComponent.Instance.SDK.Purchase(iname, "coins", cost, 1);
                         }
 
-                        if (categoryItemID[currentCat, uiBoxID[vizEntry]] == (int)HUDControl.UIObjectID.TOOLS)
+                        if (categoryItemID[currentCat, uiBoxID[vizEntry]] == (int)HUDControl.UIObjectID.TOOL)
                         {
                             //STAT
                             pbs.portraitGrabber.pmStats[pbs.portraitGrabber.totalPortraits - 1, (PortraitGrabber.TOTALSPENTONTOOLS)] += cost;

@@ -102,6 +102,7 @@ public class MrsMottersheadControl : MonoBehaviour {
 
 	private int[] playerActionsCompleted= new int[16];
 	public enum playerRequiredActions {CLICKANYWHERE, RUN, PULLWEED, PLACEHOUSE, CUTGRASS, DIGBURIED, CHOPTREE, USEPICKAXE }; 
+	public enum TutorialMessageID {NETTOOL, SHOVELTOOL, MACHETETOOL, PICKAXETOOL, AXETOOL}; // one per tutorialShown entry
 	
 	private static int WAIT = 0;
 	private static int WALKTO = 1;
@@ -113,6 +114,7 @@ public class MrsMottersheadControl : MonoBehaviour {
 	private static int WAITFORPLAYER = 7;
 	private static int FINISH = 8;
 	private static int HOLD = 9;
+	public static class mmActions { public const int RETURN_DROPPING_AT_BUG_REPAIR_SPOT = 10; } // not an action of this tutorial script
 	
 	private int[] tutorialActions = {
 		WAIT, 16, 0, 0, 
@@ -585,7 +587,7 @@ public class MrsMottersheadControl : MonoBehaviour {
 		npc.transform.position = outsidePos;
 	}
 	
-	public void showTutorialMessage(int t) {
+	public void showTutorialMessage(TutorialMessageID t) {
 	}
 	
 	

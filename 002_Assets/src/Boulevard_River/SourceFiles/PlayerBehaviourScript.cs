@@ -1,8 +1,6 @@
 using UnityEngine;
-using P31;
 using System;
 using PreviewLabs;
-using UnityEngine.UI;
 using PlayerPrefs = PreviewLabs.PlayerPrefs;
 
 public partial class PlayerBehaviourScript : MonoBehaviour {

@@ -570,8 +570,8 @@ public partial class PlayerBehaviourScript : MonoBehaviour
                     enteringCave = false;
                     enteringTent = false;
                 }
-                Vector3 scPos = new Vector3(160f, 0f, 180f); Vector3 scSize = new Vector3(10f, 0f, 5f);
-                playerOPC.updateAllGraphs(scPos, scSize, false, 1);
+                {Vector3 scPos = new Vector3(160f, 0f, 180f); Vector3 scSize = new Vector3(10f, 0f, 5f);
+                playerOPC.updateAllGraphs(scPos, scSize, false, 1);}
 
 
                 break;

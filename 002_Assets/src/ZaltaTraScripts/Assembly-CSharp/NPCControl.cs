@@ -2,7 +2,6 @@ using System;
 using JsonFx.Json;
 using PreviewLabs;
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class NPCControl : MonoBehaviour
 {
@@ -390,7 +389,7 @@ public partial class NPCControl : MonoBehaviour
                     {
                         activityText2 = activityText2.Replace("*", "Miss Goode");
                     }
-                    else if (pbs.playerOPC.cg.npcGender == CharacterGeneration.genders.MALE)
+                    else if (pbs.playerOPC.cg.npcGender == CharacterGeneration.gender.MALE)
                     {
                         activityText2 = activityText2.Replace("*", "dad");
                     }
@@ -432,7 +431,7 @@ public partial class NPCControl : MonoBehaviour
                 if (isAdopted)
                 {
                     activityText2 = pbs.dialogControl.dt.childFollowingText[(int)(UnityEngine.Random.value * (float)pbs.dialogControl.dt.childFollowingText.Length)];
-                    if (pbs.playerOPC.cg.npcGender == CharacterGeneration.genders.MALE)
+                    if (pbs.playerOPC.cg.npcGender == CharacterGeneration.gender.MALE)
                     {
                         activityText2 = activityText2.Replace("*", "dad");
                     }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using P31RestKit;
 using System;
 using PreviewLabs;
 using JsonFx.Json;
@@ -11,7 +10,6 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 	 * Script part: PlayerBehaviourScript
 	 * Script part Description: 3D player object and a holder for most general purpose master variables
 	 */
-	public enum weatherType {SUNNY, CLOUDY,FOG,STORMINESS,SUNNY2, DRIPPY, BLOWY};
 	/*
 	 * ======= testFiveOClockReset =======
 	 * General purpose global variable updates that need to occur

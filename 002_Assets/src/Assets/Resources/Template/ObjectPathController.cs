@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using PreviewLabs;
-using ElvaRoEngine;
 using System.IO.Compression;
 using System;
 
@@ -1046,7 +1045,7 @@ public class ObjectPathController : MonoBehaviour {
 		return true;
 	}
 	
-	public void updateAllGraphs(Vector3 pos, Vector3 s, bool set, int height)
+	public void updateAllGraphs(Vector3 pos, Vector3 s, bool set, int height = 1)
 	{
 		
 		int nodeValue = height;

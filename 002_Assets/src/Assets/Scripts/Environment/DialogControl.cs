@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UnityEngine.UI;
 
 public class DialogControl : MonoBehaviour
 {
@@ -150,7 +149,7 @@ public class DialogControl : MonoBehaviour
         otherDialog = npc.otherDialog;
         initDialog();
         string tex = getNPCStory(npc);
-        if (pbs.playerOPC.cg.npcGender == PlayerGenes.NPCGender.MALE)
+        if (pbs.playerOPC.cg.npcGender == CharacterGeneration.gender.MALE)
         {
             tex = tex.Replace("*","Dad");
         }
@@ -202,7 +201,7 @@ public class DialogControl : MonoBehaviour
         otherDialog = npc.otherDialog;
         initDialog();
         string od = "Hey *";
-        if (pbs.playerOPC.cg.npcGender == PlayerGenes.NPCGender.MALE)
+        if (pbs.playerOPC.cg.npcGender == CharacterGeneration.gender.MALE)
         {
             od = od.Replace("*","Dad");
         }
@@ -940,7 +939,7 @@ public class DialogControl : MonoBehaviour
                     if (talkPhase == 0)
                     {
                         od = dt.mrsMottersheadText1;
-                        if (pbs.playerOPC.cg.npcGender == PlayerGenes.NPCGender.MALE)
+                        if (pbs.playerOPC.cg.npcGender == CharacterGeneration.gender.MALE)
                         {
                             od = od.Replace("*", "Mr.");
                         }
@@ -990,7 +989,7 @@ public class DialogControl : MonoBehaviour
 
                             od = string.Empty;
                             od = dt.presentHPGift;
-                            if (pbs.playerOPC.cg.npcGender == PlayerGenes.NPCGender.MALE)
+                            if (pbs.playerOPC.cg.npcGender == CharacterGeneration.gender.MALE)
                             {
                                 od = od.Replace("*title", "Mr.");
                             }
@@ -1092,7 +1091,7 @@ public class DialogControl : MonoBehaviour
                                 }
                                 }   
                             }
-                            if (pbs.playerOPC.cg.npcGender == PlayerGenes.NPCGender.MALE)
+                            if (pbs.playerOPC.cg.npcGender == CharacterGeneration.gender.MALE)
                             {
                                 od = od.Replace("*", "Mr.");
                             }
@@ -1272,7 +1271,7 @@ public class DialogControl : MonoBehaviour
         otherDialog = npc.otherDialog;
         string od = dt.child_talking[(int)(UnityEngine.Random.value * dt.child_talking.Length)];
 
-        if (pbs.playerOPC.cg.npcGender == PlayerGenes.NPCGender.MALE)
+        if (pbs.playerOPC.cg.npcGender == CharacterGeneration.gender.MALE)
         {
             od = od.Replace("*", "Dad");
         }
@@ -1868,7 +1867,7 @@ public class DialogControl : MonoBehaviour
             xx = dt.getChildCommandResponse((int)command);
         }
 
-        if (pbs.playerOPC.cg.npcGender == PlayerGenes.NPCGender.MALE)
+        if (pbs.playerOPC.cg.npcGender == CharacterGeneration.gender.MALE)
         {
             xx = xx.Replace("*", "Dad");
         }

@@ -388,7 +388,7 @@ public partial class NPCControl : MonoBehaviour
                         transform.position = getOut;
                         facePlayer();
                         // once the player is in the living room the child follows the player inside
-                        if (pbs.playerEntersHousePhase == 0 && pbs.isInside && pbs.insideRoomID == PlayerBehaviourScript.ROOMIDS.LIVING_ROOM)
+                        if (pbs.playerEntersHousePhase == 0 && pbs.isInside && pbs.insideRoomID == PlayerBehaviourScript.ROOMIDS.ROOM)
                         {
                             currentBehaviour = behaviours.FOLLOWPLAYERINSIDE;
                             nextAction = 0;
@@ -1394,7 +1394,7 @@ public partial class NPCControl : MonoBehaviour
                         // when adopted and sent inside
                         if (isAdopted && currentChildCommand == childCommands.GO_INSIDE)
                         {
-                            if (pbs.isInside && pbs.insideRoomID != PlayerBehaviourScript.ROOMIDS.LIVING_ROOM)
+                            if (pbs.isInside && pbs.insideRoomID != PlayerBehaviourScript.ROOMIDS.ROOM)
                             {
                                 currentBehaviour = behaviours.CHILDATHOME;
                                 break;
@@ -2327,7 +2327,7 @@ public partial class NPCControl : MonoBehaviour
                         RotateTowards(targetDirection, 5.0f);
 
                     // exit
-                    if (pbs.weather != GenerateTown.weatherState.SUNNY )
+                    if (pbs.weather != PlayerBehaviourScript.weatherType.SUNNY )
                     {
                         setActionIdle(1);
                         break;

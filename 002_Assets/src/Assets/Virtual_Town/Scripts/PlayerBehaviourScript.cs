@@ -80,7 +80,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 			setCameraLimits(room2CameraLimits, roomStartPosX, roomStartPosZ);
 			setPlayerLimits(room2PlayerLimits, roomStartPosX, roomStartPosZ);
 		}
-		else if(insideRoomID == ROOMIDS.PLAYER_HOME){
+		else if(insideRoomID == ROOMIDS.ROOM){
 			setPlayerLimits(room1PlayerLimits, roomStartPosX, roomStartPosZ);
 			if(townFeatureUI.interiorRoomLayout[1] == 0 && townFeatureUI.interiorRoomLayout[2] == 0 && townFeatureUI.interiorRoomLayout[3] == 0){
 				setCameraLimits(room1CameraLimits, roomStartPosX, roomStartPosZ);
@@ -128,7 +128,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 		blowingLeaves.SetActive(false);
 		sfx.setInteriorSound();
 		
-		if (insideRoomID == ROOMIDS.PLAYER_HOME) {
+		if (insideRoomID == ROOMIDS.ROOM) {
 			int rooms = 0;
 			
 			for (int t = 0; t < totalRoomObjects[rooms]; t++) {

@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using Veltalia.SocialApi;
 using JsonFx.Json;
-using Veltalia.SocialApi.Client.Operations;
-using Veltalia.SocialApi.Models.Game;
 
 public class SocialAPIControl : MonoBehaviour {
 

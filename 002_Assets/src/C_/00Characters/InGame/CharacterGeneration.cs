@@ -648,6 +648,7 @@ public class CharacterGeneration : MonoBehaviour
     Color hairColor;
 
     public enum gender { MALE, FEMALE };
+    public enum colorvariants { total = 3, suit_total = 5 }; // bytes per *Combos entry (suits: 5)
     public gender npcGender;
     public float pSkinTone= -1;
     public float skinToneLevelValue = 0.8f;

@@ -377,7 +377,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 			// Testing for drag and drop onto furniture (props on the top of table are one example). Decorations too.
 			//
 			
-			if(insideRoomID == ROOMIDS.MAYORS_HOUSE && testGrabFurniture())
+			if(insideRoomID == ROOMIDS.ROOM && testGrabFurniture())
 			{
 				ignoremouseup = true;
 			}
@@ -1070,7 +1070,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 				//
 				// Interior furniture interactions. 
 				//
-				if(isInside == true && (insideRoomID == ROOMIDS.MAYORS_HOUSE || insideRoomID == ROOMIDS.NPC_ROOM) && testInteractWithFurniture() == true)
+				if(isInside == true && (insideRoomID == ROOMIDS.ROOM || insideRoomID == ROOMIDS.NPC_ROOM) && testInteractWithFurniture() == true)
 				{
 					temp = 0;
 				}

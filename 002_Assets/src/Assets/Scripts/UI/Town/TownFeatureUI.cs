@@ -1,4 +1,3 @@
-using UnityEngine.UI;
 using UnityEngine;
 
 public partial class TownFeatureUI : MonoBehaviour{

@@ -752,7 +752,7 @@ public class DialogSpeechControl : MonoBehaviour
 		}
 		else if (action == pbs.dialogControl.HAND_OVER_QUEST_OBJECT_TO_PLAYER)
 		{
-			pbs.initHandOverObject(pbs.npcTarget, pbs.player, (int)HUDControl.UIObjectID.QUEST_ITEM, pbs.qc.questObject, false);
+			pbs.initHandOverObject(pbs.npcTarget, pbs.player, (int)HUDControl.UIObjectID.QUEST_OBJECTS, pbs.qc.questObject, false);
 		}
 		else if (action == pbs.dialogControl.HAND_OVER_RANDOM_FURNITURE_OBJECT_TO_PLAYER)
 		{
@@ -1117,7 +1117,7 @@ public class DialogSpeechControl : MonoBehaviour
 			if (npcCtrl.isAdopted)
 				return; 
 
-			if (npcCtrl.characterID == NPCControl.npcid.CAMPER) //camper, draw heart
+			if (npcCtrl.characterID == NPCControl.characterType.NPC) //camper, draw heart
 			{
 				float heartScale = npcCtrl.heartScale*1.25f;
 
@@ -1431,7 +1431,7 @@ public class DialogSpeechControl : MonoBehaviour
 			if (npcCtrl.isAdopted)
 				return; 
 
-			if (npcCtrl.characterID == NPCControl.npcid.CAMPER) //camper, draw heart
+			if (npcCtrl.characterID == NPCControl.characterType.NPC) //camper, draw heart
 			{
 				float heartScale = npcCtrl.heartScale*1.25f;
 

@@ -72,7 +72,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 		if (windEffect.x<=-200) windEffect.x=0;
 		sunlights.transform.position=windEffect;
 		
-		if (isInside && insideRoomID==ROOMIDS.STUDIO_HOUSE) setInteriorLighting();
+		if (isInside && insideRoomID==ROOMIDS.ROOM) setInteriorLighting();
 		
 		
 		if (weather==weatherType.RAINING || weather>=weatherType.RAINBOW)

@@ -4,11 +4,13 @@ using Prime31;
 
 public partial class PlayerBehaviourScript : MonoBehaviour
 {
-    public enum ROOMIDS { ROOM, MUSEUM_LOBBY, MUSEUM_BUGS, GENERAL_STORE, CAVE, TOWN_HALL, BANK, TENT, MUSEUM_PLANTS, MUSEUM_MINERALS, CLOTHES_STORE, NPC_ROOM };
+    public enum ROOMIDS { ROOM, MUSEUM_LOBBY, MUSEUM_BUGS, GENERAL_STORE, CAVE, TOWN_HALL, BANK, TENT, MUSEUM_PLANTS, MUSEUM_MINERALS, CLOTHES_STORE, NPC_ROOM, TotalIDs };
 
     private enum animationType { IDLE, WALK, RUN };
 
     public enum playerActionType {NONE, PLAYERHASNET, PLAYERHASSHOVEL, PLAYERISWEEDING, PLAYERISPLANTING};
+
+    public enum cat {MALECLOTHES, FEMALECLOTHES, FOOTWEAR, GLASSES}; // clothes store categories
 
     public bool testDropOnNPCTarget()
     {
@@ -32,9 +34,9 @@ public partial class PlayerBehaviourScript : MonoBehaviour
                 if (handOverFrom == player)
                 {
                     hudcontrol.openTheUI();
-                    if(!tutorialControl.getTutorialPointCompleted(TutorialControl.TutorialPoint.TASKOBJECTS))
+                    if(!tutorialControl.getTutorialPointCompleted(TutorialControl.FIRST_DELIVERY_TUTORIAL))
                     {
-                        tutorialControl.setTutorialPoint(TutorialControl.TutorialPoint.TASKOBJECTS);
+                        tutorialControl.setTutorialPoint(TutorialControl.FIRST_DELIVERY_TUTORIAL);
                         hudcontrol.showMessage("There's the item! To complete the delivery, just tap the object, or drag this object out of your inventory (it will close), and onto the person receiving it!", 10, false);
                         int isfedexitem = hudcontrol.getIsFedexObject(npccontrol,handOverObject,handOverType);
                         if (isfedexitem >= 0)
@@ -284,7 +286,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
         return closestdoor;
     }
 
-    public enum weatherType {SUNNY,RAINING,SNOWING,CLOUDY,FOGGY,STARTRAINING,STOPRAINING,STARTSNOWING,STOPSNOWING};
+    public enum weatherType {SUNNY,RAINING,SNOWING,CLOUDY,FOGGY,STARTRAINING,STOPRAINING,STARTSNOWING,STOPSNOWING,RAINBOW};
 
     public void timeAdvance()
     {
