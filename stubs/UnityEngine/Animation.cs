@@ -125,6 +125,7 @@ namespace UnityEngine
                 {
                     s = new AnimationState(AnimationClip.Placeholder(name));
                     states[name] = s;
+                    EngineLoop.Animating(this);
                 }
                 return s;
             }
@@ -175,6 +176,7 @@ namespace UnityEngine
         internal override void CopyBuiltinState(Component src, Dictionary<Object, Object> map)
         {
             foreach (var p in ((Animation)src).states) states[p.Key] = p.Value.Copy();
+            if (states.Count > 0) EngineLoop.Animating(this);
         }
     }
 }

@@ -11,7 +11,11 @@ namespace UnityEngine
     public static class EngineLoop
     {
         private static readonly List<GameObject> gameObjects = new List<GameObject>();
-        private static readonly List<Component> components = new List<Component>();
+        private static readonly HashSet<Component> components = new HashSet<Component>();
+        private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        private static readonly HashSet<Animation> animations = new HashSet<Animation>(); // those with states
+        private static readonly List<Camera> cameras = new List<Camera>();
+        private static readonly HashSet<Collider> colliders = new HashSet<Collider>();
         private static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<(Type, string, int), MethodInfo> messageCache = new Dictionary<(Type, string, int), MethodInfo>();
 
@@ -19,17 +23,39 @@ namespace UnityEngine
         public static bool QuitRequested;
 
         internal static void Register(GameObject go) => gameObjects.Add(go);
-        internal static void Register(Component c) => components.Add(c);
+        internal static void Register(Component c)
+        {
+            components.Add(c);
+            if (c is MonoBehaviour b) behaviours.Add(b);
+            else if (c is Camera cam) cameras.Add(cam);
+            else if (c is Collider col) colliders.Add(col);
+        }
+
+        // Only animations that have states need advancing each frame.
+        internal static void Animating(Animation a)
+        {
+            if (!a.destroyed) animations.Add(a);
+        }
+
+        private static void Unregister(Component c)
+        {
+            components.Remove(c);
+            if (c is MonoBehaviour b) behaviours.Remove(b);
+            else if (c is Animation a) animations.Remove(a);
+            else if (c is Camera cam) cameras.Remove(cam);
+            else if (c is Collider col) colliders.Remove(col);
+        }
         // Live views: callers must not create or destroy while iterating.
         internal static IReadOnlyList<GameObject> AllGameObjects() => gameObjects;
-        internal static IReadOnlyList<Component> AllComponents() => components;
+        internal static IReadOnlyCollection<Component> AllComponents() => components;
+        internal static IReadOnlyCollection<Collider> AllColliders() => colliders;
 
         // One frame: input edges, time, Start (once), Update, LateUpdate, OnGUI, then the deferred Destroys.
         public static void Step()
         {
             Input.BeginFrame();
             Time.Advance();
-            var behaviours = components.OfType<MonoBehaviour>().ToList();
+            var behaviours = EngineLoop.behaviours.ToArray();
             foreach (var b in behaviours)
             {
                 if (b.started || !Runs(b)) continue;
@@ -41,7 +67,7 @@ namespace UnityEngine
             AdvanceAnimations();
             foreach (var b in behaviours)
                 if (b.started && Runs(b)) Send(b, "LateUpdate");
-            foreach (var cam in components.OfType<Camera>().ToList())
+            foreach (var cam in cameras.ToArray())
             {
                 if (!Runs(cam)) continue;
                 SendToObject(cam.gameObject, "OnPreRender");
@@ -60,7 +86,7 @@ namespace UnityEngine
         // Legacy animations are evaluated after Update, as in Unity.
         private static void AdvanceAnimations()
         {
-            foreach (var a in components.OfType<Animation>().ToList())
+            foreach (var a in animations.ToArray())
                 if (Runs(a)) a.Advance(Time.deltaTime);
         }
 
@@ -70,7 +96,7 @@ namespace UnityEngine
             foreach (var g in go.SelfAndDescendants(true).ToList())
             {
                 gameObjects.Remove(g);
-                foreach (var c in g.components) components.Remove(c);
+                foreach (var c in g.components) Unregister(c);
             }
         }
 
@@ -87,6 +113,10 @@ namespace UnityEngine
             foreach (var go in gameObjects.ToList()) DestroyNow(go);
             gameObjects.Clear();
             components.Clear();
+            behaviours.Clear();
+            animations.Clear();
+            cameras.Clear();
+            colliders.Clear();
             pendingDestroys.Clear();
             Time.Reset();
             Input.Reset();
@@ -99,7 +129,7 @@ namespace UnityEngine
 
         public static void SendMessageToAll(string method, params object[] args)
         {
-            foreach (var b in components.OfType<MonoBehaviour>().ToList())
+            foreach (var b in behaviours.ToArray())
                 if (!b.destroyed && b.gameObject.activeInHierarchy) Send(b, method, args);
         }
 
@@ -194,7 +224,7 @@ namespace UnityEngine
             if (c.destroyed) return;
             if (c is MonoBehaviour mb) Send(mb, "OnDestroy");
             c.destroyed = true;
-            components.Remove(c);
+            Unregister(c);
         }
     }
 

@@ -13,7 +13,25 @@ namespace UnityEngine
             set { enabledState = value; }
         }
 
-        public Bounds bounds => Physics.WorldBounds(transform, LocalCenter, LocalSize);
+        // World bounds are kept until any transform changes.
+        private int boundsChanges = -1;
+        private Vector3 boundsCenter, boundsSize;
+        private Bounds cachedBounds;
+
+        public Bounds bounds
+        {
+            get
+            {
+                if (boundsChanges != Transform.Changes || boundsCenter != LocalCenter || boundsSize != LocalSize)
+                {
+                    boundsCenter = LocalCenter;
+                    boundsSize = LocalSize;
+                    cachedBounds = Physics.WorldBounds(transform, boundsCenter, boundsSize);
+                    boundsChanges = Transform.Changes;
+                }
+                return cachedBounds;
+            }
+        }
 
         internal virtual Vector3 LocalCenter => Vector3.zero;
         internal virtual Vector3 LocalSize => Vector3.one;
@@ -173,9 +191,9 @@ namespace UnityEngine
             hitInfo = default(RaycastHit);
             if (ray.direction.sqrMagnitude < 1e-12f) return false;
             float best = float.PositiveInfinity;
-            foreach (var c in EngineLoop.AllComponents())
+            foreach (var col in EngineLoop.AllColliders())
             {
-                if (!(c is Collider col) || col.destroyed || !col.enabled || !col.gameObject.activeInHierarchy) continue;
+                if (col.destroyed || !col.enabled || !col.gameObject.activeInHierarchy) continue;
                 if ((layerMask & (1 << col.gameObject.layer)) == 0) continue;
                 var b = col.bounds;
                 if (b.Contains(ray.origin)) continue;

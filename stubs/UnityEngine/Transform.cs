@@ -16,6 +16,7 @@ namespace UnityEngine
     {
         private Transform _parent;
         internal readonly List<Transform> children = new List<Transform>();
+        internal static int Changes;  // counts every move, turn, scale and parenting: cached world bounds stay valid while it stands
         private Vector3 _localPosition = Vector3.zero;
         private Quaternion _localRotation = Quaternion.identity;
         private Vector3 _localScale = Vector3.one;
@@ -27,25 +28,25 @@ namespace UnityEngine
         public Vector3 localPosition
         {
             get { return _localPosition; }
-            set { _localPosition = value; }
+            set { _localPosition = value; Changes++; }
         }
 
         public Quaternion localRotation
         {
             get { return _localRotation; }
-            set { _localRotation = value.Normalized(); }
+            set { _localRotation = value.Normalized(); Changes++; }
         }
 
         public Vector3 localScale
         {
             get { return _localScale; }
-            set { _localScale = value; }
+            set { _localScale = value; Changes++; }
         }
 
         public Vector3 position
         {
             get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
-            set { _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
+            set { _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); Changes++; }
         }
 
         public Quaternion rotation
@@ -130,6 +131,7 @@ namespace UnityEngine
                 rotation = rot;
                 var ps = p == null ? Vector3.one : p.lossyScale;
                 _localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+                Changes++;
             }
         }
 
@@ -137,6 +139,7 @@ namespace UnityEngine
         {
             if (_parent != null) _parent.children.Remove(this);
             _parent = p;
+            Changes++;
             if (p != null) p.children.Add(this);
         }
 

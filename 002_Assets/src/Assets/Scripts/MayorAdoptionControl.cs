@@ -89,6 +89,7 @@ public class MayorAdoptionControl : MonoBehaviour {
 	void initMayorAdoption() {
 		if (pbs.playerOPC.cg == null) {
 			newPlayerModel(Random.value < 0.5f);	// the town has someone standing in until the mayor is chosen
+			pbs.playerOPC.cg.updateFeatures();
 		}
 		mayorAdoptionScreenOn = true;
 		screenInputDelay = Time.time + 0.5f;

@@ -210,7 +210,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 	public Vector3 doorPos;
 	public int npcDoor = -1;
 	public int[] housesObscure = new int[64];
-	public Shader[,] housesShaders = new Shader[64, 64];
+	public Shader[,] housesShaders = new Shader[64, 256];
 	public Vector3 bridgeCenter = new Vector3(-142f, 0.12f, 28f);
 	public bool boutiqueBoardedUp = true;
 	#endregion

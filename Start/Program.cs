@@ -1,0 +1,104 @@
+// The start: does Unity's part for Virtual Town. It builds the town scene in code (TownScene), runs frames through
+// the engine stand-in, and feeds the player's input read from standard input, one line a step:
+//   frames N              run N frames (a frame is 1/60 s of game time)
+//   seconds S             run S seconds of frames
+//   tap X Y               press and release at screen point X Y (origin bottom left)
+//   tapon NAME            tap on the screen point of the object named NAME
+//   drag X1 Y1 X2 Y2 N    press at X1 Y1, move to X2 Y2 over N frames, release
+//   screen                print the texts on screen (the GUI labels of the last frame)
+//   pause | resume        the app goes to the background and comes back (OnApplicationPause)
+//   quit                  quit the game (OnApplicationQuit), as at the end of the input
+// Lines starting with # are comments. The game's Debug.Log lines go to standard output.
+using System;
+using System.Globalization;
+using UnityEngine;
+
+public static class Program
+{
+    public static void Main(string[] args)
+    {
+        TownScene.Build();
+        string line;
+        while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            Step(line.Trim());
+            if (EngineLoop.LevelToLoad >= 0)
+            {
+                EngineLoop.Reset();
+                TownScene.Build();
+            }
+        }
+        if (!EngineLoop.QuitRequested)
+            Application.Quit();
+    }
+
+    static float Arg(string[] words, int i)
+    {
+        return float.Parse(words[i], CultureInfo.InvariantCulture);
+    }
+
+    public static void Step(string line)
+    {
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#"))
+            return;
+        switch (words[0])
+        {
+            case "frames":
+                Frames((int)Arg(words, 1));
+                break;
+            case "seconds":
+                Frames((int)(Arg(words, 1) / Time.deltaTime));
+                break;
+            case "tap":
+                Tap(new Vector3(Arg(words, 1), Arg(words, 2), 0));
+                break;
+            case "tapon":
+                GameObject target = GameObject.Find(line.Substring(6).Trim());
+                if (target == null)
+                    Debug.Log("start: no object named " + line.Substring(6).Trim());
+                else
+                    Tap(Camera.main.WorldToScreenPoint(target.transform.position));
+                break;
+            case "drag":
+                Vector3 from = new Vector3(Arg(words, 1), Arg(words, 2), 0), to = new Vector3(Arg(words, 3), Arg(words, 4), 0);
+                int steps = Math.Max(1, (int)Arg(words, 5));
+                for (int i = 0; i <= steps; i++)
+                {
+                    Input.SetMouse(Vector3.Lerp(from, to, (float)i / steps), true);
+                    EngineLoop.Step();
+                }
+                Input.SetMouse(to, false);
+                EngineLoop.Step();
+                break;
+            case "screen":
+                Console.WriteLine("screen: " + string.Join(" | ", GUI.labelsThisFrame));
+                break;
+            case "pause":
+            case "resume":
+                EngineLoop.SendMessageToAll("OnApplicationPause", words[0] == "pause");
+                EngineLoop.SendMessageToAll("OnApplicationFocus", words[0] == "resume");
+                break;
+            case "quit":
+                Application.Quit();
+                break;
+            default:
+                Debug.Log("start: unknown input " + line);
+                break;
+        }
+    }
+
+    static void Frames(int n)
+    {
+        for (int i = 0; i < n && !EngineLoop.QuitRequested && EngineLoop.LevelToLoad < 0; i++)
+            EngineLoop.Step();
+    }
+
+    static void Tap(Vector3 screenPoint)
+    {
+        Input.SetMouse(screenPoint, true);
+        EngineLoop.Step();
+        Input.SetMouse(screenPoint, false);
+        EngineLoop.Step();
+    }
+}

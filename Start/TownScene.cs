@@ -1,0 +1,265 @@
+// The town scene, built in code as Unity would load it: the objects the scripts find by name and tag, one object for
+// each manager script, the player, the town, and the prefabs the code instantiates carrying the components it then
+// gets. Everything else the scripts' inspector fields point at is filled by the Inspector with blank placeholders.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+static class TownScene
+{
+    static readonly Type[] managers = {
+        typeof(MenuControl), typeof(DialogControl), typeof(DialogText), typeof(DialogSpeechControl), typeof(SoundFXController),
+        typeof(TownFeatureUI), typeof(TownFeatureControl), typeof(CapitalProjectsControl), typeof(TownEventsControl),
+        typeof(HolidayControl), typeof(QuestControl), typeof(TutorialControl),
+        typeof(MuseumCollections), typeof(FarmingControl), typeof(GarbageControl), typeof(TreeControl),
+        typeof(SocialAPIControl), typeof(FacebookControl), typeof(SwrveControl), typeof(AllInsectControl), typeof(PlantControl),
+        typeof(MineralControl), typeof(PathfindingControl), typeof(MayorAdoptionControl), typeof(IntroStoryControl),
+        typeof(PortraitGrabber), typeof(CaptureScreenShotControl), typeof(TwitterControl), typeof(InAppPurchaseControl),
+        typeof(ClockChime)
+    };
+
+    static readonly List<GameObject> prefabs = new List<GameObject>();
+
+    static GameObject Make(string name, Transform parent = null, string tag = null)
+    {
+        var go = new GameObject(name);
+        if (parent != null)
+            go.transform.SetParent(parent, false);
+        if (tag != null)
+            go.tag = tag;
+        return go;
+    }
+
+    static T FindScript<T>() where T : Object
+    {
+        return (T)Object.FindObjectOfType(typeof(T));
+    }
+
+    /// <summary>A prefab: an asset out of the scene that the code instantiates.</summary>
+    static GameObject Prefab(GameObject go)
+    {
+        Resources.Add("Prefabs/" + go.name, go);
+        prefabs.Add(go);
+        return go;
+    }
+
+    static GameObject Box(string name, Vector3 position, Vector3 size, Transform parent = null, string tag = null)
+    {
+        GameObject go = Make(name, parent, tag);
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>().size = size;
+        return go;
+    }
+
+    /// <summary>A character model: CharacterGeneration with its animations.</summary>
+    static CharacterGeneration Character(string name)
+    {
+        GameObject model = Make(name);
+        model.AddComponent<Animation>();
+        return model.AddComponent<CharacterGeneration>();
+    }
+
+    /// <summary>A character of the town: NPCControl on a body, with its model.</summary>
+    static NPCControl Townsperson(string name)
+    {
+        GameObject body = Make(name, null, "NPC");
+        body.AddComponent<CharacterController>();
+        return Outfit(body.AddComponent<NPCControl>());
+    }
+
+    static NPCControl Outfit(NPCControl npc)
+    {
+        npc.gameObject.tag = "NPC";
+        if (npc.GetComponent<CharacterController>() == null)
+            npc.gameObject.AddComponent<CharacterController>();
+        npc.cg = Character(npc.name + " Model");
+        npc.cg.transform.SetParent(npc.transform, false);
+        return npc;
+    }
+
+    /// <summary>A prefab that the code instantiates, with its script and a blank visible model.</summary>
+    static GameObject Prefab(string name, params Type[] scripts)
+    {
+        GameObject go = Inspector.BlankModel(Make(name));
+        foreach (Type script in scripts)
+            go.AddComponent(script);
+        return Prefab(go);
+    }
+
+    /// <summary>A building of the town square: a blocking box tagged House, with its door in front.</summary>
+    static GameObject Building(string name, string door, float x, float z, Transform town)
+    {
+        GameObject building = Box(name, new Vector3(x, 5, z), new Vector3(20, 10, 16), town, "House");
+        Inspector.BlankModel(building);
+        Inspector.BlankModel(Box(door, new Vector3(x, 2, z - 8.5f), new Vector3(3, 4, 1), town, "Door"));
+        return building;
+    }
+
+    /// <summary>A house the town builds on a plot: a blocking body tagged House, with HouseControl, and its door.</summary>
+    static GameObject House(string name)
+    {
+        GameObject house = Inspector.BlankModel(Box(name, Vector3.zero, new Vector3(16, 10, 14), null, "House"));
+        HouseControl control = house.AddComponent<HouseControl>();
+        control.door = Inspector.BlankModel(Box("Door3", new Vector3(0, 2, -7.5f), new Vector3(3, 4, 1), house.transform, "Door"));
+        return Prefab(house);
+    }
+
+    // The insect controllers by InsectType, in the order of the catalogue (AllInsectControl).
+    static Type InsectScript(int type)
+    {
+        if (type <= 12 || type == 55) return typeof(ButterflyScript);
+        if (type <= 16) return typeof(DragonflyControl);
+        if (type == 21) return typeof(TrapdoorSpider);
+        if (type <= 22 || type == 61) return typeof(SpiderControl);
+        if (type == 24 || type == 27) return typeof(LadyBugControl);
+        if (type == 25) return typeof(ClickBeetleControl);
+        if (type <= 30 || type == 39) return typeof(TreeBeetleControl);
+        if (type == 31 || type == 43 || type == 60) return typeof(Glowworm);
+        if (type == 32 || type == 42 || type == 54 || type == 56 || type == 59) return typeof(BeeControl);
+        if (type == 33) return typeof(CraneFlyControl);
+        if (type == 34 || type == 38 || type == 41) return typeof(FlyControl);
+        if (type == 35 || type == 58) return typeof(CoackRoachControl);
+        if (type == 40) return typeof(FireflyControl);
+        if (type == 44 || type == 51) return typeof(ScorpionControl);
+        return typeof(GrassHopperControl);
+    }
+
+    public static PlayerBehaviourScript Build()
+    {
+        Inspector.Clear();
+        Inspector.Outfit = (made) => {
+            if (made is NPCControl)
+                Outfit((NPCControl)made).isInternal = true;	// the shopkeepers, clerks, curator...: no townsfolk's day
+            else if (made is CharacterGeneration)
+                made.gameObject.AddComponent<Animation>();
+        };
+        prefabs.Clear();
+
+        GameObject hud = Make("HUD Mini Map Container");
+        hud.AddComponent<Camera>();
+        PlayerBehaviourScript pbs = Inspector.Single(hud.AddComponent<PlayerBehaviourScript>());
+        Inspector.Single(hud.GetComponent<HUDControl>());
+        foreach (Type type in managers)
+            Inspector.Single(Make(type.Name).AddComponent(type));
+        Make("SwrveComponent").AddComponent<SwrveComponent>();
+
+        GameObject mainCamera = Make("MainCamera", null, "MainCamera");
+        pbs.maincamera = mainCamera.AddComponent<Camera>();
+        mainCamera.transform.position = new Vector3(0, 20, -100);
+        mainCamera.transform.rotation = Quaternion.Euler(45, 0, 0);
+        pbs.sunlight = Make("Sun").AddComponent<Light>();
+        pbs.sunlights = Make("Sun Lights");
+        pbs.sunlights.AddComponent<Light>();
+
+        // the player, and the character models the code copies
+        GameObject player = Make("Male1 Controller");
+        player.transform.position = new Vector3(0, 0.15f, -83);
+        player.AddComponent<CharacterController>();
+        ObjectPathController opc = Inspector.Single(player.AddComponent<ObjectPathController>());
+        pbs.player = player;
+        opc.cgMale = Character("Male Model");
+        opc.cgFemale = Character("Female Model");
+        Prefab(opc.cgMale.gameObject);
+        Prefab(opc.cgFemale.gameObject);
+        Make("Male1 Target");
+        Make("CharacterShadow");
+        Make("Fade").AddComponent<GUITexture>();
+        Make("Mini Map Render").AddComponent<GUITexture>();
+        Make("Mini Map Render Background").AddComponent<GUITexture>();
+        Make("Mini Map Camera").AddComponent<Camera>();
+        pbs.housePurchaseDialog = Make("House Purchase Dialog");
+        pbs.housePurchaseDialog.AddComponent<GUITexture>();
+        pbs.houseCompleteDialog = Make("House Complete Dialog");
+        pbs.houseCompleteDialog.AddComponent<GUITexture>();
+        pbs.horizonSky = Inspector.BlankModel(Make("Horizon Sky"));
+        pbs.horizonSky.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new Vector3[8] };
+        pbs.totalholes = 0;
+        pbs.swipeTrail = Make("Swipe Trail");
+        pbs.swipeTrail.AddComponent<LineRenderer>();
+
+        // the characters of the town that the scene holds
+        NPCControl mrsMottershead = Townsperson("Mrs Mottershead");
+        mrsMottershead.characterID = NPCControl.characterType.MRSMOTTERSHEAD;
+        mrsMottershead.isInternal = true;
+        Inspector.Single(mrsMottershead.gameObject.AddComponent<MrsMottersheadControl>()).npc = mrsMottershead;
+        NPCControl adoptionWoman = Townsperson("Adoption Woman");
+        adoptionWoman.characterID = NPCControl.characterType.ADOPTION_WOMAN;
+        adoptionWoman.isInternal = true;
+        pbs.adoptionWoman = adoptionWoman.gameObject;
+        pbs.NPC = Prefab(Townsperson("NPC").gameObject);
+
+        // the town: ground, paths, the buildings of the square with their doors, and the prefabs CreateTown places
+        GameObject townObject = Make("New Town");
+        Transform town = townObject.transform;
+        TownGeneration generation = Inspector.Single(townObject.AddComponent<TownGeneration>());
+        Box("Ground", new Vector3(0, -0.5f, -9), new Vector3(500, 1, 410), town).layer = (int)Layers.TERRAIN;
+        Box("Town Square Path", new Vector3(0, -0.45f, -83), new Vector3(60, 1, 56), town).layer = (int)Layers.PATH;
+        Building("Bank Building", "Bank", -30, -38, town);
+        Make("Bank Entry Point", town).transform.position = new Vector3(-30, 0, -50);
+        Make("Store Entry Point", town).transform.position = new Vector3(35, 0, -50);
+        GameObject townHall = Building("Town Hall", "TownHall", 0, -38, town);
+        Make("Town Hall Clock", townHall.transform).AddComponent<Clock>();
+        Building("Store Building", "Store", 35, -38, town);
+        Building("Museum", "Museum Door", 65, -38, town);
+        generation.boutiqueOld = Building("Boutique", "Clothes Store", -70, -38, town);
+        generation.boutiqueNew = Building("New Boutique", "Clothes Store", -70, -38, town);
+        generation.tent = Make("Tent", town);
+        Box("Tent Door", new Vector3(42, 2, -104), new Vector3(3, 4, 1), generation.tent.transform, "Door");
+        generation.tent.transform.position = new Vector3(42, 0, -100);
+        generation.tent.SetActive(false);
+        Box("Cave Door", new Vector3(-99, 2, 190), new Vector3(3, 4, 1), town, "Door");
+        Inspector.Single(Make("The Wind", null, "The Wind").AddComponent<theWind>());
+        generation.townObjects = new[] {
+            Prefab("Tree1", typeof(TreeSwayInWind)), Prefab("Tree2", typeof(TreeSwayInWind)),
+            Prefab("Tree3", typeof(TreeSwayInWind)), Prefab("AppleTree", typeof(TreeData), typeof(TreeSwayInWind)) };
+        GameObject plot = Prefab("Building Plot", typeof(BuildingPlotControl));
+        plot.AddComponent<BoxCollider>().size = new Vector3(20, 1, 20);
+        generation.buildingPlotPrefab = plot;
+        generation.benchPrefab = Prefab("Bench");
+        generation.benchPrefab.AddComponent<BoxCollider>().size = new Vector3(3, 1, 1);
+        generation.lakeBenchPrefab = Prefab("Lake Bench");
+        generation.lakeBenchPrefab.AddComponent<BoxCollider>().size = new Vector3(3, 1, 1);
+
+        // what the collectables are made of
+        var insects = new GameObject[(int)AllInsectControl.InsectType.TOTAL];
+        var insectPrefabs = new Dictionary<Type, GameObject>();
+        for (int type = 0; type < insects.Length; type++)
+        {
+            Type script = InsectScript(type);
+            if (!insectPrefabs.ContainsKey(script))
+            {
+                insectPrefabs[script] = Prefab(script.Name, script);
+                insectPrefabs[script].AddComponent<CharacterController>();
+            }
+            insects[type] = insectPrefabs[script];
+        }
+        FindScript<AllInsectControl>().insectPrefabs = insects;
+                GameObject vegetable = Prefab("Vegetable");
+        Make("Time To Grow", vegetable.transform).AddComponent<TextMesh>();
+        FindScript<FarmingControl>().vegInitObject = vegetable;
+        GameObject house = House("House"), houseWithPlot = House("House With Plot");
+        FindScript<TownFeatureUI>().houses = new[] { house, house, house, house, house, house, house, house };
+        FindScript<TownFeatureUI>().housesWithPlots = new[] { houseWithPlot, houseWithPlot, houseWithPlot, houseWithPlot };
+        var cave = new[] { new Vector3(180, 0.5f, 230), new Vector3(200, 0.5f, 235), new Vector3(220, 0.5f, 228), new Vector3(195, 0.5f, 215) };
+        FindScript<AllInsectControl>().caveInsectLocations = cave;
+        FindScript<MineralControl>().caveMineralLocations = cave;
+
+        // the interiors, indexed by ROOMIDS, each with the controller that runs while the player is inside
+        var interiors = new GameObject[(int)PlayerBehaviourScript.ROOMIDS.TotalIDs];
+        for (int i = 0; i < interiors.Length; i++)
+            interiors[i] = Make(((PlayerBehaviourScript.ROOMIDS)i).ToString());
+        pbs.interiors = interiors;
+        Inspector.Single(interiors[(int)PlayerBehaviourScript.ROOMIDS.GENERAL_STORE].AddComponent<StoreInteractionControl>());
+        Inspector.Single(interiors[(int)PlayerBehaviourScript.ROOMIDS.CLOTHES_STORE].AddComponent<ClothesStoreInteractionControl>());
+        Inspector.Single(interiors[(int)PlayerBehaviourScript.ROOMIDS.BANK].AddComponent<BankInteractionControl>());
+        Inspector.Single(interiors[(int)PlayerBehaviourScript.ROOMIDS.TOWN_HALL].AddComponent<TownHallInteractionControl>()).mrsMottershead = mrsMottershead;
+        Inspector.Single(interiors[(int)PlayerBehaviourScript.ROOMIDS.TENT].AddComponent<TentControl>());
+        Inspector.Single(interiors[(int)PlayerBehaviourScript.ROOMIDS.MUSEUM_LOBBY].AddComponent<MuseumCurator>());
+
+        Inspector.WireAll(prefabs);
+        foreach (GameObject interior in interiors)
+            interior.SetActive(false);
+        return pbs;
+    }
+}
