@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
-static class TownScene
+public static class TownScene
 {
     static readonly Type[] managers = {
         typeof(MenuControl), typeof(DialogControl), typeof(DialogText), typeof(DialogSpeechControl), typeof(SoundFXController),

@@ -19,7 +19,10 @@ public class TestWorld : IDisposable
 
     public TestWorld()
     {
+        // as a new process: no scene, no game prefs in memory, a new Social API client
         EngineLoop.Reset();
+        PreviewLabs.PlayerPrefs.DeleteAll();
+        typeof(SocialApiManager).GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         Server = new SocialApiServer.Server(SocialApiServer.Server.FreePort());
         Server.Start();
         Environment.SetEnvironmentVariable(SocialApiManager.ServerSetting, Server.Url);

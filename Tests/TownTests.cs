@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The game as the start runs it: the town scene built in code, frames run, the player's input fed through the
+/// start's own input lines, against the Social API server stand-in and an empty save folder.
+/// </summary>
+public class TownTests : IDisposable
+{
+    readonly TestWorld world = new TestWorld();
+
+    public void Dispose() { world.Dispose(); }
+
+    /// <summary>Runs frames until done() holds; fails after maxFrames.</summary>
+    static void RunUntil(Func<bool> done, int maxFrames)
+    {
+        for (int frame = 0; !done(); frame++)
+        {
+            Assert.True(frame < maxFrames, "not done after " + maxFrames + " frames");
+            EngineLoop.Step();
+        }
+    }
+
+    static PlayerBehaviourScript StartLoaded()
+    {
+        PlayerBehaviourScript pbs = TownScene.Build();
+        RunUntil(() => pbs.loaded, 60 * 120);
+        return pbs;
+    }
+
+    /// <summary>A new player: the intro story plays out, then the town picks its mayor ("Choose").</summary>
+    static void ChooseMayor(PlayerBehaviourScript pbs)
+    {
+        RunUntil(() => pbs.mayorAdoptionControl.mayorAdoptionScreenOn && !pbs.playIntro, 60 * 90);
+        Program.Step("frames 60");
+        Program.Step("tap 665 115");
+        Assert.False(pbs.mayorAdoptionControl.mayorAdoptionScreenOn);
+    }
+
+    static string[] TownsfolkNames(PlayerBehaviourScript pbs)
+    {
+        return pbs.otherCharacters.Take(pbs.totalNPCs).Select(npc => npc.GetComponent<NPCControl>().characterName).ToArray();
+    }
+
+    [Fact]
+    public void J1_TheTownLoadsForANewPlayer()
+    {
+        PlayerBehaviourScript pbs = StartLoaded();
+        Assert.True(world.Logged("VT: Game Initialised End of Load"));
+        Assert.True(pbs.socialAPIControl.loggedIntoSocialAPI);
+        Assert.True(pbs.socialAPIControl.serverTimeReceived);
+        Assert.Equal(16, pbs.generatedTown.buildingPlots.Length);
+        Assert.Equal(3, pbs.totalNPCs);
+        Assert.All(TownsfolkNames(pbs), name => Assert.False(string.IsNullOrEmpty(name)));
+        Assert.True(pbs.plantControl.totalPlants > 0);
+        Assert.True(pbs.playIntro);
+        Assert.DoesNotContain(world.Log, line => line.StartsWith("ERROR"));
+    }
+
+    [Fact]
+    public void J2_AutosaveOnTheDeviceAndTheServerThenTheReload()
+    {
+        PlayerBehaviourScript pbs = StartLoaded();
+        ChooseMayor(pbs);
+        string mayor = pbs.playerOPC.characterName;
+        string[] townsfolk = TownsfolkNames(pbs);
+
+        // every save writes the prefs file; every second one also goes to the server
+        RunUntil(() => world.Logged("Veltalia API Save Succeeded!"), 60 * 300);
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")));
+        Assert.False(string.IsNullOrEmpty(PreviewLabs.PlayerPrefs.GetString("ServerSaveHash")));
+
+        // a second start on the same folder brings the town back as it was
+        world.Log.Clear();
+        EngineLoop.Reset();
+        pbs = StartLoaded();
+        Assert.True(world.Logged("Veltalia API Save Data Loaded OK!"));
+        Assert.Equal(townsfolk, TownsfolkNames(pbs));
+        RunUntil(() => pbs.playerOPC.cg != null, 60 * 10);
+        Assert.Equal(mayor, pbs.playerOPC.characterName);
+        Assert.False(pbs.playIntro);
+        Assert.False(pbs.mayorAdoptionControl.mayorAdoptionScreenOn);
+    }
+
+    [Fact]
+    public void J39_TheWorldMovesOn()
+    {
+        PlayerBehaviourScript pbs = StartLoaded();
+        ChooseMayor(pbs);
+        Transform[] townsfolk = pbs.otherCharacters.Take(pbs.totalNPCs).Select(npc => npc.transform).ToArray();
+        Vector3[] before = townsfolk.Select(t => t.position).ToArray();
+        Program.Step("seconds 60");
+
+        // the time of day is the real one, and the town hall clock shows it
+        Assert.Equal(DateTime.Now.Hour, pbs.hudcontrol.timeofdayhours);
+        Clock clock = (Clock)UnityEngine.Object.FindObjectOfType(typeof(Clock));
+        int hour = DateTime.Now.Hour % 12, minute = DateTime.Now.Minute;
+        Assert.Equal((360 - minute * 6) % 360, Mathf.RoundToInt(clock.minuteHand.transform.rotation.eulerAngles.z) % 360, 1f);
+        Assert.Equal((720 - hour * 30 - minute / 2) % 360, Mathf.RoundToInt(clock.hourHand.transform.rotation.eulerAngles.z) % 360, 1f);
+
+        // the townsfolk go about their day
+        Assert.Contains(Enumerable.Range(0, townsfolk.Length), i => Vector3.Distance(before[i], townsfolk[i].position) > 1f);
+        Assert.Contains(townsfolk, t => t.GetComponent<NPCControl>().currentBehaviour != NPCControl.behaviours.IDLE);
+    }
+}
