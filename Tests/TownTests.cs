@@ -105,4 +105,20 @@ public class TownTests : IDisposable
         Assert.Contains(Enumerable.Range(0, townsfolk.Length), i => Vector3.Distance(before[i], townsfolk[i].position) > 1f);
         Assert.Contains(townsfolk, t => t.GetComponent<NPCControl>().currentBehaviour != NPCControl.behaviours.IDLE);
     }
+
+    [Fact]
+    public void PurchasesGrantNothingUnlessTheStorePaid()
+    {
+        PlayerBehaviourScript pbs = StartLoaded();
+        ChooseMayor(pbs);
+        int coins = pbs.hudcontrol.coins;
+        pbs.iapControl.purchaseIAP(0);
+        Assert.Equal(coins, pbs.hudcontrol.coins);
+        Assert.False(pbs.iapControl.purchaseInProgress);
+
+        Store.StoreStandIn.PayNextPurchase();
+        pbs.iapControl.purchaseIAP(0);
+        Assert.Equal(coins + pbs.iapControl.coinAmounts[0], pbs.hudcontrol.coins);
+        Assert.True(world.Logged("Swrve: receipt not valid"));
+    }
 }
