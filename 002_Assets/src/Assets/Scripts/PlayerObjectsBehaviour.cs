@@ -496,7 +496,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 	}
 	
 	private void restoreHoles() {
-		holeSave = PreviewLabs.PlayerPrefs.GetString("Holes");
+		
 	}
 
 	bool findNearestEmptyGridPos(int obj){

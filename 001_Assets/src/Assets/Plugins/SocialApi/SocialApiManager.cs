@@ -49,7 +49,10 @@ public class SocialApiManager : Client {
     public event Action<bool> OnFacebookAccountLinked;
     public event Action<ClientError> OnFacebookAccountLinkFailed;
 
+    const float RetryDelay = 2f;
+
     Poller _poller;
+    List<KeyValuePair<float, Action>> _retries = new List<KeyValuePair<float, Action>>();
     bool _loggedIn = false;
     bool _mergedOtherGame = false;
 
@@ -91,13 +94,21 @@ public class SocialApiManager : Client {
     }
 
     public override void OnTemporaryError(Action retryAct) {
-        Debug.Log("Social API temporarily unavailable, retrying");
-        retryAct();
+        Debug.Log("Social API temporarily unavailable, retrying in " + RetryDelay + " s");
+        _retries.Add(new KeyValuePair<float, Action>(Time.time + RetryDelay, retryAct));
     }
 
     public override void OnConnectionLost(Action retryAct) {
-        Debug.Log("Social API connection lost, retrying");
-        retryAct();
+        Debug.Log("Social API connection lost, retrying in " + RetryDelay + " s");
+        _retries.Add(new KeyValuePair<float, Action>(Time.time + RetryDelay, retryAct));
+    }
+
+    public override void Poll() {
+        foreach (var retry in _retries.FindAll((r) => r.Key <= Time.time)) {
+            _retries.Remove(retry);
+            retry.Value();
+        }
+        base.Poll();
     }
 
     public override void OnSessionLost(Action retryAct) {
