@@ -1,10 +1,10 @@
 // What Unity's inspector and scene file would hold: after the scene is built, every serialized field of the game's
-// scripts that the scene leaves unset gets what Unity would give it. Runtime state, which the game's code assigns,
-// starts empty (an array with no elements). A script field gets the scene's one script of that type; a game object, component or asset field
-// gets a blank placeholder named after the field (missing art: a game object is a blank model), made a child of the script's object as parts of a model
-// are, and a script field an object carrying that script; a string gets "", a GUIStyle a new style; an array gets the
-// length in Lengths, else 64 blank elements for arrays of objects (enough for every index the code uses) and an empty
-// array for the others.
+// scripts that the scene leaves unset gets what Unity would give it. A field of a script the scene holds once points at
+// it. A field the game's code assigns is runtime state: it stays unset, or an empty array. Any other field gets a blank
+// placeholder named after it (missing art: a game object is a blank model; a script, an object carrying it), made a
+// child of the script's object as the parts of a model are; a string gets "", a GUIStyle a new style; an array gets
+// the length in Lengths (or the empty slots in Slots), else 64 blank elements for arrays of engine objects (enough for
+// every index the code uses) and none for the others.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,18 +58,20 @@ static class Inspector
             foreach (Component c in prefab.GetComponentsInChildren<MonoBehaviour>(true))
                 toWire.Enqueue(c);
         var done = new HashSet<Component>();
-        do
+        for (;;)
         {
             foreach (Component c in (Component[])Object.FindObjectsOfType(typeof(MonoBehaviour)))
                 if (!done.Contains(c))
                     toWire.Enqueue(c);
+            if (toWire.Count == 0)
+                return;
             while (toWire.Count > 0)
             {
                 Component c = toWire.Dequeue();
                 if (done.Add(c) && IsGameScript(c.GetType()))
                     Wire(c);
             }
-        } while (((Component[])Object.FindObjectsOfType(typeof(MonoBehaviour))).Any(c => !done.Contains(c)));
+        }
     }
 
     static HashSet<string> assigned;
