@@ -15,7 +15,7 @@ public class TownTests : IDisposable
     public void Dispose() { world.Dispose(); }
 
     /// <summary>Runs frames until done() holds; fails after maxFrames.</summary>
-    static void RunUntil(Func<bool> done, int maxFrames)
+    internal static void RunUntil(Func<bool> done, int maxFrames)
     {
         for (int frame = 0; !done(); frame++)
         {
@@ -24,7 +24,7 @@ public class TownTests : IDisposable
         }
     }
 
-    static PlayerBehaviourScript StartLoaded()
+    internal static PlayerBehaviourScript StartLoaded()
     {
         PlayerBehaviourScript pbs = TownScene.Build();
         RunUntil(() => pbs.loaded, 60 * 120);
@@ -32,12 +32,33 @@ public class TownTests : IDisposable
     }
 
     /// <summary>A new player: the intro story plays out, then the town picks its mayor ("Choose").</summary>
-    static void ChooseMayor(PlayerBehaviourScript pbs)
+    internal static void ChooseMayor(PlayerBehaviourScript pbs)
     {
         RunUntil(() => pbs.mayorAdoptionControl.mayorAdoptionScreenOn && !pbs.playIntro, 60 * 90);
         Program.Step("frames 60");
         Program.Step("tap 665 115");
         Assert.False(pbs.mayorAdoptionControl.mayorAdoptionScreenOn);
+    }
+
+    /// <summary>A new player in town, free to walk: the mayor chosen, the fly-in over, a tutorial panel closed.</summary>
+    internal static PlayerBehaviourScript StartPlaying()
+    {
+        PlayerBehaviourScript pbs = StartLoaded();
+        ChooseMayor(pbs);
+        RunUntil(() => !pbs.gameStartActive && pbs.mayorAdoptionControl.gameStartDelay < Time.time, 60 * 30);
+        CloseTutorial(pbs);
+        return pbs;
+    }
+
+    /// <summary>Closes the tutorial panel that a step of play opened (its button at 512 133), if one is open.</summary>
+    internal static void CloseTutorial(PlayerBehaviourScript pbs)
+    {
+        Program.Step("seconds 1");
+        if (!pbs.menuControl.isMenuOpen())
+            return;
+        RunUntil(() => pbs.menuControl.delayBeforeInput < Time.time, 60 * 10);
+        Program.Step("tap 512 133");
+        RunUntil(() => !pbs.menuControl.isMenuOpen(), 60 * 5);
     }
 
     static string[] TownsfolkNames(PlayerBehaviourScript pbs)

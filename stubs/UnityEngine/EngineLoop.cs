@@ -108,9 +108,11 @@ namespace UnityEngine
         // Destroys every object and clears the engine's state (between tests, and for Application.LoadLevel).
         public static void Reset()
         {
-            foreach (var go in gameObjects.ToList())
-                if (go.transform.parent == null) DestroyNow(go);
-            foreach (var go in gameObjects.ToList()) DestroyNow(go);
+            // the whole scene goes at once (one by one is quadratic in a town's tens of thousands of objects)
+            foreach (var b in behaviours.ToArray())
+                if (!b.destroyed) Send(b, "OnDestroy");
+            foreach (var c in components) c.destroyed = true;
+            foreach (var go in gameObjects) go.destroyed = true;
             gameObjects.Clear();
             components.Clear();
             behaviours.Clear();

@@ -99,6 +99,7 @@ public class PlantControl : MonoBehaviour {
 		mr[1].material.SetTexture("_MainTex", plantTextures[id]);
 		plantObject[n].SetActive(!hidden);
 		updatePlant(n, pbs.systemTime);
+		weedsInBotanicalGarden |= isWeed(id) && isObjectInBotanicalGarden(plantObject[n]);
 	}
 
 	void updatePlant(int i, long time) {
