@@ -127,4 +127,94 @@ public class BuildingTests : IDisposable
         Assert.Contains("EtceteraAndroid: cancel notification", output);
         Assert.Contains("VT.BUILDING.COMPLETE_BUILD", output);
     }
+
+    [Fact]
+    public void J26_AnOrdinanceEnactedAtTheTownHallAndAnUpgradeBoughtAtItsDiscount()
+    {
+        PlayerBehaviourScript pbs = TownTests.StartPlaying();
+        MenuControl menu = pbs.menuControl;
+        Program.Step("tapon TownHall");
+        TownTests.RunUntil(() => pbs.isInside && pbs.playerEntersHousePhase == 0, 60 * 40);
+        TownTests.CloseTutorial(pbs);
+        pbs.hudcontrol.activateTownHallMenu();	// as sitting at the desk opens it
+        Program.Step("seconds 2");
+        Program.Step("tap 512 234");
+        Program.Step("seconds 2");
+        Assert.Equal(MenuControl.Menus.ORDINANCE_MENU, menu.getOpenMenu());
+
+        // too few coins: "Town Development" is refused
+        Program.Step("tap 418 296");
+        Program.Step("seconds 1");
+        Program.Step("tap 352 242");
+        Program.Step("seconds 1");
+        Assert.False(menu.isOrdinanceEnabled(2));
+        Assert.Equal(0, pbs.hudcontrol.coins);
+
+        // with coins it is enacted: paid, kept, and the upgrades cost 85 %
+        pbs.hudcontrol.addToCoins(5000);
+        Program.Step("tap 418 296");
+        Program.Step("seconds 1");
+        Program.Step("tap 352 242");
+        Program.Step("seconds 1");
+        Assert.True(menu.isOrdinanceEnabled(2));
+        Assert.Equal(4250, pbs.hudcontrol.coins);
+        Assert.NotNull(PreviewLabs.PlayerPrefs.GetString("Ordinances"));
+        Assert.Equal(85, pbs.townFeatureUI.featureDiscount);
+
+        // back in the town hall menu, Town upgrades: the first, the 3 Tier Fountain (2400), bought at 2040
+        Program.Step("tap 850 600");
+        Program.Step("seconds 2");
+        Assert.Equal(MenuControl.Menus.TOWNHALL_MENU, menu.getOpenMenu());
+        Program.Step("tap 632 465");
+        Program.Step("seconds 2");
+        Program.Step("tap 512 250");
+        Program.Step("seconds 1");
+        Program.Step("tap 352 242");
+        Program.Step("seconds 1");
+        Assert.Equal(2210, pbs.hudcontrol.coins);
+        Assert.True(pbs.hudcontrol.doesPlayerHaveThis(HUDControl.UIObjectID.SCROLL, 0));
+        Assert.True(world.Logged("VT.ECONOMY.BUY_UPGRADE"));
+    }
+
+    [Fact]
+    public void J27_TheLakeRepairedByTheTownsfolk()
+    {
+        PlayerBehaviourScript pbs = TownTests.StartPlaying();
+        CapitalProjectsControl projects = pbs.cpc;
+        pbs.hudcontrol.addToCoins(1000);	// as the mayor's salary pays
+        Vector3 sign = GameObject.Find("Lake Sign").transform.position;
+
+        // the player walks towards the lake until its sign is in view, and taps it (its first tap tells about it)
+        for (int i = 0; i < 20 && OnScreen(pbs, sign) is Vector3 s && !(s.z > 0 && s.x > 100 && s.x < 900 && s.y > 200 && s.y < 600); i++)
+        {
+            TownTests.CloseTutorial(pbs);
+            Vector3 step = OnScreen(pbs, pbs.player.transform.position + (sign - pbs.player.transform.position).normalized * 12f);
+            Program.Step(FormattableString.Invariant($"tap {step.x:0} {Mathf.Max(step.y, 150):0}"));
+            Program.Step("seconds 3");
+        }
+        for (int i = 0; i < 3 && pbs.menuControl.getOpenMenu() != MenuControl.Menus.CAPITAL_PROJECTS_MENU; i++)
+        {
+            TownTests.CloseTutorial(pbs);
+            Vector3 base3 = OnScreen(pbs, sign + new Vector3(0, 3, 0)), left = OnScreen(pbs, sign + new Vector3(-1, 3, 0));
+            Program.Step(FormattableString.Invariant($"tap {base3.x:0} {base3.y + (base3.x - left.x) * 4 / 2.5f:0}"));
+            Program.Step("seconds 2");
+        }
+        Assert.Equal(CapitalProjectsControl.capitalProjects.REPAIR_LAKE, projects.potentialProject);
+        Assert.True(projects.projectAvailable);
+
+        // Start: the day's coins are paid, and the townsfolk go to work on it
+        Program.Step("tap 362 169");
+        Program.Step("seconds 3");
+        Assert.Equal(CapitalProjectsControl.capitalProjects.REPAIR_LAKE, projects.currentProject);
+        Assert.Equal(600, pbs.hudcontrol.coins);
+        Assert.Contains(pbs.otherCharacters.Take(pbs.totalNPCs), npc => npc.GetComponent<NPCControl>().currentBehaviour == NPCControl.behaviours.WORKONCAPITALPROJECT);
+        pbs.bigSaveAll();
+        Assert.NotNull(PreviewLabs.PlayerPrefs.GetString("PROJECTS"));
+
+        // its last day done, the lake opens with its cutscene
+        projects.completeCapitalProject(CapitalProjectsControl.capitalProjects.REPAIR_LAKE);
+        Assert.True(pbs.cutsceneOn);
+        TownTests.RunUntil(() => !pbs.cutsceneOn, 60 * 30);
+        Assert.True(projects.capitalProjectIsComplete(CapitalProjectsControl.capitalProjects.REPAIR_LAKE));
+    }
 }
