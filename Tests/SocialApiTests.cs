@@ -199,7 +199,7 @@ public class SocialApiTests : IDisposable
     }
 
     [Fact]
-    public void S5_TellsTheServerTime()
+    public void S5_TellsTheServerTimeAndTheSpanToIt()
     {
         SocialApiManager manager = LoggedIn();
         DateTime? time = null;
@@ -207,6 +207,12 @@ public class SocialApiTests : IDisposable
         manager.GetServerTime();
         TestWorld.RunUntil(() => time != null);
         Assert.InRange((DateTime.UtcNow - time.Value.ToUniversalTime()).TotalSeconds, -5, 5);
+
+        // the span between this device's clock and the server's: none here, both are this machine's
+        TimeSpan? span = null;
+        manager.GetTimeSpan((s) => span = s, (e) => { });
+        TestWorld.RunUntil(() => span != null);
+        Assert.InRange(span.Value.TotalSeconds, -5, 5);
     }
 
     [Fact]

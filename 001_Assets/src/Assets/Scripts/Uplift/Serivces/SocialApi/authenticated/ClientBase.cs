@@ -650,7 +650,7 @@ namespace Veltalia.SocialApi
             try 
             {
                 GetTimeResponse restRes = req.GetResponse();
-                TimeSpan ts = new DateTime() - restRes.serverTime;
+                TimeSpan ts = DateTime.UtcNow - restRes.serverTime;
                 success(ts);
                 
             } 
