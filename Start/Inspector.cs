@@ -29,6 +29,12 @@ static class Inspector
         { "TownFeatureUI.maleClothesIcons", 256 }, { "TownFeatureUI.femaleClothesIcons", 256 }
     };
 
+    /// <summary>Objects the scene holds hidden until the code shows them: the holiday decorations.</summary>
+    public static readonly HashSet<string> Hidden = new HashSet<string> {
+        "HolidayControl.halloweenPumpkins", "HolidayControl.christmasLights", "HouseControl.christmasLights",
+        "HouseControl.halloween", "CharacterGeneration.faceMask"
+    };
+
     /// <summary>Gives a component the inspector made what it carries in the scene (e.g. a character's model).</summary>
     public static Action<Component> Outfit;
 
@@ -194,6 +200,7 @@ static class Inspector
         {
             var placeholder = new GameObject(name);
             placeholder.transform.SetParent(parent, false);
+            placeholder.SetActive(key == null || !Hidden.Contains(key));
             if (type == typeof(GameObject))
                 return BlankModel(placeholder);
             if (type == typeof(Transform))

@@ -7,6 +7,7 @@
 //   drag X1 Y1 X2 Y2 N    press at X1 Y1, move to X2 Y2 over N frames, release
 //   screen                print the texts on screen (the GUI labels of the last frame)
 //   pause | resume        the app goes to the background and comes back (OnApplicationPause)
+//   offline | online      the device loses or regains its network (Application.internetReachability)
 //   quit                  quit the game (OnApplicationQuit), as at the end of the input
 // Lines starting with # are comments. The game's Debug.Log lines go to standard output.
 using System;
@@ -78,6 +79,10 @@ public static class Program
             case "resume":
                 EngineLoop.SendMessageToAll("OnApplicationPause", words[0] == "pause");
                 EngineLoop.SendMessageToAll("OnApplicationFocus", words[0] == "resume");
+                break;
+            case "offline":
+            case "online":
+                Application.SetInternetReachability(words[0] == "online" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable);
                 break;
             case "quit":
                 Application.Quit();

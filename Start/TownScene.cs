@@ -182,7 +182,9 @@ public static class TownScene
         NPCControl mrsMottershead = Townsperson("Mrs Mottershead");
         mrsMottershead.characterID = NPCControl.characterType.MRSMOTTERSHEAD;
         mrsMottershead.isInternal = true;
-        Inspector.Single(mrsMottershead.gameObject.AddComponent<MrsMottersheadControl>()).npc = mrsMottershead;
+        MrsMottersheadControl tour = Inspector.Single(mrsMottershead.gameObject.AddComponent<MrsMottersheadControl>());
+        tour.npc = mrsMottershead;
+        tour.tutorialOn = true; // the guided tour is on in the scene: only its end, or a save of a finished tour, turns it off
         NPCControl adoptionWoman = Townsperson("Adoption Woman");
         adoptionWoman.characterID = NPCControl.characterType.ADOPTION_WOMAN;
         adoptionWoman.isInternal = true;

@@ -47,7 +47,31 @@ public class TownTests : IDisposable
         ChooseMayor(pbs);
         RunUntil(() => !pbs.gameStartActive && pbs.mayorAdoptionControl.gameStartDelay < Time.time, 60 * 30);
         CloseTutorial(pbs);
+        FinishTour(pbs);
         return pbs;
+    }
+
+    /// <summary>Mrs. Mottershead's tour, as a new mayor plays it: her talks tapped through, a walk and a run (a double
+    /// tap) when she waits for them, until she leaves; then the first tutorial (the tools) opens and is closed.</summary>
+    internal static void FinishTour(PlayerBehaviourScript pbs)
+    {
+        for (int frame = 0; pbs.mrsMottershead.tutorialOn || pbs.tutorialControl.tutorialPhase == 0; frame += 30)
+        {
+            Assert.True(frame < 60 * 150, "the tour is not over");
+            if (pbs.menuControl.isMenuOpen())
+                CloseTutorial(pbs);
+            else if (pbs.speechDialogOn)
+                Program.Step("tap 512 300");
+            else if (pbs.mrsMottershead.currentAction == 3)
+            {
+                Program.Step("tap 430 330");
+                if (pbs.mrsMottershead.tutorialActionPoint > 16)
+                    Program.Step("tap 430 330");
+                RunUntil(() => pbs.playerOPC.playerTargetReached, 60 * 10);
+            }
+            Program.Step("frames 30");
+        }
+        CloseTutorial(pbs);
     }
 
     /// <summary>Closes the tutorial panel that a step of play opened (its button at 512 133), if one is open.</summary>

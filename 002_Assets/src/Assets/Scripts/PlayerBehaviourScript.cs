@@ -433,7 +433,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 
 	public bool restart = false;
 
-	bool cloudLoad = true;
+	bool cloudLoad = false;
 	
 	GameObject testObject;
 
