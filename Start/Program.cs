@@ -5,6 +5,8 @@
 //   tap X Y               press and release at screen point X Y (origin bottom left)
 //   tapon NAME            tap on the screen point of the object named NAME
 //   drag X1 Y1 X2 Y2 N    press at X1 Y1, move to X2 Y2 over N frames, release
+//   pinch X Y D1 D2 N     two fingers about X Y, D1 apart, spread (or close) to D2 apart in N steps, each step a frame
+//                         moving and a frame at rest, then lifted
 //   screen                print the texts on screen (the GUI labels of the last frame)
 //   pause | resume        the app goes to the background and comes back (OnApplicationPause)
 //   offline | online      the device loses or regains its network (Application.internetReachability)
@@ -70,6 +72,21 @@ public static class Program
                     EngineLoop.Step();
                 }
                 Input.SetMouse(to, false);
+                EngineLoop.Step();
+                break;
+            case "pinch":
+                Vector3 centre = new Vector3(Arg(words, 1), Arg(words, 2), 0), apart = Vector3.zero;
+                int moves = Math.Max(1, (int)Arg(words, 5));
+                for (int i = 0; i <= moves; i++)
+                {
+                    apart.x = Mathf.Lerp(Arg(words, 3), Arg(words, 4), (float)i / moves) / 2;
+                    Input.SetMouse(centre - apart, true);
+                    Input.SetSecondTouch(centre + apart, true);
+                    EngineLoop.Step();
+                    EngineLoop.Step();
+                }
+                Input.SetMouse(centre - apart, false);
+                Input.SetSecondTouch(centre + apart, false);
                 EngineLoop.Step();
                 break;
             case "screen":

@@ -3,6 +3,7 @@
 // gets. Everything else the scripts' inspector fields point at is filled by the Inspector with blank placeholders.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -90,9 +91,10 @@ public static class TownScene
     /// <summary>A building of the town square: a blocking box tagged House, with its door in front.</summary>
     static GameObject Building(string name, string door, float x, float z, Transform town)
     {
-        GameObject building = Box(name, new Vector3(x, 5, z), new Vector3(20, 10, 16), town, "House");
+        GameObject building = Box(name, new Vector3(x, 0, z), new Vector3(20, 10, 16), town, "House");
+        building.GetComponent<BoxCollider>().center = new Vector3(0, 5, 0);
         Inspector.BlankModel(building);
-        Inspector.BlankModel(Box(door, new Vector3(x, 2, z - 8.5f), new Vector3(3, 4, 1), town, "Door"));
+        Inspector.BlankModel(Box(door, new Vector3(x, 2, z - 8.5f), new Vector3(3, 4, 1), building.transform, "Door"));
         return building;
     }
 
@@ -184,6 +186,8 @@ public static class TownScene
         pbs.totalholes = 0;
         pbs.swipeTrail = Make("Swipe Trail");
         pbs.swipeTrail.AddComponent<LineRenderer>();
+        for (int i = 0; i < pbs.markerAlpha.Length; i++)
+            Inspector.BlankModel(Make("Path Marker", null, "Path Marker"));
 
         // the characters of the town that the scene holds
         NPCControl mrsMottershead = Townsperson("Mrs Mottershead");
@@ -214,8 +218,8 @@ public static class TownScene
         generation.boutiqueOld = Building("Boutique", "Clothes Store", -70, -38, town);
         generation.boutiqueNew = Building("New Boutique", "Clothes Store", -70, -38, town);
         generation.tent = Make("Tent", town);
-        Box("Tent Door", new Vector3(42, 2, -104), new Vector3(3, 4, 1), generation.tent.transform, "Door");
         generation.tent.transform.position = new Vector3(42, 0, -100);
+        Box("Tent Door", new Vector3(42, 2, -104), new Vector3(3, 4, 1), generation.tent.transform, "Door");
         generation.tent.SetActive(false);
         Box("Cave Door", new Vector3(-99, 2, 190), new Vector3(3, 4, 1), town, "Door");
         Inspector.Single(Make("The Wind", null, "The Wind").AddComponent<theWind>());
@@ -249,6 +253,11 @@ public static class TownScene
         FindScript<FarmingControl>().vegInitObject = vegetable;
         GameObject house = House("House"), houseWithPlot = House("House With Plot");
         FindScript<TownFeatureUI>().houses = new[] { house, house, house, house, house, house, house, house };
+        CharacterGeneration maleDummy = Character("Male Clothing Dummy"), femaleDummy = Character("Female Clothing Dummy");	// the stores' mannequins
+        maleDummy.gameObject.AddComponent<MaleDummyControl>().cg = maleDummy;
+        femaleDummy.gameObject.AddComponent<StoreDummyControl>().cg = femaleDummy;
+        FindScript<TownFeatureUI>().maleClothingDummy = Prefab(maleDummy.gameObject);
+        FindScript<TownFeatureUI>().femaleClothingDummy = Prefab(femaleDummy.gameObject);
         FindScript<TownFeatureUI>().housesWithPlots = new[] { houseWithPlot, houseWithPlot, houseWithPlot, houseWithPlot };
         // the capital projects' signs (by capitalProjects, 0 unused), each where the project's first worker stands
         string[] projects = { "No Project", "Bridge", "Lake", "Beach", "Stone Circle", "Cave" };
@@ -257,6 +266,8 @@ public static class TownScene
         for (int i = 0; i < signs.Length; i++)
             (projectSigns[i] = Inspector.BlankModel(Make(projects[i] + " Sign", town))).transform.position = signs[i];
         FindScript<CapitalProjectsControl>().projectSigns = projectSigns;
+        for (int type = 0; type < FindScript<DialogText>().furnitureItemsName.Length; type++)	// Resources "Furniture/Furniture<type>"
+            Resources.Add("Furniture/Furniture" + type, Inspector.BlankModel(Box("Furniture" + type, Vector3.zero, new Vector3(2, 2, 2))));
         var cave = new[] { new Vector3(180, 0.5f, 230), new Vector3(200, 0.5f, 235), new Vector3(220, 0.5f, 228), new Vector3(195, 0.5f, 215) };
         FindScript<AllInsectControl>().caveInsectLocations = cave;
         FindScript<MineralControl>().caveMineralLocations = cave;
@@ -264,14 +275,26 @@ public static class TownScene
         // the interiors, indexed by ROOMIDS, each with the controller that runs while the player is inside
         var interiors = new GameObject[(int)PlayerBehaviourScript.ROOMIDS.TotalIDs];
         for (int i = 0; i < interiors.Length; i++)
+        {
             interiors[i] = Make(((PlayerBehaviourScript.ROOMIDS)i).ToString());
+            bool collection = i == (int)PlayerBehaviourScript.ROOMIDS.MUSEUM_BUGS || i == (int)PlayerBehaviourScript.ROOMIDS.MUSEUM_PLANTS
+                || i == (int)PlayerBehaviourScript.ROOMIDS.MUSEUM_MINERALS;	// the rooms start at 142.5 228, the others at 182.5 200
+            Box("Exit", new Vector3(collection ? 142.5f : 182.5f, 2, collection ? 227 : 199), new Vector3(4, 4, 1), interiors[i].transform, "Exit").layer = 16;
+        }
+        Transform lobby = interiors[(int)PlayerBehaviourScript.ROOMIDS.MUSEUM_LOBBY].transform;
+        string[] collections = { "Bug Collection", "Plant Collection", "Mineral Collection" };
+        for (int i = 0; i < collections.Length; i++)
+            Inspector.BlankModel(Box(collections[i], new Vector3(172.5f + i * 10, 2, 214), new Vector3(3, 4, 1), lobby, "Door"));
         pbs.interiors = interiors;
         Inspector.Single(interiors[(int)PlayerBehaviourScript.ROOMIDS.GENERAL_STORE].AddComponent<StoreInteractionControl>());
         Inspector.Single(interiors[(int)PlayerBehaviourScript.ROOMIDS.CLOTHES_STORE].AddComponent<ClothesStoreInteractionControl>());
         Inspector.Single(interiors[(int)PlayerBehaviourScript.ROOMIDS.BANK].AddComponent<BankInteractionControl>());
         Inspector.Single(interiors[(int)PlayerBehaviourScript.ROOMIDS.TOWN_HALL].AddComponent<TownHallInteractionControl>()).mrsMottershead = mrsMottershead;
         Inspector.Single(interiors[(int)PlayerBehaviourScript.ROOMIDS.TENT].AddComponent<TentControl>());
-        Inspector.Single(interiors[(int)PlayerBehaviourScript.ROOMIDS.MUSEUM_LOBBY].AddComponent<MuseumCurator>());
+        MuseumCurator curator = Inspector.Single(interiors[(int)PlayerBehaviourScript.ROOMIDS.MUSEUM_LOBBY].AddComponent<MuseumCurator>());
+        curator.bugDisplayRoom = Inspector.BlankModel(Make("Bug Display Room", interiors[(int)PlayerBehaviourScript.ROOMIDS.MUSEUM_BUGS].transform));
+        curator.plantDisplayRoom = Inspector.BlankModel(Make("Plant Display Room", interiors[(int)PlayerBehaviourScript.ROOMIDS.MUSEUM_PLANTS].transform));
+        curator.mineralDisplayRoom = Inspector.BlankModel(Make("Mineral Display Room", interiors[(int)PlayerBehaviourScript.ROOMIDS.MUSEUM_MINERALS].transform));
 
         Inspector.WireAll(prefabs);
         foreach (GameObject feature in FindScript<TownFeatureUI>().features)
@@ -279,6 +302,20 @@ public static class TownScene
             feature.AddComponent<BoxCollider>().size = new Vector3(4, 3, 4);	// a town upgrade is solid; out of the town until placed
             feature.SetActive(false);
         }
+        MeshRenderer lobbyBeams = FindScript<MuseumCollections>().lightBeams[2].GetComponent<MeshRenderer>();	// its fifth material is the beams
+        lobbyBeams.materials = lobbyBeams.materials.Append(new Material(lobbyBeams.sharedMaterial)).ToArray();
+        // who the interiors' characters are (TentControl's traders in their order: fortune teller, artist, botanist, flea market)
+        curator.museumCurator.characterID = NPCControl.characterType.MUSEUM_CURATOR;
+        FindScript<StoreInteractionControl>().storeSeller.characterID = NPCControl.characterType.SHOPKEEPER;
+        FindScript<StoreInteractionControl>().storeBuyer.characterID = NPCControl.characterType.SELLKEEPER;
+        FindScript<ClothesStoreInteractionControl>().storeSeller.characterID = NPCControl.characterType.CLOTHESSTOREKEEPER;
+        FindScript<BankInteractionControl>().bankTeller.characterID = NPCControl.characterType.BANK_TELLER;
+        FindScript<BankInteractionControl>().realEstateAgent.characterID = NPCControl.characterType.REAL_ESTATE_AGENT;
+        NPCControl[] traders = FindScript<TentControl>().allCharacters;
+        traders[0].characterID = NPCControl.characterType.FORTUNE_TELLER;
+        traders[1].characterID = NPCControl.characterType.ARTIST_TRAVELLER;
+        traders[2].characterID = NPCControl.characterType.BOTANIST_TRAVELLER;
+        traders[3].characterID = NPCControl.characterType.FLEA_MARKET_TRAVELLER;
         foreach (GameObject interior in interiors)
             interior.SetActive(false);
         return pbs;
