@@ -88,13 +88,21 @@ public static class TownScene
         return Prefab(go);
     }
 
+    /// <summary>A door tagged Door: its pivot on the ground, as a door's hinge is, its leaf above.</summary>
+    static GameObject Door(string name, Vector3 position, Transform parent)
+    {
+        GameObject door = Inspector.BlankModel(Box(name, position, new Vector3(3, 4, 1), parent, "Door"));
+        door.GetComponent<BoxCollider>().center = new Vector3(0, 2, 0);
+        return door;
+    }
+
     /// <summary>A building of the town square: a blocking box tagged House, with its door in front.</summary>
     static GameObject Building(string name, string door, float x, float z, Transform town)
     {
         GameObject building = Box(name, new Vector3(x, 0, z), new Vector3(20, 10, 16), town, "House");
         building.GetComponent<BoxCollider>().center = new Vector3(0, 5, 0);
         Inspector.BlankModel(building);
-        Inspector.BlankModel(Box(door, new Vector3(x, 2, z - 8.5f), new Vector3(3, 4, 1), building.transform, "Door"));
+        Door(door, new Vector3(x, 0, z - 8.5f), building.transform);
         return building;
     }
 
@@ -103,7 +111,7 @@ public static class TownScene
     {
         GameObject house = Inspector.BlankModel(Box(name, Vector3.zero, new Vector3(16, 10, 14), null, "House"));
         HouseControl control = house.AddComponent<HouseControl>();
-        control.door = Inspector.BlankModel(Box("Door3", new Vector3(0, 2, -7.5f), new Vector3(3, 4, 1), house.transform, "Door"));
+        control.door = Door("Door3", new Vector3(0, 0, -7.5f), house.transform);
         // the log cabin's door window is a pane of its door; the holiday dressings and the sign show only when turned on
         control.logCabinDoorWindow = Make("Log Cabin Door Window", control.door.transform);
         control.christmasLights = Inspector.BlankModel(Make("Christmas Lights", house.transform));
@@ -219,9 +227,9 @@ public static class TownScene
         generation.boutiqueNew = Building("New Boutique", "Clothes Store", -70, -38, town);
         generation.tent = Make("Tent", town);
         generation.tent.transform.position = new Vector3(42, 0, -100);
-        Box("Tent Door", new Vector3(42, 2, -104), new Vector3(3, 4, 1), generation.tent.transform, "Door");
+        Door("Tent Door", new Vector3(42, 0, -104), generation.tent.transform);
         generation.tent.SetActive(false);
-        Box("Cave Door", new Vector3(-99, 2, 190), new Vector3(3, 4, 1), town, "Door");
+        Door("Cave Door", new Vector3(-99, 0, 190), town);
         Inspector.Single(Make("The Wind", null, "The Wind").AddComponent<theWind>());
         generation.townObjects = new[] {
             Prefab("Tree1", typeof(TreeSwayInWind)), Prefab("Tree2", typeof(TreeSwayInWind)),
@@ -281,10 +289,16 @@ public static class TownScene
                 || i == (int)PlayerBehaviourScript.ROOMIDS.MUSEUM_MINERALS;	// the rooms start at 142.5 228, the others at 182.5 200
             Box("Exit", new Vector3(collection ? 142.5f : 182.5f, 2, collection ? 227 : 199), new Vector3(4, 4, 1), interiors[i].transform, "Exit").layer = 16;
         }
+        // the mayor's living room (room 1 of the house): the floor and the walls that furniture is placed by
+        Transform home = interiors[(int)PlayerBehaviourScript.ROOMIDS.ROOM].transform;
+        Box("Floor1", new Vector3(182.5f, -0.5f, 208.5f), new Vector3(21, 1, 25), home, "Floor").layer = 16;
+        Inspector.BlankModel(Box("Left Wall1", new Vector3(172, 4, 208.5f), new Vector3(1, 8, 25), home, "Left Wall1"));
+        Inspector.BlankModel(Box("Right Wall1", new Vector3(193, 4, 208.5f), new Vector3(1, 8, 25), home, "Right Wall1"));
+        Inspector.BlankModel(Box("Facing Wall1", new Vector3(182.5f, 4, 221), new Vector3(21, 8, 1), home, "Facing Wall1"));
         Transform lobby = interiors[(int)PlayerBehaviourScript.ROOMIDS.MUSEUM_LOBBY].transform;
         string[] collections = { "Bug Collection", "Plant Collection", "Mineral Collection" };
         for (int i = 0; i < collections.Length; i++)
-            Inspector.BlankModel(Box(collections[i], new Vector3(172.5f + i * 10, 2, 214), new Vector3(3, 4, 1), lobby, "Door"));
+            Door(collections[i], new Vector3(172.5f + i * 10, 0, 214), lobby);
         pbs.interiors = interiors;
         Inspector.Single(interiors[(int)PlayerBehaviourScript.ROOMIDS.GENERAL_STORE].AddComponent<StoreInteractionControl>());
         Inspector.Single(interiors[(int)PlayerBehaviourScript.ROOMIDS.CLOTHES_STORE].AddComponent<ClothesStoreInteractionControl>());

@@ -853,6 +853,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 		start.y = player.transform.position.y;
 		
 		dragAndDropFurniture = enable;
+		decorateMode = 0;	// the furniture strip: wallpaper and flooring are told apart by itemIDToDrop
 		townFeatureUI.blockInteriorDoors(isDecorating);
 
 		roomObstructions = GameObject.FindGameObjectsWithTag("Room Obstruction");
