@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -21,6 +22,7 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
     {
         public readonly string Folder;
         public readonly List<string> Log;
+        public readonly int Coins;
 
         public NewMayorsTown()
         {
@@ -31,6 +33,7 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
                 pbs.iapControl.purchaseIAP(7);
                 Store.StoreStandIn.PayNextPurchase();
                 pbs.iapControl.purchaseIAP(0);
+                Coins = pbs.hudcontrol.coins;
                 Program.Step("quit");
                 Folder = Environment.GetEnvironmentVariable("VT_SAVE_DIR");
                 Log = new List<string>(world.Log);
@@ -83,6 +86,203 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
     static string Labels()
     {
         return string.Join(" | ", GUI.labelsThisFrame);
+    }
+
+
+    /// <summary>
+    /// The start and its server stand-in as child processes under faketime, playing a copy of the new mayor's town.
+    /// Each reads its clock from a file holding the offset from now, which the test moves as the play goes on.
+    /// </summary>
+    sealed class StartAt : IDisposable
+    {
+        readonly string deviceClock = Path.GetTempFileName(), serverClock = Path.GetTempFileName();
+        readonly Process server, start;
+        readonly List<string> output = new List<string>();
+        int marks;
+
+        public StartAt(string townFolder, DateTime time)
+        {
+            string folder = Directory.CreateTempSubdirectory("vt-save-").FullName;
+            foreach (string file in Directory.GetFiles(townFolder))
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            SetClock(time);
+            int port = SocialApiServer.Server.FreePort();
+            server = Run(typeof(SocialApiServer.Server), serverClock, port.ToString());
+            TownTests.RunUntil(() => { Thread.Sleep(50); return Logged("listening on"); }, 200);
+            start = Run(typeof(Program), deviceClock, "", folder, port);
+        }
+
+        Process Run(Type program, string clock, string arguments, string folder = null, int port = 0)
+        {
+            var process = new Process { StartInfo = new ProcessStartInfo("faketime", "-f +0 env -u FAKETIME dotnet " +
+                program.Assembly.Location + " " + arguments) { RedirectStandardInput = true, RedirectStandardOutput = true } };
+            process.StartInfo.Environment["FAKETIME_TIMESTAMP_FILE"] = clock;
+            process.StartInfo.Environment["FAKETIME_CACHE_DURATION"] = "1";
+            process.StartInfo.Environment["VT_SOCIALAPI_SERVER"] = "http://127.0.0.1:" + port;
+            process.StartInfo.Environment["VT_SAVE_DIR"] = folder;
+            process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (output) output.Add(e.Data); };
+            process.Start();
+            process.BeginOutputReadLine();
+            return process;
+        }
+
+        /// <summary>Sets the device's clock (and the server's, unless it is given apart) and waits for them to read it.</summary>
+        public void SetClock(DateTime device, DateTime? serverTime = null)
+        {
+            File.WriteAllText(deviceClock, Offset(device));
+            File.WriteAllText(serverClock, Offset(serverTime ?? device));
+            Thread.Sleep(1200);
+        }
+
+        static string Offset(DateTime time)
+        {
+            long seconds = (long)(time - DateTime.Now).TotalSeconds;
+            return (seconds < 0 ? "" : "+") + seconds;
+        }
+
+        /// <summary>Feeds input lines and waits until the start has played them.</summary>
+        public void Step(params string[] lines)
+        {
+            Played(Send(lines));
+        }
+
+        /// <summary>Feeds input lines, then a line the start does not know, whose answer marks them played.</summary>
+        public string Send(params string[] lines)
+        {
+            string mark = "mark " + ++marks;
+            foreach (string line in lines.Append(mark))
+                start.StandardInput.WriteLine(line);
+            return mark;
+        }
+
+        public void Played(string mark)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!Logged("start: unknown input " + mark))
+            {
+                Assert.True(clock.Elapsed < TimeSpan.FromSeconds(120), "the start did not play up to " + mark + ":\n" + Tail());
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>The texts on screen now.</summary>
+        public string Screen()
+        {
+            Step("screen");
+            lock (output)
+            {
+                int from = output.FindLastIndex(l => l.StartsWith("screen: "));
+                return string.Join("\n", output.Skip(from).TakeWhile(l => !l.StartsWith("start: unknown input")));
+            }
+        }
+
+        public string Tail()
+        {
+            lock (output) return string.Join("\n", output.Skip(output.Count - 60));
+        }
+
+        public bool Logged(string text)
+        {
+            lock (output) return output.Exists(l => l.Contains(text));
+        }
+
+        public string[] Lines(string pattern)
+        {
+            lock (output) return output.Where(l => Regex.IsMatch(l, pattern)).ToArray();
+        }
+
+        public void Dispose()
+        {
+            start.StandardInput.WriteLine("quit");
+            if (!start.WaitForExit(20000))
+                start.Kill(true);
+            server.Kill(true);
+            server.WaitForExit();
+        }
+    }
+
+    /// <summary>Plays until the text is logged or on screen; fails after a minute of play.</summary>
+    static void PlayUntil(StartAt game, string text)
+    {
+        for (int seconds = 0; !game.Logged(text) && !game.Screen().Contains(text); seconds += 5)
+        {
+            Assert.True(seconds < 60, "not seen: " + text + ":\n" + game.Tail());
+            game.Step("seconds 5");
+        }
+    }
+
+    [Fact]
+    public void J3_J4_TheResetForTheDaysPastTheClockCheckAndTheDailyOnlineCheck()
+    {
+        DateTime later = DateTime.Today.AddDays(2).AddHours(10);
+        using (var game = new StartAt(town.Folder, later))
+        {
+            // two days later, past 05:00: the reset for the days past; the coins earn their interest, twice with the Broker
+            PlayUntil(game, "VT: Total Days Past Since Last Play");
+            int days = int.Parse(game.Lines("FIVE OCLOCK RESET!!!  Days Past = ")[0].Split('=')[1]);
+            Assert.InRange(days, 2, 3);
+            int interest = int.Parse(Regex.Match(game.Lines("^Swrve: currency given \\d+ coins")[0], "\\d+").Value);
+            Assert.InRange(interest, (int)(town.Coins * 2 * 0.039 / 7 * days), (int)(town.Coins * 2 * 0.061 / 7 * days) + 1);
+            Assert.True(game.Logged("NPC Five o clock reset"));
+            Assert.True(game.Logged("VT: INIT RANDOM PICKUPS"));
+            Assert.True(game.Logged("Swrve: user update {population="));
+
+            // the device clock 20 hours on: play stops until it is right again and a tap checks it
+            game.SetClock(later.AddHours(20), later);
+            game.Step("seconds 2", "tap 512 384", "seconds 1");
+            Assert.Contains("Please correct your device clock.", game.Screen());
+            game.SetClock(later.AddMinutes(1));
+            for (int taps = 0; !game.Logged("Time cheat set to false"); taps++)
+            {
+                Assert.True(taps < 3, "the clock is right again, and still no play:\n" + game.Tail());
+                game.Step("tap 512 384", "seconds 1");
+            }
+            Assert.DoesNotContain("Please correct your device clock.", game.Screen());
+
+            // a night in the background, offline: the morning's reset waits until the device is online again
+            game.Step("pause");
+            game.SetClock(later.AddDays(1));
+            game.Step("offline", "resume", "seconds 3");
+            Assert.Contains("You need to be online at least once a day", game.Screen());
+            game.Step("tap 512 384", "seconds 11");
+            Assert.Contains("You need to be online at least once a day", game.Screen());
+            game.Step("online", "tap 512 384");
+            PlayUntil(game, "FIVE OCLOCK RESET!!!  Days Past = 1");
+            Assert.DoesNotContain("You need to be online", game.Screen());
+        }
+    }
+
+    /// <summary>The last time that date and hour came round, before now.</summary>
+    static DateTime Last(int month, int day, int hour, int minute)
+    {
+        var time = new DateTime(DateTime.Today.Year, month, day, hour, minute, 0);
+        return time < DateTime.Now ? time : time.AddYears(-1);
+    }
+
+    [Fact]
+    public void J38_HalloweenAfterSevenAndChristmasDay()
+    {
+        // the game goes back to the last Halloween before seven and the last Christmas Day: the town is no older there
+        DateTime halloween = Last(10, 31, 18, 55);
+        using (var evening = new StartAt(town.Folder, halloween))
+        using (var christmas = new StartAt(town.Folder, Last(12, 25, 10, 0)))
+        {
+            string played = christmas.Send("seconds 30");
+            PlayUntil(evening, "Hey it's Halloween tonight!");
+            evening.Step("tapon halloweenPumpkins", "tapon faceMask");
+            Assert.True(evening.Logged("start: no object named halloweenPumpkins"));
+            Assert.True(evening.Logged("start: no object named faceMask"));
+            evening.SetClock(halloween.AddMinutes(10));
+            evening.Step("tap 512 133", "seconds 2", "tapon halloweenPumpkins", "tapon faceMask");
+            Assert.Single(evening.Lines("no object named halloweenPumpkins"));
+            Assert.Single(evening.Lines("no object named faceMask"));
+
+            christmas.Played(played);
+            PlayUntil(christmas, "It's Christmas Day!");
+            christmas.Step("tapon christmasLights");
+            Assert.False(christmas.Logged("start: no object named christmasLights"));
+            Assert.NotEmpty(christmas.Lines("VT: INIT RANDOM CHRISTMAS PICKUP$"));
+        }
     }
 
     [Fact]

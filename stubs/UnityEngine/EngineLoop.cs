@@ -204,7 +204,8 @@ namespace UnityEngine
                     DestroyComponent(c);
                 go.transform.SetParentRaw(null);
                 go.destroyed = true;
-                gameObjects.Remove(go);
+                int index = gameObjects.FindLastIndex(g => ReferenceEquals(g, go)); // not Equals: Unity's null test, slow
+                if (index >= 0) gameObjects.RemoveAt(index);
             }
             else if (obj is Transform)
             {
