@@ -108,6 +108,7 @@ public static class TownScene
     // The insect controllers by InsectType, in the order of the catalogue (AllInsectControl).
     static Type InsectScript(int type)
     {
+        if (type == 12) return typeof(LampMothControl);	// the giant atlas moth circles the lamps at night
         if (type <= 12 || type == 55) return typeof(ButterflyScript);
         if (type <= 16) return typeof(DragonflyControl);
         if (type == 21) return typeof(TrapdoorSpider);
@@ -123,6 +124,54 @@ public static class TownScene
         if (type == 40) return typeof(FireflyControl);
         if (type == 44 || type == 51) return typeof(ScorpionControl);
         return typeof(GrassHopperControl);
+    }
+
+    /// <summary>An object of the scene's wildlife and effects, a blank model running its own script.</summary>
+    static T Ambient<T>(string name, Vector3 position, Transform parent, string tag = null) where T : Component
+    {
+        GameObject go = Inspector.BlankModel(Make(name, parent, tag));
+        go.transform.position = position;
+        return go.AddComponent<T>();
+    }
+
+    /// <summary>The wildlife and effects of the scene: the lakes' fish, lilies, reeds, ripples, sparkles and rain, the
+    /// birds, the beach's waves and galley, the forest's god beams, the town hall flag, the blowing leaves, the lamps.</summary>
+    static void Wildlife(PlayerBehaviourScript pbs, TownGeneration generation, Transform town)
+    {
+        foreach (Vector3 lake in new[] { generation.lake1Pos, generation.lake2Pos })
+        {
+            Ambient<LakeRipple>("Lake Ripple", lake, town).transform.localScale = new Vector3(30, 1, 30);
+            Ambient<SparkleControl>("Sparkle", lake + new Vector3(4, 0.2f, -3), town);
+            ParticleSystem rain = Ambient<ParticleSystem>("Rain On The Lake", lake, town);
+            rain.gameObject.AddComponent<RainControlForLake>().p = rain;
+            for (int i = 0; i < 3; i++)
+            {
+                float angle = i * 120 * Mathf.Deg2Rad;
+                Ambient<LilyFloat>("Lily", lake + new Vector3(Mathf.Sin(angle) * 6, 0, Mathf.Cos(angle) * 6), town, "Lily");
+                Inspector.BlankModel(Make("Lake Reed", town, "LakeReed")).transform.position = lake + new Vector3(Mathf.Sin(angle) * 14, 0.5f, Mathf.Cos(angle) * 14);
+                Ambient<FishControl>("Fish", lake + new Vector3(Mathf.Cos(angle) * 8, -0.3f, Mathf.Sin(angle) * 8), town).direction = i % 2 * 2 - 1;
+            }
+        }
+        Ambient<BirdControl>("Bird", new Vector3(0, 30, -83), town);
+        Ambient<BirdControl>("Bird", new Vector3(-100, 35, -40), town);
+        Ambient<HorizonBirdControl>("Horizon Bird", Vector3.zero, town);
+        Ambient<HorizonBirdControl>("Horizon Bird", Vector3.zero, town);
+        Transform beach = Make("Beach", town).transform;
+        beach.position = pbs.dailyEventLocations[5];
+        Ambient<BeachWaveEffect>("Beach Wave", beach.position, beach);
+        Ambient<BeachWaveEffect>("Beach Wave", beach.position, beach).waveOffset = 180;
+        Ambient<GalleyRock>("Galley", beach.position + new Vector3(-30, 0, 0), town);
+        for (int i = 0; i < 3; i++)
+            Ambient<GodBeamFlicker>("God Beam", generation.forest2Pos + new Vector3(i * 12 - 12, 10, i * 5), town);
+        FlagControl flag = Ambient<FlagControl>("Town Hall Flag Pole", new Vector3(0, 12, -38), town);
+        flag.flag = Make("Flag", flag.transform);
+        flag.flag.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 1, 0) } };
+        pbs.leaves = Make("Leaves");
+        for (int i = 0; i < 8; i++)
+            Ambient<LeafControl>("Leaf", Vector3.zero, pbs.leaves.transform);
+        foreach (float x in new[] { -25f, 25f })
+            foreach (float z in new[] { -60f, -106f })
+                Ambient<Light>("Lamp Post", new Vector3(x, 4, z), town, "Light");
     }
 
     public static PlayerBehaviourScript Build()
@@ -235,6 +284,8 @@ public static class TownScene
             insects[type] = insectPrefabs[script];
         }
         FindScript<AllInsectControl>().insectPrefabs = insects;
+        pbs.grassInitObject = new[] { Prefab("Grass1", typeof(GrassGrowing)), Prefab("Grass2", typeof(GrassGrowing)), Prefab("Grass3", typeof(GrassGrowing)) };
+        Wildlife(pbs, generation, town);
                 GameObject vegetable = Prefab("Vegetable");
         Make("Time To Grow", vegetable.transform).AddComponent<TextMesh>();
         FindScript<FarmingControl>().vegInitObject = vegetable;

@@ -50,7 +50,7 @@ public class LeafControl : MonoBehaviour
 		collisionObjects = (BoxCollider[])FindObjectsOfType(typeof(BoxCollider));
 		
 		theWindObject = GameObject.FindGameObjectWithTag("The Wind");
-		player = GameObject.Find("Female 1");
+		player = GameObject.Find("Male1 Controller");
 		theWindForLeaf = theWindObject.GetComponent<theWind>();
 		
 		nextWindPickupTime = Time.time + 2;
@@ -110,7 +110,7 @@ public class LeafControl : MonoBehaviour
 	
 	void resetLeaf()
 	{
-		if(theWindForLeaf.windSpeed < 1)
+		if(theWindForLeaf.windSpeed < 1 || pbs.treeControl.totalTrees == 0)
 		{
 			leafOn = false;
 			leafLife = Time.time + 5 + Random.value*5;
@@ -132,7 +132,7 @@ public class LeafControl : MonoBehaviour
 		int failSafe = 64;
 		for(float distance = 9999; distance > 50 && failSafe > 0; failSafe--)
 		{
-			treeNumber = (int)(Random.value*pbs.treeControl.trees.Length);
+			treeNumber = (int)(Random.value*pbs.treeControl.totalTrees);
 			
 			startPosition = pbs.treeControl.trees[treeNumber].transform.position;
 		

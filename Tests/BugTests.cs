@@ -1,0 +1,168 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>One town for the class's tests, as they don't disturb each other: a new player free to walk, with the net
+/// (as the player gets it in play) in the first slot of the HUD's tool tray; the bugs each test pockets go to the next
+/// slot, and it empties it again.</summary>
+public class BugTown : IDisposable
+{
+    public readonly TestWorld World = new TestWorld();
+    public readonly PlayerBehaviourScript Pbs = TownTests.StartPlaying();
+
+    public BugTown()
+    {
+        Pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.TOOL, 0);
+    }
+
+    public void Dispose() { World.Dispose(); }
+}
+
+/// <summary>
+/// Bugs and wildlife (issue 9): the net catches and releases bugs (J10), the wildlife and effects of the town run
+/// (J40), the daily swarm task (J28); through the start's scene and input lines.
+/// </summary>
+public class BugTests : IClassFixture<BugTown>
+{
+    readonly TestWorld world;
+    readonly PlayerBehaviourScript pbs;
+
+    public BugTests(BugTown town)
+    {
+        world = town.World;
+        pbs = town.Pbs;
+        world.Log.Clear();
+        foreach (var item in new[] { (HUDControl.UIObjectID.BUG, Spider), (HUDControl.UIObjectID.BUG, Butterfly), (HUDControl.UIObjectID.MINERAL, 0) })
+            while (pbs.hudcontrol.doesPlayerHaveThis(item.Item1, item.Item2))	// what an earlier test that failed left
+                pbs.hudcontrol.consumeTool(item.Item1, item.Item2, true);
+    }
+
+    const int Spider = (int)AllInsectControl.InsectType.GRASS_SPIDER, Butterfly = (int)AllInsectControl.InsectType.MONARCH_BUTTERFLY;
+
+    static bool Pocketed(PlayerBehaviourScript pbs, int bug)
+    {
+        return pbs.hudcontrol.doesPlayerHaveThis(HUDControl.UIObjectID.BUG, bug);
+    }
+
+    /// <summary>Takes the net in hand, or puts it away: a tap on its slot in the HUD.</summary>
+    static void HoldNet(PlayerBehaviourScript pbs, bool hold)
+    {
+        for (int i = 0; i < 3 && pbs.playerHasNet != hold; i++)	// a tutorial panel may pop up meanwhile
+        {
+            TownTests.CloseTutorial(pbs);
+            Program.Step("seconds 1");	// the HUD slides back in after a panel
+            Program.Step("tap 200 45");
+        }
+        TownTests.CloseTutorial(pbs);
+        Assert.Equal(hold, pbs.playerHasNet);
+    }
+
+    /// <summary>Drags a pocketed bug's icon out of the HUD: the bug flies free beside the player.</summary>
+    static GameObject Release(PlayerBehaviourScript pbs, int bug)
+    {
+        if (!Pocketed(pbs, bug))
+            pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.BUG, bug);
+        TownTests.CloseTutorial(pbs);
+        Program.Step("drag 275 45 512 500 20");
+        Assert.False(Pocketed(pbs, bug));
+        int id = Enumerable.Range(0, pbs.aic.insectObjects.Length).Single(i => pbs.aic.getInsectOutOfPocket(i));
+        TownTests.RunUntil(() => !pbs.aic.getInsectOutOfPocket(id), 60 * 2);
+        return pbs.aic.insectObjects[id];
+    }
+
+    /// <summary>A double tap on a point of the ground: with the net, a swing at it.</summary>
+    static void SwingAt(PlayerBehaviourScript pbs, Vector3 point)
+    {
+        Vector3 screen = pbs.maincamera.WorldToScreenPoint(point);
+        string tap = FormattableString.Invariant($"tap {screen.x} {screen.y}");
+        Program.Step(tap);
+        Program.Step(tap);
+        AnimationState swing = pbs.playerOPC.cg.GetComponent<Animation>()["swingnet"];
+        TownTests.RunUntil(() => swing.enabled, 60 * 5);	// at once at a bug in reach, else after a few steps
+        TownTests.RunUntil(() => !swing.enabled, 60 * 5);
+    }
+
+    /// <summary>Swings the net at a free bug until it is in the pocket (a bug on the move may be missed).</summary>
+    static void Catch(PlayerBehaviourScript pbs, GameObject bug, int type)
+    {
+        for (int i = 0; i < 3 && bug != null; i++)
+            SwingAt(pbs, bug.transform.position);
+        Assert.True(Pocketed(pbs, type));
+    }
+
+    [Fact]
+    public void J10_CatchABugWithTheNetAndReleaseIt()
+    {
+        HoldNet(pbs, true);
+
+        // a swing at the empty ground catches nothing
+        TownTests.CloseTutorial(pbs);
+        SwingAt(pbs, pbs.player.transform.position + new Vector3(-2, 0, 2));
+        Assert.True(world.Logged("VT: mpw 4"));	// a step towards the point, then the swing
+        Assert.False(world.Logged("USE_TOOL"));
+
+        // a butterfly from the pocket is let go outdoors, then caught again in the air
+        GameObject freed = Release(pbs, Butterfly);
+        Assert.NotNull(freed.GetComponent<ButterflyScript>());
+        Catch(pbs, freed, Butterfly);
+        Assert.True(world.Logged("Swrve: event VT.ECONOMY.USE_TOOL {itemId=Net}"));
+        Assert.True(freed == null);
+    }
+
+    [Fact]
+    public void J40_WildlifeAndEffectsRunInTheTown()
+    {
+        GameObject[] critters = pbs.aic.insectObjects.Where(bug => bug != null && bug.activeSelf).ToArray();
+        Assert.NotEmpty(critters);
+        Transform[] movers = new[] { "Fish", "Bird", "Horizon Bird", "Lily", "Beach Wave" }.Select(name => GameObject.Find(name).transform)
+            .Concat(critters.Select(bug => bug.transform)).ToArray();
+        Vector3[] before = movers.Select(t => t.position).ToArray();
+        Quaternion leaf = GameObject.Find("Leaf").transform.rotation;
+        Vector3[] flag = GameObject.Find("Flag").GetComponent<MeshFilter>().mesh.vertices;
+        Program.Step("seconds 5");
+
+        // the critters and the scene's wildlife move about, the effects sway, flicker, ripple and rock
+        Assert.Contains(Enumerable.Range(5, critters.Length), i => movers[i] != null && movers[i].position != before[i]);
+        Assert.All(Enumerable.Range(0, 5), i => Assert.NotEqual(before[i], movers[i].position));
+        Assert.NotEqual(leaf, GameObject.Find("Leaf").transform.rotation);
+        Assert.NotEqual(flag, GameObject.Find("Flag").GetComponent<MeshFilter>().mesh.vertices);
+        Assert.NotEqual(new Vector3(30, 1, 30), GameObject.Find("Lake Ripple").transform.localScale);
+        Assert.NotEqual(1f, GameObject.Find("God Beam").transform.localScale.x);
+        Assert.NotEqual(Quaternion.identity, GameObject.Find("Galley").transform.rotation);
+        Assert.Contains(((RainControlForLake)UnityEngine.Object.FindObjectOfType(typeof(RainControlForLake))).p.maxParticles, new[] { 10, 40 });
+        Assert.All((GrassGrowing[])UnityEngine.Object.FindObjectsOfType(typeof(GrassGrowing)), grass => Assert.True(grass.done));
+
+        // a spider flees a player without a net; with the net in hand, one is caught on the ground
+        HoldNet(pbs, false);
+        GameObject fleeing = Release(pbs, Spider);
+        float near = Vector3.Distance(fleeing.transform.position, pbs.player.transform.position);
+        Program.Step("seconds 2");
+        Assert.True(fleeing == null || Vector3.Distance(fleeing.transform.position, pbs.player.transform.position) > near + 1);
+        HoldNet(pbs, true);
+        Catch(pbs, Release(pbs, Spider), Spider);
+        Assert.True(world.Logged("VT: net capture area"));	// caught on the ground
+    }
+
+    [Fact]
+    public void FullPocketsRefuseTheBug()
+    {
+        HoldNet(pbs, true);
+        pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.BUG, Spider);
+        while (!pbs.hudcontrol.arePocketsFull())
+            pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.MINERAL, 0);
+        GameObject free = Release(pbs, Spider);
+        pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.MINERAL, 0);
+        Assert.True(pbs.hudcontrol.arePocketsFull());
+
+        SwingAt(pbs, free.transform.position);
+        Assert.True(free != null);
+        Assert.False(world.Logged("USE_TOOL"));
+        Assert.True(pbs.tutorialControl.getTutorialPointCompleted(49));	// the panel on full pockets: "Your pockets are full! ..."
+
+        // with room in the pockets, the same swing catches it
+        pbs.hudcontrol.consumeTool(HUDControl.UIObjectID.MINERAL, 0, true);
+        TownTests.CloseTutorial(pbs);
+        Catch(pbs, free, Spider);
+    }
+}
