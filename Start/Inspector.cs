@@ -29,10 +29,10 @@ static class Inspector
         { "TownFeatureUI.maleClothesIcons", 256 }, { "TownFeatureUI.femaleClothesIcons", 256 }
     };
 
-    /// <summary>Objects the scene holds hidden until the code shows them: the holiday decorations.</summary>
+    /// <summary>Objects the scene holds hidden until the code shows them: the holiday decorations, a house's sale sign.</summary>
     public static readonly HashSet<string> Hidden = new HashSet<string> {
         "HolidayControl.halloweenPumpkins", "HolidayControl.christmasLights", "HouseControl.christmasLights",
-        "HouseControl.halloween", "CharacterGeneration.faceMask"
+        "HouseControl.halloween", "HouseControl.forSaleSign", "CharacterGeneration.faceMask"
     };
 
     /// <summary>Gives a component the inspector made what it carries in the scene (e.g. a character's model).</summary>

@@ -102,13 +102,7 @@ public static class TownScene
         GameObject house = Inspector.BlankModel(Box(name, Vector3.zero, new Vector3(16, 10, 14), null, "House"));
         HouseControl control = house.AddComponent<HouseControl>();
         control.door = Inspector.BlankModel(Box("Door3", new Vector3(0, 2, -7.5f), new Vector3(3, 4, 1), house.transform, "Door"));
-        // the log cabin's door window is a pane of its door; the holiday dressings and the sign show only when turned on
-        control.logCabinDoorWindow = Make("Log Cabin Door Window", control.door.transform);
-        control.christmasLights = Inspector.BlankModel(Make("Christmas Lights", house.transform));
-        control.halloween = Inspector.BlankModel(Make("Halloween", house.transform));
-        control.forSaleSign = Inspector.BlankModel(Make("For Sale Sign", house.transform));
-        foreach (GameObject hidden in new[] { control.christmasLights, control.halloween, control.forSaleSign })
-            hidden.SetActive(false);
+        control.logCabinDoorWindow = Make("Log Cabin Door Window", control.door.transform);	// a pane of its door
         return Prefab(house);
     }
 
@@ -250,9 +244,9 @@ public static class TownScene
         GameObject house = House("House"), houseWithPlot = House("House With Plot");
         FindScript<TownFeatureUI>().houses = new[] { house, house, house, house, house, house, house, house };
         FindScript<TownFeatureUI>().housesWithPlots = new[] { houseWithPlot, houseWithPlot, houseWithPlot, houseWithPlot };
-        // the capital projects' signs (by capitalProjects, 0 unused), each where the project's first worker stands
+        // the capital projects' signs (by capitalProjects, 0 unused), each at the fourth of its project's places
         string[] projects = { "No Project", "Bridge", "Lake", "Beach", "Stone Circle", "Cave" };
-        Vector3[] signs = { Vector3.zero, new Vector3(-134, 0, 14), new Vector3(-184, 0, -156), new Vector3(-228, 0, 36), new Vector3(34, 0, 168), new Vector3(-108, 0, 196) };
+        Vector3[] signs = { Vector3.zero, new Vector3(-152, 0, 40), new Vector3(-174, 0, -120), new Vector3(-208, 0, 66), new Vector3(48, 0, 186), new Vector3(-96, 0, 182) };
         var projectSigns = new GameObject[signs.Length];
         for (int i = 0; i < signs.Length; i++)
             (projectSigns[i] = Inspector.BlankModel(Make(projects[i] + " Sign", town))).transform.position = signs[i];

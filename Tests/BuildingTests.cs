@@ -70,10 +70,10 @@ public class BuildingTests : IDisposable
         Assert.False(tfc.placingFeature);
         Assert.Equal(0, tfc.getTotTownFeatures());
 
-        // the ghost dragged beside the player, rotated by a tap, confirmed
+        // the ghost dragged beside the player, away from the buildings, rotated by a tap, confirmed
         SelectFirstItem(pbs);
         GameObject ghost = GameObject.Find("features 3(Clone)");
-        DragGhostTo(pbs, pbs.player.transform.position + new Vector3(6, 0, 0));
+        DragGhostTo(pbs, pbs.player.transform.position + new Vector3(0, 0, -8));
         Program.Step("tap 700 300");
         Program.Step("seconds 1");
         Assert.Equal(90f, ghost.transform.rotation.eulerAngles.y, 1f);
@@ -86,18 +86,19 @@ public class BuildingTests : IDisposable
         Assert.True(world.Logged("VT.ECONOMY.USE_UPGRADE"));
         TownTests.RunUntil(() => !pbs.cutsceneOn, 60 * 30);
 
-        // a second start brings it back; a demolition order takes it down
+        // kept on the device and the server; a demolition order takes it down
         pbs.bigSaveAll();
-        EngineLoop.Reset();
-        pbs = TownTests.StartLoaded();
-        TownTests.CloseTutorial(pbs);
-        Assert.Equal(1, pbs.tfc.getTotTownFeatures());
         pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.DEMOLITION, 0);	// as the general store sells it
         SelectFirstItem(pbs);
-        Assert.True(pbs.tfc.demolishingFeature);
+        Assert.True(tfc.demolishingFeature);
         Program.Step("tap 154 573");
         Program.Step("seconds 1");
-        Assert.Equal(0, pbs.tfc.getTotTownFeatures());
+        Assert.Equal(0, tfc.getTotTownFeatures());
+
+        // a second start on the save brings back the upgrade it holds
+        EngineLoop.Reset();
+        pbs = TownTests.StartLoaded();
+        Assert.Equal(1, pbs.tfc.getTotTownFeatures());
     }
 
     [Fact]
