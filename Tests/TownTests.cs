@@ -14,12 +14,14 @@ public class TownTests : IDisposable
 
     public void Dispose() { world.Dispose(); }
 
-    /// <summary>Runs frames until done() holds; fails after maxFrames.</summary>
+    /// <summary>Runs frames until done() holds; fails after maxFrames, and not before ten seconds (the frames run
+    /// faster than real time, and an answer of the server stand-in on a loaded machine can take longer).</summary>
     internal static void RunUntil(Func<bool> done, int maxFrames)
     {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
         for (int frame = 0; !done(); frame++)
         {
-            Assert.True(frame < maxFrames, "not done after " + maxFrames + " frames");
+            Assert.True(frame < maxFrames || clock.Elapsed < TimeSpan.FromSeconds(10), "not done after " + maxFrames + " frames");
             EngineLoop.Step();
         }
     }
