@@ -184,6 +184,8 @@ public static class TownScene
         pbs.totalholes = 0;
         pbs.swipeTrail = Make("Swipe Trail");
         pbs.swipeTrail.AddComponent<LineRenderer>();
+        for (int i = 0; i < pbs.markerAlpha.Length; i++)
+            Inspector.BlankModel(Make("Path Marker", null, "Path Marker"));
 
         // the characters of the town that the scene holds
         NPCControl mrsMottershead = Townsperson("Mrs Mottershead");

@@ -1,0 +1,221 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+
+/// <summary>
+/// The townsfolk (issue 11): talking, favours and deliveries, feeding, the town hall, adoption and succession, story
+/// quests, played in one town through the start's input lines.
+/// </summary>
+[TestCaseOrderer("TownsfolkTests+ByName", "Tests")]
+public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
+{
+    /// <summary>The tests play on in name order (a townsperson's death, in J9, is mourned in the talks after it).</summary>
+    public class ByName : ITestCaseOrderer
+    {
+        public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : ITestCase
+        {
+            return testCases.OrderBy(t => t.TestMethod.Method.Name, StringComparer.Ordinal);
+        }
+    }
+
+    /// <summary>One new player's town, free to walk, for all the tests of the class.</summary>
+    public class Town : IDisposable
+    {
+        public readonly TestWorld World = new TestWorld();
+        public readonly PlayerBehaviourScript Pbs = TownTests.StartPlaying();
+
+        public void Dispose() { World.Dispose(); }
+    }
+
+    readonly TestWorld world;
+    readonly PlayerBehaviourScript pbs;
+
+    public TownsfolkTests(Town town)
+    {
+        world = town.World;
+        pbs = town.Pbs;
+        world.Log.Clear();
+    }
+
+    static string Tap(Vector3 screenPoint)
+    {
+        return "tap " + (int)screenPoint.x + " " + (int)screenPoint.y;
+    }
+
+    static Vector3 ScreenPoint(GameObject go)
+    {
+        return Camera.main.WorldToScreenPoint(go.transform.position);
+    }
+
+    static bool OnScreen(GameObject go)
+    {
+        return OnScreen(go.transform.position);
+    }
+
+    static bool OnScreen(Vector3 position)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(position);
+        return p.z > 0 && p.x > 50 && p.x < Screen.width - 50 && p.y > 100 && p.y < Screen.height - 70;
+    }
+
+    /// <summary>
+    /// A townsperson that suits, the nearest out of doors (one at home comes out, as when its time at home is up: at
+    /// night they stay in for minutes), on screen (one far off is called over, as the town's gatherings call them).
+    /// </summary>
+    NPCControl Townsperson(Func<NPCControl, bool> suits)
+    {
+        NPCControl npc = pbs.otherCharacters.Take(pbs.totalNPCs).Select(o => o.GetComponent<NPCControl>()).Where(suits)
+            .OrderBy(n => n.atHome ? 1e6f : Vector3.Distance(n.transform.position, pbs.player.transform.position)).First();
+        if (npc.atHome)
+        {
+            typeof(NPCControl).GetField("timeToNextBehaviour", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(npc, 0f);
+            Program.Step("frames 1");
+        }
+        if (!OnScreen(npc.gameObject) || Vector3.Distance(npc.transform.position, pbs.player.transform.position) > 30f)
+            npc.gotoTownSquare(new[] { 0, 45, -45, 90, -90, 135, -135 }.Select(a => pbs.player.transform.position + Quaternion.Euler(0, a, 0) * new Vector3(0, 0, 8))
+                .First(p => pbs.pfc.getWalkableLarge(p, 6f) && OnScreen(p)));
+        TownTests.RunUntil(() => OnScreen(npc.gameObject) && npc.currentBehaviour != NPCControl.behaviours.TOWN_SQUARE_EVENT, 60 * 90);
+        return npc;
+    }
+
+    /// <summary>Taps someone and walks up to them until the talk starts (closing a tutorial panel that opens on the way).</summary>
+    void TalkTo(GameObject who)
+    {
+        for (int tries = 0; !pbs.speechDialogOn; tries++)
+        {
+            Assert.True(tries < 5, "the talk did not start");
+            TownTests.CloseTutorial(pbs);
+            Program.Step(Tap(ScreenPoint(who)));
+            for (int frame = 0; frame < 60 * 40 && !pbs.speechDialogOn && !pbs.menuControl.isMenuOpen(); frame++)
+                EngineLoop.Step();
+        }
+    }
+
+    T Field<T>(object o, string name)
+    {
+        return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+    }
+
+    /// <summary>Taps the talk on until done() holds: a tap advances a bubble, an option "> ..." is answered by tapping it.</summary>
+    void TalkUntil(Func<bool> done, int option = 0)
+    {
+        DialogSpeechControl speech = pbs.dialogSpeechControl;
+        for (int taps = 0; !done(); taps++)
+        {
+            Assert.True(taps < 30, "the talk did not get there");
+            Program.Step("seconds 2");
+            if (done())
+                return;
+            if (Field<bool>(speech, "playerSpeechBubbleOn") && pbs.playerDialog[Field<int>(speech, "playerSpeechPnt")].StartsWith(">"))
+            {
+                Rect bubble = Field<Rect>(speech, "speechBubbleRect");
+                float y = Screen.height - Field<float>(speech, "optionYOffset") - (64 * option + 30) * Field<float>(speech, "yoff");
+                Program.Step(Tap(new Vector3(bubble.x + bubble.width / 2, y, 0)));
+            }
+            else
+                Program.Step("tap 512 400");
+        }
+    }
+
+    /// <summary>The screen point of an item in the inventory.</summary>
+    Vector3 InventoryIcon(int slot)
+    {
+        Rect icon = Field<GUITexture[]>(pbs.hudcontrol, "uiIcons")[slot].pixelInset;
+        return new Vector3(icon.x + icon.width / 2, icon.y + icon.height / 2, 0);
+    }
+
+    [Fact]
+    public void J7_TalkToATownspersonAndTakeAFavour()
+    {
+        PortraitGrabber portraits = pbs.portraitGrabber;
+        NPCControl npc = Townsperson(n => !n.favourAskedToday);
+        int conversations = portraits.pmStats[portraits.totalPortraits - 1, PortraitGrabber.TOTALCONVERSATIONS];
+        npc.getNextBehaviour(true, NPCControl.behaviours.ASKAFAVOUR);
+
+        TalkTo(npc.gameObject);
+        Assert.True(world.Logged("VT: mpw 25"));
+        Assert.True(world.Logged("VT: Init Talk With " + npc.characterName));
+        Assert.Equal(conversations + 1, portraits.pmStats[portraits.totalPortraits - 1, PortraitGrabber.TOTALCONVERSATIONS]);
+
+        // the bubbles go on by taps to the favour, which is taken: "> yes"
+        TalkUntil(() => GUI.labelsThisFrame.Contains(npc.characterName));
+        TalkUntil(() => world.Logged("OPTION SELECTED = 0"));
+        Assert.True(world.Logged("Favour set for " + npc.characterName));
+        TalkUntil(() => !pbs.speechDialogOn);
+        Assert.True(npc.favourAskedToday);
+        Assert.NotEqual(NPCControl.behaviours.TALKTOPLAYER, npc.currentBehaviour);
+    }
+
+    [Fact]
+    public void J8_DeliverAFavour()
+    {
+        NPCControl npc = Townsperson(n => !n.favourAskedToday);
+        npc.getNextBehaviour(true, NPCControl.behaviours.ASKAFAVOUR);
+        TalkTo(npc.gameObject);
+        TalkUntil(() => !pbs.speechDialogOn);
+
+        // a parcel to take to someone else comes from the townsperson; a thing they asked for is found (into the inventory)
+        NPCControl to = npc.taskNPC ?? npc;
+        HUDControl.UIObjectID item = (HUDControl.UIObjectID)(to == npc ? npc.favourType : to.taskType);
+        int type = to == npc ? npc.favourObject : to.taskObject;
+        int slot = to == npc ? pbs.hudcontrol.addObjectToInventory(item, type) : pbs.hudcontrol.getIsFedexObject(to, (int)item, type);
+        Assert.True(slot >= 0);
+        Assert.True(to == npc ? !npc.favourAskedTodayComplete : to.taskObject >= 0);	// the review list's "Find X for Y" or "Deliver X to Y"
+
+        // the townsperson sees it: the inventory opens and a tap on the item hands it over
+        int hearts = to.heartScale;
+        TalkTo(to.gameObject);
+        TalkUntil(() => pbs.objectHandOver && pbs.hudcontrol.UIOpen);
+        Program.Step("seconds 1");
+        if (pbs.hudcontrol.isMessageOn())
+            Program.Step("tap 512 400");
+        Program.Step(Tap(InventoryIcon(slot)));
+        TownTests.RunUntil(() => !pbs.objectHandOver, 60 * 5);
+        Assert.True(world.Logged("VT: Hand over object complete"));
+        Assert.False(pbs.hudcontrol.doesPlayerHaveThis(item, type));
+        Assert.Equal(hearts + 20, to.heartScale);
+
+        // and gives something back
+        int rewards = world.Log.Count(l => l == "VT: Hand over object complete");
+        TalkUntil(() => world.Log.Count(l => l == "VT: Hand over object complete") > rewards);
+        TalkUntil(() => !pbs.speechDialogOn);
+        Assert.True(to == npc ? npc.favourAskedTodayComplete : to.taskObject < 0);
+    }
+
+    [Fact]
+    public void J9_FeedATownspersonAndStarvation()
+    {
+        NPCControl npc = Townsperson(n => true);
+        int slot = pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.FRUITANDVEG, 0);
+        TownTests.RunUntil(() => InventoryIcon(slot).y > 0, 60 * 10);	// the tool tray back on screen
+        if (InventoryIcon(slot).y > 100)	// not on the tool tray: the inventory opens
+        {
+            Rect tab = pbs.hudcontrol.uiPullTab.pixelInset;
+            Program.Step(Tap(new Vector3(tab.x + tab.width / 2, tab.y + tab.height / 2, 0)));
+            Program.Step("seconds 1");
+        }
+        Vector3 from = InventoryIcon(slot), to = ScreenPoint(npc.gameObject);
+        Program.Step("drag " + (int)from.x + " " + (int)from.y + " " + (int)to.x + " " + (int)to.y + " 5");
+        Assert.True(world.Logged("VT: Drop food on NPC"));
+        Assert.True(world.Logged("Swrve: event VT.FOOD.GIVEN"));
+        Assert.Equal(NPCControl.behaviours.EATING, npc.currentBehaviour);
+        Assert.Equal(1, npc.forceFedToday);
+        Assert.False(pbs.hudcontrol.doesPlayerHaveThis(HUDControl.UIObjectID.FRUITANDVEG, 0));
+
+        // with a fourth in town (fewer never starve), one left day after day with nothing to eat starves and is gone
+        pbs.initNewNPC(true);
+        for (int day = 0; pbs.totalNPCs == 4; day++)
+        {
+            Assert.True(day < 30, "not starved");
+            npc.fiveOClockReset();
+        }
+        Assert.True(world.Logged(npc.characterName + " DIED!!"));
+        Assert.True(world.Logged("Swrve: event VT.POPULATION.DECREASE"));
+        Assert.DoesNotContain(npc.gameObject, pbs.otherCharacters.Take(pbs.totalNPCs));
+    }
+}
