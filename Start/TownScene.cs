@@ -164,6 +164,8 @@ public static class TownScene
         Prefab(opc.cgFemale.gameObject);
         Make("Male1 Target");
         Make("CharacterShadow");
+        for (int i = 0; i < 16; i++)
+            Inspector.BlankModel(Make("Path Marker", null, "Path Marker"));
         Make("Fade").AddComponent<GUITexture>();
         Make("Mini Map Render").AddComponent<GUITexture>();
         Make("Mini Map Render Background").AddComponent<GUITexture>();
@@ -213,6 +215,8 @@ public static class TownScene
         generation.townObjects = new[] {
             Prefab("Tree1", typeof(TreeSwayInWind)), Prefab("Tree2", typeof(TreeSwayInWind)),
             Prefab("Tree3", typeof(TreeSwayInWind)), Prefab("AppleTree", typeof(TreeData), typeof(TreeSwayInWind)) };
+        foreach (GameObject tree in generation.townObjects)
+            tree.AddComponent<BoxCollider>().size = new Vector3(1, 4, 1);	// the trunk the axe hits
         GameObject plot = Prefab("Building Plot", typeof(BuildingPlotControl));
         plot.AddComponent<BoxCollider>().size = new Vector3(20, 1, 20);
         generation.buildingPlotPrefab = plot;

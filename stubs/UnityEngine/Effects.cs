@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    [RequireComponent(typeof(Renderer))]	// as Unity's, which always comes with its renderer
     public sealed class ParticleSystem : Component
     {
         private bool playing;

@@ -405,7 +405,7 @@ public class HUDControl : MonoBehaviour {
     int totalIcons;
     int dragAndDropIcon = -1;
     int dragAndDropStorageIcon = -1;
-    public int[] uiIconEnabled = new int[MAXICONS];
+    public int[] uiIconEnabled = new int[40];
     int[] uiIconCount = new int[MAXICONS];
     int[] uiIconUsed = new int[MAXICONS];
 	GUIText[] iconAmounts = new GUIText[MAXICONS];

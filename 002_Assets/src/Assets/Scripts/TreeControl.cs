@@ -282,6 +282,7 @@ public partial class TreeControl : MonoBehaviour {
 		treeFallen[tcid] = 0;
 		fellTree[tcid] = 0;
 		chopTree[tcid] = 0;
+		treeGrowthCycle[tcid] = 0;
 		
 		treeType[tcid] = type;
 		
