@@ -214,8 +214,6 @@ public static class TownScene
         Prefab(opc.cgFemale.gameObject);
         Make("Male1 Target");
         Make("CharacterShadow");
-        for (int i = 0; i < 16; i++)
-            Inspector.BlankModel(Make("Path Marker", null, "Path Marker"));
         Make("Fade").AddComponent<GUITexture>();
         Make("Mini Map Render").AddComponent<GUITexture>();
         Make("Mini Map Render Background").AddComponent<GUITexture>();
