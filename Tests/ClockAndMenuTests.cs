@@ -17,7 +17,7 @@ using Xunit;
 public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>, IDisposable
 {
     /// <summary>A new mayor who played Mrs. Mottershead's tour and bought the Broker and coins (the store paid by the
-    /// test), the town saved on the device when the game quit; the log lines of that play.</summary>
+    /// test), with 29 minutes played, the town saved on the device when the game quit; the log lines of that play.</summary>
     public class NewMayorsTown
     {
         public readonly string Folder;
@@ -34,6 +34,7 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
                 Store.StoreStandIn.PayNextPurchase();
                 pbs.iapControl.purchaseIAP(0);
                 Coins = pbs.hudcontrol.coins;
+                PreviewLabs.PlayerPrefs.SetInt("MinutesPlayed", 29); // as 29 minutes of earlier play leave it
                 Program.Step("quit");
                 Folder = Environment.GetEnvironmentVariable("VT_SAVE_DIR");
                 Log = new List<string>(world.Log);
@@ -405,11 +406,15 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
     [Fact]
     public void J37_AnalyticsNotificationsAndTheReviewPrompt()
     {
-        // the new mayor's play reached the analytics stand-in: the sessions, the reset's user attributes, the purchases
+        // the new mayor's play reached the analytics stand-in: the sessions, the reset's user attributes
         Assert.Contains("Swrve: event VT.SESSION.FIRST_SESSION {=}", town.Log);
         Assert.Contains(town.Log, l => l.StartsWith("Swrve: user update {population=3"));
         PlayerBehaviourScript pbs = StartAgain();
         Assert.Contains(SwrveComponent.Instance.SDK.Events, e => e.Name == "VT.SESSION.2_SESSION");
+
+        // the thirtieth minute played: the review prompt
+        TownTests.RunUntil(() => world.Logged("EtceteraAndroid: ask for review \"Rate Virtual Town!\""), 60 * 61);
+        Assert.Equal(30, PreviewLabs.PlayerPrefs.GetInt("MinutesPlayed"));
 
         // a notification for the house being built, cancelled when it is complete
         pbs.setupLocalNotification(600, "Your new house is complete!");
@@ -417,10 +422,5 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
         Assert.Equal("Your new house is complete!", Prime31.EtceteraAndroid.ScheduledNotifications[id].subtitle);
         pbs.cancelLastNotification();
         Assert.False(Prime31.EtceteraAndroid.ScheduledNotifications.ContainsKey(id));
-
-        // thirty minutes played: the review prompt
-        PreviewLabs.PlayerPrefs.SetInt("MinutesPlayed", 29);
-        TownTests.RunUntil(() => world.Logged("EtceteraAndroid: ask for review \"Rate Virtual Town!\""), 60 * 61);
-        Assert.Equal(30, PreviewLabs.PlayerPrefs.GetInt("MinutesPlayed"));
     }
 }
