@@ -358,6 +358,27 @@ public static class TownScene
         FindScript<ClothesStoreInteractionControl>().storeSeller.characterID = NPCControl.characterType.CLOTHESSTOREKEEPER;
         FindScript<BankInteractionControl>().bankTeller.characterID = NPCControl.characterType.BANK_TELLER;
         FindScript<BankInteractionControl>().realEstateAgent.characterID = NPCControl.characterType.REAL_ESTATE_AGENT;
+        // the collections' jars along the back walls of their rooms, from the middle outwards, each on its stand: the
+        // exhibits a tap zooms to
+        MuseumCollections museum = FindScript<MuseumCollections>();
+        var galleries = new[] { PlayerBehaviourScript.ROOMIDS.MUSEUM_BUGS, PlayerBehaviourScript.ROOMIDS.MUSEUM_PLANTS, PlayerBehaviourScript.ROOMIDS.MUSEUM_MINERALS };
+        GameObject[][] jars = { museum.bugjars, museum.plantjars, museum.mineraljars };
+        for (int room = 0; room < jars.Length; room++)
+            for (int i = 0; i < jars[room].Length; i++)
+            {
+                jars[room][i].transform.SetParent(interiors[(int)galleries[room]].transform, false);
+                jars[room][i].transform.position = new Vector3(142.5f + (i % 2 * 2 - 1) * (i + 1) / 2 * 3, 3, 250);
+                jars[room][i].tag = "Museum Exhibit";
+                BoxCollider stand = jars[room][i].AddComponent<BoxCollider>();
+                stand.center = new Vector3(0, -2, 0);
+                stand.size = new Vector3(2, 4, 2);
+            }
+        // where they stand in their rooms (the door at 182.5 199): the sellers behind the counter (z > 205), the clerks at their desks
+        FindScript<StoreInteractionControl>().storeSeller.transform.position = new Vector3(176, 0, 209);
+        FindScript<StoreInteractionControl>().storeBuyer.transform.position = new Vector3(189, 0, 209);
+        FindScript<ClothesStoreInteractionControl>().storeSeller.transform.position = new Vector3(187, 0, 209);
+        FindScript<BankInteractionControl>().bankTeller.transform.position = new Vector3(176, 0, 209);
+        FindScript<BankInteractionControl>().realEstateAgent.transform.position = new Vector3(192, 0, 209);
         NPCControl[] traders = FindScript<TentControl>().allCharacters;
         traders[0].characterID = NPCControl.characterType.FORTUNE_TELLER;
         traders[1].characterID = NPCControl.characterType.ARTIST_TRAVELLER;

@@ -87,6 +87,26 @@ public class TownTests : IDisposable
         RunUntil(() => !pbs.menuControl.isMenuOpen(), 60 * 5);
     }
 
+    /// <summary>Taps an object as a player does: dragging the map toward it first until it is on screen (above the
+    /// HUD bar, clear of the HUD's buttons at the sides).</summary>
+    internal static void TapOn(PlayerBehaviourScript pbs, GameObject target)
+    {
+        for (int drag = 0; ; drag++)
+        {
+            Vector3 point = pbs.maincamera.WorldToScreenPoint(target.transform.position);
+            if (point.z > 0 && point.x > 150 && point.x < Screen.width - 150 && point.y > 130 && point.y < Screen.height - 100)
+            {
+                Program.Step(FormattableString.Invariant($"tap {point.x:0} {point.y:0}"));
+                return;
+            }
+            Assert.True(drag < 20, target.name + " is not brought on screen");
+            Vector3 seen = pbs.maincamera.transform.position + new Vector3(0, 0, 30), toward = target.transform.position - seen;
+            Vector3 finger = new Vector3(-toward.x, -toward.z, 0).normalized * 300;
+            Program.Step(FormattableString.Invariant($"drag {512 - finger.x:0} {400 - finger.y:0} {512 + finger.x:0} {400 + finger.y:0} 20"));
+            Program.Step("seconds 1");
+        }
+    }
+
     static string[] TownsfolkNames(PlayerBehaviourScript pbs)
     {
         return pbs.otherCharacters.Take(pbs.totalNPCs).Select(npc => npc.GetComponent<NPCControl>().characterName).ToArray();

@@ -40,24 +40,9 @@ public class WalkAndHouseTests : IClassFixture<WalkAndHouseTests.Town>
         Program.Step(FormattableString.Invariant($"tap {screenPoint.x:0} {screenPoint.y:0}"));
     }
 
-    /// <summary>Taps an object as a player does: dragging the map toward it first until it is on screen (above the
-    /// HUD bar).</summary>
     void TapOn(GameObject target)
     {
-        for (int drag = 0; ; drag++)
-        {
-            Vector3 point = pbs.maincamera.WorldToScreenPoint(target.transform.position);
-            if (point.z > 0 && point.x > 20 && point.x < Screen.width - 20 && point.y > 130 && point.y < Screen.height - 100)
-            {
-                Tap(point);
-                return;
-            }
-            Assert.True(drag < 20, target.name + " is not brought on screen");
-            Vector3 seen = pbs.maincamera.transform.position + new Vector3(0, 0, 30), toward = target.transform.position - seen;
-            Vector3 finger = new Vector3(-toward.x, -toward.z, 0).normalized * 300;
-            Program.Step(FormattableString.Invariant($"drag {512 - finger.x:0} {400 - finger.y:0} {512 + finger.x:0} {400 + finger.y:0} 20"));
-            Program.Step("seconds 1");
-        }
+        TownTests.TapOn(pbs, target);
     }
 
     /// <summary>Taps a door and waits until the player is inside the room it leads to, then taps any talk through.</summary>

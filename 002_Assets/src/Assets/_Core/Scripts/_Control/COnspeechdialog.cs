@@ -706,6 +706,33 @@ public class DialogSpeechControl : MonoBehaviour
 			
 			pbs.turnOffSpeechDialog(false);
 
+			// what the shopkeepers, clerks, travellers and the curator offer once they have talked
+			switch (npc.characterID)
+			{
+			case NPCControl.characterType.SHOPKEEPER:
+			case NPCControl.characterType.ARTIST_TRAVELLER:
+			case NPCControl.characterType.BOTANIST_TRAVELLER:
+			case NPCControl.characterType.FLEA_MARKET_TRAVELLER:
+				pbs.townFeatureUI.initTownStoreUI();
+				break;
+			case NPCControl.characterType.CLOTHESSTOREKEEPER:
+				pbs.townFeatureUI.initClothesStoreUI();
+				break;
+			case NPCControl.characterType.SELLKEEPER:
+				pbs.hudcontrol.activateSellPanel();
+				break;
+			case NPCControl.characterType.REAL_ESTATE_AGENT:
+				pbs.townFeatureUI.initTownBankUI();
+				break;
+			case NPCControl.characterType.BANK_TELLER:
+				pbs.hudcontrol.activateBankBalanceMenu();
+				break;
+			case NPCControl.characterType.MUSEUM_CURATOR:
+				if (pbs.isInside)
+					pbs.hudcontrol.activateDonatePanel();
+				break;
+			}
+
 			pbs.sfx.playSoundFX(SoundFXController.fx.SFX_CHAT_BUBBLE_DISAPPEAR, 1.0f);
 		}
 		else if (action == pbs.dialogControl.SWITCH_DIALOG_TO_THE_NPC)
