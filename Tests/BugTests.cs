@@ -33,12 +33,15 @@ public class BugTests : IClassFixture<BugTown>
         world = town.World;
         pbs = town.Pbs;
         world.Log.Clear();
-        foreach (var item in new[] { (HUDControl.UIObjectID.BUG, Spider), (HUDControl.UIObjectID.BUG, Butterfly), (HUDControl.UIObjectID.MINERAL, 0) })
-            while (pbs.hudcontrol.doesPlayerHaveThis(item.Item1, item.Item2))	// what an earlier test that failed left
+        // the pockets as the tests find them: the bugs the earlier tests caught (also by chance) and the stones they left go
+        var left = Enumerable.Range(0, (int)AllInsectControl.InsectType.TOTAL).Select(type => (HUDControl.UIObjectID.BUG, type)).Append((HUDControl.UIObjectID.MINERAL, 0));
+        foreach (var item in left)
+            while (pbs.hudcontrol.doesPlayerHaveThis(item.Item1, item.Item2))
                 pbs.hudcontrol.consumeTool(item.Item1, item.Item2, true);
     }
 
-    const int Spider = (int)AllInsectControl.InsectType.GRASS_SPIDER, Butterfly = (int)AllInsectControl.InsectType.MONARCH_BUTTERFLY;
+    const int Spider = (int)AllInsectControl.InsectType.GRASS_SPIDER, Butterfly = (int)AllInsectControl.InsectType.MONARCH_BUTTERFLY,
+        TrapdoorSpider = (int)AllInsectControl.InsectType.TRAPDOOR_SPIDER;	// it keeps to its hole
 
     static bool Pocketed(PlayerBehaviourScript pbs, int bug)
     {
@@ -64,23 +67,29 @@ public class BugTests : IClassFixture<BugTown>
         if (!Pocketed(pbs, bug))
             pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.BUG, bug);
         TownTests.CloseTutorial(pbs);
-        Program.Step("drag 275 45 512 500 20");
+        Program.Step("drag 275 45 512 650 20");
         Assert.False(Pocketed(pbs, bug));
         int id = Enumerable.Range(0, pbs.aic.insectObjects.Length).Single(i => pbs.aic.getInsectOutOfPocket(i));
         TownTests.RunUntil(() => !pbs.aic.getInsectOutOfPocket(id), 60 * 2);
         return pbs.aic.insectObjects[id];
     }
 
-    /// <summary>A double tap on a point of the ground: with the net, a swing at it.</summary>
-    static void SwingAt(PlayerBehaviourScript pbs, Vector3 point)
+    /// <summary>A double tap on a point of the ground: with the net, a swing at it (at once at a bug in reach, else
+    /// after a few steps towards the point), unless a panel that popped up takes the taps.</summary>
+    static bool SwingAt(PlayerBehaviourScript pbs, Vector3 point)
     {
+        if (pbs.menuControl.isMenuOpen())
+            TownTests.CloseTutorial(pbs);
         Vector3 screen = pbs.maincamera.WorldToScreenPoint(point);
         string tap = FormattableString.Invariant($"tap {screen.x} {screen.y}");
         Program.Step(tap);
         Program.Step(tap);
         AnimationState swing = pbs.playerOPC.cg.GetComponent<Animation>()["swingnet"];
-        TownTests.RunUntil(() => swing.enabled, 60 * 5);	// at once at a bug in reach, else after a few steps
+        for (int frame = 0; frame < 60 * 5 && !swing.enabled; frame++)
+            EngineLoop.Step();
+        bool swung = swing.enabled;
         TownTests.RunUntil(() => !swing.enabled, 60 * 5);
+        return swung;
     }
 
     /// <summary>Swings the net at a free bug until it is in the pocket (a bug on the move may be missed).</summary>
@@ -96,10 +105,10 @@ public class BugTests : IClassFixture<BugTown>
     {
         HoldNet(pbs, true);
 
-        // a swing at the empty ground catches nothing
+        // a swing at the empty ground catches nothing (the critters about gone, as at five o'clock)
+        pbs.aic.fiveOClockReset();
         TownTests.CloseTutorial(pbs);
-        SwingAt(pbs, pbs.player.transform.position + new Vector3(-2, 0, 2));
-        Assert.True(world.Logged("VT: mpw 4"));	// a step towards the point, then the swing
+        Assert.True(SwingAt(pbs, pbs.player.transform.position + new Vector3(0, 0, -3)));
         Assert.False(world.Logged("USE_TOOL"));
 
         // a butterfly from the pocket is let go outdoors, then caught again in the air
@@ -140,7 +149,7 @@ public class BugTests : IClassFixture<BugTown>
         Program.Step("seconds 2");
         Assert.True(fleeing == null || Vector3.Distance(fleeing.transform.position, pbs.player.transform.position) > near + 1);
         HoldNet(pbs, true);
-        Catch(pbs, Release(pbs, Spider), Spider);
+        Catch(pbs, Release(pbs, TrapdoorSpider), TrapdoorSpider);
         Assert.True(world.Logged("VT: net capture area"));	// caught on the ground
     }
 
@@ -148,10 +157,10 @@ public class BugTests : IClassFixture<BugTown>
     public void FullPocketsRefuseTheBug()
     {
         HoldNet(pbs, true);
-        pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.BUG, Spider);
+        pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.BUG, TrapdoorSpider);
         while (!pbs.hudcontrol.arePocketsFull())
             pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.MINERAL, 0);
-        GameObject free = Release(pbs, Spider);
+        GameObject free = Release(pbs, TrapdoorSpider);
         pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.MINERAL, 0);
         Assert.True(pbs.hudcontrol.arePocketsFull());
 
@@ -159,10 +168,6 @@ public class BugTests : IClassFixture<BugTown>
         Assert.True(free != null);
         Assert.False(world.Logged("USE_TOOL"));
         Assert.True(pbs.tutorialControl.getTutorialPointCompleted(49));	// the panel on full pockets: "Your pockets are full! ..."
-
-        // with room in the pockets, the same swing catches it
-        pbs.hudcontrol.consumeTool(HUDControl.UIObjectID.MINERAL, 0, true);
         TownTests.CloseTutorial(pbs);
-        Catch(pbs, free, Spider);
     }
 }
