@@ -170,4 +170,54 @@ public class BugTests : IClassFixture<BugTown>
         Assert.True(pbs.tutorialControl.getTutorialPointCompleted(49));	// the panel on full pockets: "Your pockets are full! ..."
         TownTests.CloseTutorial(pbs);
     }
+
+    static string Message(PlayerBehaviourScript pbs)
+    {
+        string shown = pbs.hudcontrol.actiontext.text + " " + pbs.hudcontrol.actiontext2.text;	// its two lines
+        return string.Join(" ", shown.Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
+    }
+
+    [Fact]
+    public void J28_TheDailySwarmTask()
+    {
+        // in the town hall, Mrs. Mottershead (tapped after her welcome) offers the day's task
+        HoldNet(pbs, false);
+        Program.Step("tapon TownHall");
+        TownTests.RunUntil(() => pbs.isInside && pbs.insideRoomID == PlayerBehaviourScript.ROOMIDS.TOWN_HALL && pbs.playerEntersHousePhase == 0, 60 * 60);
+        TownTests.TalkThrough(pbs);
+        Program.Step("tapon Mrs Mottershead");
+        TownTests.TalkThrough(pbs);
+        Assert.True(world.Logged("VT: newDailyEventPending = True"));
+        string task = pbs.dialogControl.dt.getDailyEventName(pbs.swarmType);
+        int reward = pbs.swarmReward, left = pbs.swarmTotal;
+
+        // outside, the task starts where she said: its critters, weeds or things are put out there
+        Program.Step("tapon Exit");
+        TownTests.RunUntil(() => !pbs.isInside && pbs.playerEntersHousePhase == 0, 60 * 30);
+        Program.Step("frames 2");
+        Assert.True(world.Logged("Swrve: event VT.TASK.START_TASK {taskId=" + task));
+        Assert.True(world.Logged("VT: Create Daily event restored " + pbs.swarmType));
+
+        // the review list, from its HUD button, shows the task
+        TownTests.CloseTutorial(pbs);
+        TownTests.RunUntil(() => pbs.hudcontrol.reviewButton.pixelInset.x > -1f, 60 * 5);
+        Program.Step("tap 40 648");
+        TownTests.RunUntil(() => pbs.menuControl.getOpenMenu() == MenuControl.Menus.REVIEW_MENU, 60 * 5);
+        Program.Step("frames 30");
+        Assert.Contains(GUI.labelsThisFrame, label => label.Contains(task + " for " + reward + " coin bonus."));
+        Program.Step("tap 853 629");
+
+        // each one caught, pulled or picked up counts down (as the catch, the pull or the pick-up reports it);
+        // the last pays the reward, and each after it five coins
+        int coins = pbs.hudcontrol.coins;
+        pbs.reduceSwarmTotal();
+        Assert.Contains("! " + (left - 1) + " more to ", Message(pbs));
+        while (pbs.swarmTotal > 1)
+            pbs.reduceSwarmTotal();
+        pbs.reduceSwarmTotal();
+        Assert.Equal(coins + reward, pbs.hudcontrol.coins);
+        Assert.True(world.Logged("Swrve: event VT.TASK.COMPLETE_TASK {taskId=" + task));
+        pbs.reduceSwarmTotal();
+        Assert.Equal(coins + reward + 5, pbs.hudcontrol.coins);
+    }
 }

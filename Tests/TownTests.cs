@@ -76,6 +76,20 @@ public class TownTests : IDisposable
         CloseTutorial(pbs);
     }
 
+    /// <summary>Taps through a talk that a step of play started (the curator's, Mrs. Mottershead's in the town hall
+    /// and in the new house), and closes a tutorial panel.</summary>
+    internal static void TalkThrough(PlayerBehaviourScript pbs)
+    {
+        Program.Step("seconds 4");
+        for (int taps = 0; pbs.speechDialogOn; taps++)
+        {
+            Assert.True(taps < 20, "the talk does not end");
+            Program.Step("tap 512 400");
+            Program.Step("seconds 1.5");
+        }
+        CloseTutorial(pbs);
+    }
+
     /// <summary>Closes the tutorial panel that a step of play opened (its button at 512 133), if one is open.</summary>
     internal static void CloseTutorial(PlayerBehaviourScript pbs)
     {

@@ -69,21 +69,7 @@ public class WalkAndHouseTests : IClassFixture<WalkAndHouseTests.Town>
     {
         TapOn(door);
         TownTests.RunUntil(() => pbs.isInside && pbs.insideRoomID == room && pbs.playerEntersHousePhase == 0, 60 * 60);
-        TalkThrough();
-    }
-
-    /// <summary>Taps through a talk that a step of play started (the curator's, Mrs. Mottershead's in the town hall
-    /// and in the new house), and closes a tutorial panel.</summary>
-    void TalkThrough()
-    {
-        Program.Step("seconds 4");
-        for (int taps = 0; pbs.speechDialogOn; taps++)
-        {
-            Assert.True(taps < 20, "the talk does not end");
-            Program.Step("tap 512 400");
-            Program.Step("seconds 1.5");
-        }
-        TownTests.CloseTutorial(pbs);
+        TownTests.TalkThrough(pbs);
     }
 
     /// <summary>Taps "Exit" and waits until the player has left the room.</summary>
@@ -144,7 +130,7 @@ public class WalkAndHouseTests : IClassFixture<WalkAndHouseTests.Town>
         Program.Step("seconds 1");
         Drag(IconOf(HUDControl.UIObjectID.FURNITURE, furniture), screenPoint);
         Assert.Contains("3," + furniture + ",", PreviewLabs.PlayerPrefs.GetString("PlayerRoom"));
-        TalkThrough();
+        TownTests.TalkThrough(pbs);
         return GameObject.Find("Furniture" + furniture + "(Clone)");
     }
 
