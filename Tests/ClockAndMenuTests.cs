@@ -274,7 +274,12 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
             Assert.True(evening.Logged("start: no object named halloweenPumpkins"));
             Assert.True(evening.Logged("start: no object named faceMask"));
             evening.SetClock(halloween.AddMinutes(10));
-            evening.Step("tap 512 133", "seconds 2", "tapon halloweenPumpkins", "tapon faceMask");
+            for (int taps = 0; evening.Screen().Contains("Hey it's Halloween tonight!"); taps++)	// its panel closed
+            {
+                Assert.True(taps < 5, "the Halloween panel stays open");
+                evening.Step("tap 512 133", "seconds 2");
+            }
+            evening.Step("seconds 2", "tapon halloweenPumpkins", "tapon faceMask");
             Assert.Single(evening.Lines("no object named halloweenPumpkins"));
             Assert.Single(evening.Lines("no object named faceMask"));
 
@@ -367,6 +372,8 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
         Assert.Equal(coins + 500, pbs.hudcontrol.coins);
         Assert.Contains(SwrveComponent.Instance.SDK.Events, e => e.Name == "VT.SOCIAL.LOGIN_FACEBOOK");
 
+        // linked, the game saves to the server; the client takes one operation at a time, so the next link waits for it
+        TownTests.RunUntil(() => !SocialApiManager.Instance.IsOperationInProgress, 60 * 10);
         pbs.fb.linkFBTest();
         TownTests.RunUntil(() => pbs.socialAPIControl.gameLinkedToFB, 60 * 10);
         Assert.Equal(coins + 500, pbs.hudcontrol.coins);

@@ -151,7 +151,13 @@ public class ToolTests : IClassFixture<ToolTown>
     {
         Animation anim = pbs.playerOPC.cg.GetComponent<Animation>();
         Until(() => anim.IsPlaying(animation) || pbs.pickaxePending || pbs.axePending, () => Tap(target, true));
-        RunUntil(() => anim.IsPlaying(animation));
+        for (int frame = 0; !anim.IsPlaying(animation); frame++)
+        {
+            Assert.True(frame < 60 * 30, "the swing did not start");
+            if (pbs.menuControl.isMenuOpen())	// a tutorial panel that opens on the way holds the walk
+                TownTests.CloseTutorial(pbs);
+            EngineLoop.Step();
+        }
         RunUntil(() => !anim.IsPlaying(animation));
     }
 
