@@ -492,13 +492,13 @@ public class MuseumCollections : MonoBehaviour
 		totalBugDonations = 0;
 		totalPlantDonations = 0;
 		totalMineralDonations = 0;
-		restoring = true;
 		string @string = PreviewLabs.PlayerPrefs.GetString("COLLECTIONS");
 		if (@string == null)
 		{
 			Debug.Log("COLLECTIONS IS NULL");
 			return;
 		}
+		restoring = true;
 		Debug.Log("COLLECTIONS IS NOT NULL");
 		array = @string.ToCharArray();
 		Debug.Log("testBytes length = " + array.Length);
