@@ -32,11 +32,13 @@ public class ShopTests : IClassFixture<ShopTests.Town>
     const string TapItem = "tap 512 312", CloseStore = "tap 805 633", Confirm = "tap 352 242", ExitMenu = "tap 850 620";
     const string Sell = "tap 860 300", Donate = "tap 860 246", BuyBackBox = "tap 860 160", BuyBack = "tap 860 355", ClosePanel = "tap 960 530";
 
+    readonly Town town;
     readonly TestWorld world;
-    readonly PlayerBehaviourScript pbs;
+    PlayerBehaviourScript pbs;
 
     public ShopTests(Town town)
     {
+        this.town = town;
         world = town.World;
         pbs = town.Pbs;
         world.Log.Clear();
@@ -54,7 +56,7 @@ public class ShopTests : IClassFixture<ShopTests.Town>
     void Leave()
     {
         Program.Step("tapon Exit");
-        TownTests.RunUntil(() => pbs.playerEntersHousePhase == 0, 60 * 30);
+        TownTests.RunUntil(() => !pbs.isInside && pbs.playerEntersHousePhase == 0, 60 * 30);
         TownTests.CloseTutorial(pbs);
     }
 
@@ -77,14 +79,20 @@ public class ShopTests : IClassFixture<ShopTests.Town>
         Talk();
     }
 
+    /// <summary>The screen point of an item's icon in the HUD's bar: "X Y".</summary>
+    string IconOf(HUDControl.UIObjectID id, int type)
+    {
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        var ids = (int[])typeof(HUDControl).GetField("uiIconID", flags).GetValue(pbs.hudcontrol);
+        var icons = (GUITexture[])typeof(HUDControl).GetField("uiIcons", flags).GetValue(pbs.hudcontrol);
+        Rect icon = icons[Enumerable.Range(0, ids.Length).First(i => ids[i] == (int)id && pbs.hudcontrol.uiIconTypeID[i] == type)].pixelInset;
+        return FormattableString.Invariant($"{icon.x + icon.width / 2:0} {icon.y + icon.height / 2:0}");
+    }
+
     /// <summary>Drags an item of the HUD's bar to the side panel (selling or donating).</summary>
     void DragToPanel(HUDControl.UIObjectID id, int type)
     {
-        var ids = (int[])typeof(HUDControl).GetField("uiIconID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(pbs.hudcontrol);
-        var icons = (GUITexture[])typeof(HUDControl).GetField("uiIcons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(pbs.hudcontrol);
-        int i = Enumerable.Range(0, ids.Length).First(n => ids[n] == (int)id && pbs.hudcontrol.uiIconTypeID[n] == type);
-        Rect icon = icons[i].pixelInset;
-        Program.Step(FormattableString.Invariant($"drag {icon.x + icon.width / 2:0} {icon.y + icon.height / 2:0} 860 400 20"));
+        Program.Step("drag " + IconOf(id, type) + " 860 400 20");
         Program.Step("seconds 0.5");
     }
 
@@ -162,5 +170,150 @@ public class ShopTests : IClassFixture<ShopTests.Town>
         Program.Step(CloseStore);
         Program.Step("seconds 2");
         Leave();
+    }
+
+    [Fact]
+    public void J20_TheBankTellerShowsTheBalanceAndTheEstateAgentUpgradesTheHouse()
+    {
+        pbs.hudcontrol.addToCoins(1000);	// as the mayor's salary pays
+        BankInteractionControl bank = pbs.bankInteractionControl;
+        MenuControl menu = pbs.menuControl;
+
+        // Flora welcomes the mayor, and shows the balance and its interest
+        Enter("Bank");
+        Talk();
+        Assert.Equal(MenuControl.Menus.BANK_BALANCE_MENU, menu.getOpenMenu());
+        int coins = pbs.hudcontrol.coins, interest = (int)(coins * pbs.interestValue / 7f);
+        Assert.True(interest > 0);
+        Assert.Equal("" + coins, menu.bankBalance1a.text);
+        Assert.Equal("" + interest, menu.bankBalance3a.text);
+        Assert.Equal("" + (coins + interest), menu.bankBalance4a.text);
+        Program.Step(ExitMenu);
+        Program.Step("seconds 2");
+
+        // Arthur has nothing for a mayor without a house
+        TalkTo(bank.realEstateAgent);
+        Assert.Equal(pbs.dialogControl.dt.needToBuildHouse2, pbs.townFeatureUI.featureDescription.text);
+        Program.Step(CloseStore);
+        Program.Step("seconds 2");
+        Leave();
+
+        // a house built from a deed (as J25) where the ghost first stands, complete by the next opening hours
+        pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.DEED, 0);	// as Mrs Mottershead hands it over
+        Program.Step("seconds 1");
+        Program.Step("tap " + IconOf(HUDControl.UIObjectID.DEED, 0));
+        Program.Step("seconds 1");
+        Program.Step("tap 154 573");
+        Program.Step("seconds 3");
+        Assert.True(pbs.tfc.getPlayerHousePlot() >= 0);
+        do
+            pbs.timeAdvance();
+        while (!pbs.isStoreOpen());
+        TownTests.RunUntil(() => world.Logged("Construction Complete"), 60 * 20);
+        TownTests.RunUntil(() => !pbs.cutsceneOn, 60 * 30);
+        TownTests.CloseTutorial(pbs);
+
+        // Arthur upgrades it: a larger living room, bought; the house is rebuilt, its end notified
+        Enter("Bank");
+        TalkTo(bank.realEstateAgent);
+        Assert.Contains("a larger living room!", pbs.townFeatureUI.featureDescription.text);
+        coins = pbs.hudcontrol.coins;
+        Program.Step(TapItem);
+        Program.Step("seconds 1");
+        Program.Step(Confirm);
+        Program.Step("seconds 1");
+        Assert.Equal(1, PreviewLabs.PlayerPrefs.GetInt("RoomUpgrade"));
+        Assert.True(PreviewLabs.PlayerPrefs.GetBool("HouseRebuild"));
+        Assert.False(pbs.tfc.getPlayerHouseComplete());
+        Assert.Equal(coins - 500, pbs.hudcontrol.coins);
+        Assert.True(world.Logged("VT: Set Notification Your upgraded house is complete!"));
+        Assert.True(world.Logged("VT.BUILDING.START_UPGRADE"));
+        Program.Step(CloseStore);
+        Program.Step("seconds 2");
+        Leave();
+    }
+
+    [Fact]
+    public void J21_TheCuratorTakesABugForTheMuseumAndItsGalleryShowsIt()
+    {
+        pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.BUG, 1);	// as the net catches it
+        MuseumCollections museum = pbs.museumCollections;
+        string bug = pbs.aic.getCritterName(1);
+
+        // the curator welcomes the mayor and asks for exhibits; the bug donated, he thanks with its trivia
+        Enter("Museum Door");
+        Talk();
+        Assert.Equal("Drag Item\nTo Donate\nHERE", pbs.hudcontrol.donateText.text);
+        DragToPanel(HUDControl.UIObjectID.BUG, 1);
+        Program.Step(Donate);
+        Assert.False(pbs.hudcontrol.doesPlayerHaveThis(HUDControl.UIObjectID.BUG, 1));
+        Assert.True(museum.bugAlreadyDonated(1));
+        Assert.True(world.Logged("VT.COLLECTIONS.USE_INSECT"));
+        Talk();
+        Assert.Contains(bug, string.Concat(pbs.dialogControl.otherDialog).Replace("\n", ""));
+
+        // a second of the same bug is refused
+        pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.BUG, 1);
+        Program.Step("seconds 1");
+        DragToPanel(HUDControl.UIObjectID.BUG, 1);
+        Assert.Equal("The museum\nalready has\nthis bug!", pbs.hudcontrol.donateOnlyText.text);
+        Program.Step(ClosePanel);
+        Program.Step("seconds 2");
+
+        // in the bug gallery the bug is in its jar; a tap on its stand zooms to it and names it, a second tap zooms back
+        TownTests.TapOn(pbs, GameObject.Find("Bug Collection"));
+        TownTests.RunUntil(() => pbs.insideRoomID == PlayerBehaviourScript.ROOMIDS.MUSEUM_BUGS && pbs.playerEntersHousePhase == 0, 60 * 30);
+        int jar = Array.FindIndex(museum.bugs, b => b != null);
+        Assert.True(Vector3.Distance(museum.bugjars[jar].transform.position, museum.bugs[jar].transform.position) < 1f);
+        Vector3 stand = pbs.maincamera.WorldToScreenPoint(museum.bugjars[jar].transform.position + new Vector3(0, -2, 0));
+        Program.Step(FormattableString.Invariant($"tap {stand.x:0} {stand.y:0}"));
+        Assert.True(pbs.zoomCamera);
+        Assert.Equal(bug, museum.objectIDText.text);
+        Program.Step("tapon Exit");
+        Assert.False(pbs.zoomCamera);
+        Program.Step("seconds 1");
+        Program.Step("tapon Exit");
+        TownTests.RunUntil(() => pbs.insideRoomID == PlayerBehaviourScript.ROOMIDS.MUSEUM_LOBBY && pbs.playerEntersHousePhase == 0, 60 * 30);
+        Leave();
+
+        // the collections come back with the next start
+        pbs.bigSaveAll();
+        EngineLoop.Reset();
+        town.Pbs = pbs = TownTests.StartLoaded();
+        TownTests.CloseTutorial(pbs);
+        Assert.True(pbs.museumCollections.bugAlreadyDonated(1));
+    }
+
+    [Fact]
+    public void J22_CoinsAreBoughtOnlyWhenTheStorePaysAndThereIsNothingToRestore()
+    {
+        int coins = pbs.hudcontrol.coins;
+
+        // the coins menu lists the store's products with their prices
+        Program.Step("tap 100 735");
+        TownTests.RunUntil(() => pbs.menuControl.getOpenMenu() == MenuControl.Menus.COINS_MENU, 60 * 5);
+        Program.Step("seconds 1");
+        Assert.Contains("Handful of Coins", Screen());
+        Assert.Contains("$0.99", Screen());
+
+        // a row and Confirm: the store stand-in answers unpaid, and nothing is granted
+        Program.Step("tap 282 520");
+        Program.Step("seconds 1");
+        Assert.Contains("Buy 1000 coins?", Screen());
+        Program.Step(Confirm);
+        Program.Step("seconds 1");
+        Assert.True(world.Logged("VT: IAP vt.coins.1000 not bought: Cancelled"));
+        Assert.Equal(coins, pbs.hudcontrol.coins);
+
+        // Restore asks the store, which has no paid purchase to give back
+        Program.Step("tap 940 395");
+        Program.Step("frames 2");
+        Assert.Contains("We're checking your previous purchases.", Screen());
+        Program.Step("seconds 11");
+        Assert.Contains("No previous purchases found!", Screen());
+        Assert.False(PreviewLabs.PlayerPrefs.GetBool("LuckyCharm") || PreviewLabs.PlayerPrefs.GetBool("Broker"));
+        Program.Step("seconds 3");
+        Program.Step(ExitMenu);
+        Program.Step("seconds 2");
     }
 }
