@@ -94,7 +94,7 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
     /// The start and its server stand-in as child processes under faketime, playing a copy of the new mayor's town.
     /// Each reads its clock from a file holding the offset from now, which the test moves as the play goes on.
     /// </summary>
-    sealed class StartAt : IDisposable
+    internal sealed class StartAt : IDisposable
     {
         readonly string deviceClock = Path.GetTempFileName(), serverClock = Path.GetTempFileName();
         readonly Process server, start;
@@ -203,7 +203,7 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
     }
 
     /// <summary>Plays until the text is logged or on screen; fails after a minute of play.</summary>
-    static void PlayUntil(StartAt game, string text)
+    internal static void PlayUntil(StartAt game, string text)
     {
         for (int seconds = 0; !game.Logged(text) && !game.Screen().Contains(text); seconds += 5)
         {
