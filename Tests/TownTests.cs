@@ -76,6 +76,20 @@ public class TownTests : IDisposable
         CloseTutorial(pbs);
     }
 
+    /// <summary>Taps through a talk that a step of play started (the curator's, Mrs. Mottershead's in the town hall
+    /// and in the new house), and closes a tutorial panel.</summary>
+    internal static void TalkThrough(PlayerBehaviourScript pbs)
+    {
+        Program.Step("seconds 4");
+        for (int taps = 0; pbs.speechDialogOn; taps++)
+        {
+            Assert.True(taps < 20, "the talk does not end");
+            Program.Step("tap 512 400");
+            Program.Step("seconds 1.5");
+        }
+        CloseTutorial(pbs);
+    }
+
     /// <summary>Closes the tutorial panel that a step of play opened (its button at 512 133), if one is open.</summary>
     internal static void CloseTutorial(PlayerBehaviourScript pbs)
     {
@@ -85,6 +99,26 @@ public class TownTests : IDisposable
         RunUntil(() => pbs.menuControl.delayBeforeInput < Time.time, 60 * 10);
         Program.Step("tap 512 133");
         RunUntil(() => !pbs.menuControl.isMenuOpen(), 60 * 5);
+    }
+
+    /// <summary>Taps an object as a player does: dragging the map toward it first until it is on screen (above the
+    /// HUD bar, clear of the HUD's buttons at the sides).</summary>
+    internal static void TapOn(PlayerBehaviourScript pbs, GameObject target)
+    {
+        for (int drag = 0; ; drag++)
+        {
+            Vector3 point = pbs.maincamera.WorldToScreenPoint(target.transform.position);
+            if (point.z > 0 && point.x > 150 && point.x < Screen.width - 150 && point.y > 130 && point.y < Screen.height - 100)
+            {
+                Program.Step(FormattableString.Invariant($"tap {point.x:0} {point.y:0}"));
+                return;
+            }
+            Assert.True(drag < 20, target.name + " is not brought on screen");
+            Vector3 seen = pbs.maincamera.transform.position + new Vector3(0, 0, 30), toward = target.transform.position - seen;
+            Vector3 finger = new Vector3(-toward.x, -toward.z, 0).normalized * 300;
+            Program.Step(FormattableString.Invariant($"drag {512 - finger.x:0} {400 - finger.y:0} {512 + finger.x:0} {400 + finger.y:0} 20"));
+            Program.Step("seconds 1");
+        }
     }
 
     static string[] TownsfolkNames(PlayerBehaviourScript pbs)
