@@ -373,13 +373,16 @@ public class DialogControl : MonoBehaviour
             case NPCControl.characterType.ADOPTION_WOMAN:
                 {
                     splitString(string.Empty);
+                    npc.favourType = NPCControl.favourTypes.ADOPT; //SHE HANDS OVER THE ADOPTION PAPERS, THE PLAYER PICKS A CHILD WITH THEM
+                    npc.favourObject = 0;
+                    string papers = pbs.hudcontrol.doesPlayerHaveThis(HUDControl.UIObjectID.ADOPT, 0) ? END_SPEECH_DIALOG : HAND_OVER_OBJECT_TO_PLAYER;
                     if (talkPhase == 0)
                     {
-                        splitStringMaxLines(dt.adoptionWomanTextInit + END_SPEECH_DIALOG, 5);
+                        splitStringMaxLines(dt.adoptionWomanTextInit + papers, 5);
                     }
                     else if (talkPhase == 1)
                     {
-                        splitStringMaxLines(dt.adoptionWomanText + END_SPEECH_DIALOG, 5);
+                        splitStringMaxLines(dt.adoptionWomanText + papers, 5);
                     }
                     else
                     {
@@ -387,6 +390,7 @@ public class DialogControl : MonoBehaviour
                         naming = naming.Replace("*", pbs.adoptedChild.GetComponent<NPCControl>().characterName);
                         splitStringMaxLines(naming + END_SPEECH_DIALOG, 5);
                     }
+                    splitString(getNPCParting(npc));
                     break;
                 }
 			case NPCControl.characterType.ARTIST_TRAVELLER:
