@@ -398,6 +398,9 @@ public static class TownScene
         traders[1].characterID = NPCControl.characterType.ARTIST_TRAVELLER;
         traders[2].characterID = NPCControl.characterType.BOTANIST_TRAVELLER;
         traders[3].characterID = NPCControl.characterType.FLEA_MARKET_TRAVELLER;
+        // the town hall's desk (the mayor's chair 4 m behind it, where the player sits) and the previous mayors' portraits
+        pbs.townhallCurator.transform.position = new Vector3(182.5f, 0, 210);
+        FindScript<TownHallInteractionControl>().pictureCanvas.transform.position = new Vector3(174, 3, 216);
         foreach (GameObject interior in interiors)
             interior.SetActive(false);
         return pbs;
