@@ -14,12 +14,13 @@ using Xunit.Sdk;
 [TestCaseOrderer("TownsfolkTests+ByName", "Tests")]
 public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
 {
-    /// <summary>The tests play on in name order (a townsperson's death, in J9, is mourned in the talks after it).</summary>
+    /// <summary>The tests play on in job order (a townsperson's death, in J9, is mourned in the talks after it; J33
+    /// ends far out of town).</summary>
     public class ByName : ITestCaseOrderer
     {
         public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : ITestCase
         {
-            return testCases.OrderBy(t => t.TestMethod.Method.Name, StringComparer.Ordinal);
+            return testCases.OrderBy(t => int.Parse(t.TestMethod.Method.Name.Substring(1, t.TestMethod.Method.Name.IndexOf('_') - 1)));
         }
     }
 
@@ -83,6 +84,40 @@ public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
         return npc;
     }
 
+    /// <summary>Drags the map until a place is on screen (the finger moves the town, the camera the other way).</summary>
+    void DragMapTo(Vector3 place)
+    {
+        for (int drags = 0; !OnScreen(place); drags++)
+        {
+            Assert.True(drags < 40, "not on screen: " + place);
+            Vector3 away = place - (Camera.main.transform.position + new Vector3(0, 0, 30));
+            Vector3 finger = new Vector3(away.x, away.z, 0).normalized * 150;
+            Program.Step("drag " + (int)(512 + finger.x) + " " + (int)(400 + finger.y) + " " + (int)(512 - finger.x) + " " + (int)(400 - finger.y) + " 10");
+        }
+    }
+
+    /// <summary>Runs (double taps on walkable spots on screen) towards a place far off, until the map can be dragged to it.</summary>
+    void RunTowards(Vector3 place)
+    {
+        for (int runs = 0; Vector3.Distance(pbs.player.transform.position, place) > 40f; runs++)
+        {
+            Assert.True(runs < 40, "not reached: " + place);
+            Vector3 player = pbs.player.transform.position, towards = (place - player).normalized;
+            Vector3 spot = (from a in new[] { 0, 30, -30, 60, -60, 90, -90 } from d in new[] { 20f, 12f, 6f, 3f }
+                            select player + Quaternion.Euler(0, a, 0) * towards * d).First(p => pbs.pfc.getWalkable(p) && OnScreen(p));
+            Program.Step(Tap(Camera.main.WorldToScreenPoint(spot)));
+            Program.Step(Tap(Camera.main.WorldToScreenPoint(spot)));
+            Program.Step("seconds 2");
+            TownTests.CloseTutorial(pbs);
+        }
+    }
+
+    static string TapOn(GUITexture button)
+    {
+        Rect r = button.pixelInset;
+        return Tap(new Vector3(r.x + r.width / 2, r.y + r.height / 2, 0));
+    }
+
     /// <summary>Taps someone and walks up to them until the talk starts (closing a tutorial panel that opens on the way).</summary>
     void TalkTo(GameObject who)
     {
@@ -127,6 +162,19 @@ public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
     {
         Rect icon = Field<GUITexture[]>(pbs.hudcontrol, "uiIcons")[slot].pixelInset;
         return new Vector3(icon.x + icon.width / 2, icon.y + icon.height / 2, 0);
+    }
+
+    /// <summary>An item shown: on the tool tray, or else in the inventory, opened by its pull tab.</summary>
+    Vector3 ShowInventoryIcon(int slot)
+    {
+        TownTests.RunUntil(() => InventoryIcon(slot).y > 0, 60 * 10);	// the tool tray back on screen
+        if (InventoryIcon(slot).y > 100)	// not on the tool tray: the inventory opens
+        {
+            Rect tab = pbs.hudcontrol.uiPullTab.pixelInset;
+            Program.Step(Tap(new Vector3(tab.x + tab.width / 2, tab.y + tab.height / 2, 0)));
+            Program.Step("seconds 1");
+        }
+        return InventoryIcon(slot);
     }
 
     [Fact]
@@ -192,14 +240,7 @@ public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
     {
         NPCControl npc = Townsperson(n => true);
         int slot = pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.FRUITANDVEG, 0);
-        TownTests.RunUntil(() => InventoryIcon(slot).y > 0, 60 * 10);	// the tool tray back on screen
-        if (InventoryIcon(slot).y > 100)	// not on the tool tray: the inventory opens
-        {
-            Rect tab = pbs.hudcontrol.uiPullTab.pixelInset;
-            Program.Step(Tap(new Vector3(tab.x + tab.width / 2, tab.y + tab.height / 2, 0)));
-            Program.Step("seconds 1");
-        }
-        Vector3 from = InventoryIcon(slot), to = ScreenPoint(npc.gameObject);
+        Vector3 from = ShowInventoryIcon(slot), to = ScreenPoint(npc.gameObject);
         Program.Step("drag " + (int)from.x + " " + (int)from.y + " " + (int)to.x + " " + (int)to.y + " 5");
         Assert.True(world.Logged("VT: Drop food on NPC"));
         Assert.True(world.Logged("Swrve: event VT.FOOD.GIVEN"));
@@ -218,4 +259,146 @@ public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
         Assert.True(world.Logged("Swrve: event VT.POPULATION.DECREASE"));
         Assert.DoesNotContain(npc.gameObject, pbs.otherCharacters.Take(pbs.totalNPCs));
     }
+
+    [Fact]
+    public void J30_AdoptAChildWhoFollowsTakesCommandsAndSucceeds()
+    {
+        // the adoption woman in town with her children (on the third day, or when called from the town hall)
+        pbs.initAdoptionWoman(false);
+        DragMapTo(pbs.adoptionWoman.transform.position);
+        TalkTo(pbs.adoptionWoman);
+        TalkUntil(() => GUI.labelsThisFrame.Any(l => l.StartsWith("Welcome! I represent")));
+        TalkUntil(() => !pbs.speechDialogOn);
+
+        // her adoption papers, picked in the inventory, show her children; one is adopted
+        int papers = Array.IndexOf(Field<int[]>(pbs.hudcontrol, "uiIconID"), (int)HUDControl.UIObjectID.ADOPT);
+        Assert.True(papers >= 0);
+        Program.Step(Tap(ShowInventoryIcon(papers)));
+        TownTests.RunUntil(() => pbs.mayorAdoptionControl.childAdoptionScreenOn, 60 * 2);
+        GameObject child = pbs.adoptionChildren.First(c => c != null && c.activeSelf);
+        Program.Step("seconds 1");
+        Program.Step("tap 512 540");
+        Assert.True(pbs.childAdopted);
+        Assert.Same(child, pbs.adoptedChild);
+        Assert.False(pbs.hudcontrol.doesPlayerHaveThis(HUDControl.UIObjectID.ADOPT, 0));
+        Assert.False(pbs.adoptionWoman.activeSelf);
+
+        // the child follows the mayor about
+        for (int run = 0; run < 2; run++)
+        {
+            Vector3 ahead = Camera.main.WorldToScreenPoint(pbs.player.transform.position + new Vector3(0, 0, 20));
+            Program.Step(Tap(ahead));
+            Program.Step(Tap(ahead));
+            Program.Step("seconds 3");
+        }
+        TownTests.RunUntil(() => child.GetComponent<NPCControl>().currentBehaviour == NPCControl.behaviours.FOLLOWPLAYER
+            && Vector3.Distance(child.transform.position, pbs.player.transform.position) < 10f, 60 * 120);
+
+        // and takes a command: "Go and play"
+        TalkTo(child);
+        TalkUntil(() => !pbs.speechDialogOn);
+        Assert.Equal(NPCControl.childCommands.GO_PLAY, child.GetComponent<NPCControl>().currentChildCommand);
+
+        // 42 years on (a year every 8 hours) the mayor is 60 and retires: the successor menu, and the child is mayor
+        string childName = child.GetComponent<NPCControl>().characterName;
+        pbs.playerOPC.cg.bornTime -= 42 * 28800;
+        Program.Step("frames 1");
+        Assert.Equal(60f, pbs.playerOPC.cg.age);
+        pbs.pTimeOfDayMinutes = -1;	// the clock's next minute, when the mayor's age is looked at
+        TownTests.RunUntil(() => pbs.menuControl.getOpenMenu() == MenuControl.Menus.SUCCESSOR_MENU, 60 * 10);
+        Assert.True(world.Logged("Swrve: event VT.GENERATIONS.RETIRE"));
+        Program.Step("seconds 1");
+        Program.Step(TapOn(pbs.menuControl.adoptionConfirmButton));
+        TownTests.RunUntil(() => pbs.mayorAdoptionControl.successionAdoptionScreenOn, 60 * 5);
+        Program.Step("seconds 1");
+        Program.Step("tap 512 115");
+        Assert.False(pbs.mayorAdoptionControl.successionAdoptionScreenOn);
+        Assert.Equal(childName, pbs.hudcontrol.playerName.text);
+        Assert.False(pbs.childAdopted);
+    }
+
+    [Fact]
+    public void J23_TheTownHall_MrsMottersheadTheDeskAndThePreviousMayors()
+    {
+        // the lumber of four felled trees, taken to the town hall
+        for (int log = 0; log < pbs.tutorialControl.getTotalLumberNeeded(); log++)
+            pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.QUEST_OBJECTS, 5);
+        TownTests.CloseTutorial(pbs);
+        TownTests.TapOn(pbs, GameObject.Find("TownHall"));
+        TownTests.RunUntil(() => pbs.isInside && pbs.insideRoomID == PlayerBehaviourScript.ROOMIDS.TOWN_HALL && pbs.playerEntersHousePhase == 0, 60 * 60);
+        TownTests.TalkThrough(pbs);	// Mrs. Mottershead's welcome
+
+        // Mrs. Mottershead welcomes the mayor, then takes the lumber for a house deed
+        Assert.True(world.Logged("Mrs M dialog setup"));
+        TownTests.TalkThrough(pbs);
+        Assert.Equal(0, pbs.hudcontrol.getTotalLumber());
+        Assert.True(pbs.hudcontrol.doesPlayerHaveThis(HUDControl.UIObjectID.DEED, 0));
+
+        // tapped, she talks of the salary and the day's task
+        TalkTo(pbs.mrsMottershead.gameObject);
+        TalkUntil(() => !pbs.speechDialogOn);
+        Assert.True(world.Logged("Get daily salary dialog"));
+
+        // a tap behind the desk: the mayor walks round and sits down, and the town hall menu opens
+        Program.Step(Tap(Camera.main.WorldToScreenPoint(pbs.townhallCurator.transform.position + new Vector3(0, 0, 4))));
+        TownTests.RunUntil(() => pbs.menuControl.getOpenMenu() == MenuControl.Menus.TOWNHALL_MENU, 60 * 10);
+        Program.Step("seconds 1");
+
+        Program.Step("tap 850 600");
+        TownTests.RunUntil(() => !pbs.menuControl.isMenuOpen(), 60 * 5);
+
+        // the previous mayors' portraits
+        Program.Step("seconds 1");
+        Program.Step(Tap(ScreenPoint(pbs.townHallInteractionControl.pictureCanvas)));
+        TownTests.RunUntil(() => pbs.menuControl.getOpenMenu() == MenuControl.Menus.PREVIOUS_MAYORS_MENU, 60 * 5);
+        Program.Step("seconds 1");
+        Assert.Contains(GUI.labelsThisFrame, l => l.Contains(pbs.hudcontrol.playerName.text));
+        Program.Step("tap 850 600");
+        TownTests.RunUntil(() => !pbs.menuControl.isMenuOpen(), 60 * 5);
+        // a tap on the floor beside the desk stands the mayor up, another walks back towards the exit, and out
+        GameObject exit = GameObject.Find("Exit");
+        Program.Step(Tap(Camera.main.WorldToScreenPoint(pbs.player.transform.position + new Vector3(-6, 0, -3))));
+        Program.Step("seconds 2");
+        for (int steps = 0; !OnScreen(exit); steps++)
+        {
+            Assert.True(steps < 8, "the exit is not reached");
+            Program.Step(Tap(Camera.main.WorldToScreenPoint(pbs.player.transform.position + new Vector3(0, 0, -3))));
+            Program.Step("seconds 2");
+        }
+        Program.Step(Tap(ScreenPoint(exit)));
+        TownTests.RunUntil(() => !pbs.isInside && pbs.playerEntersHousePhase == 0, 60 * 30);
+    }
+
+    [Fact]
+    public void J33_AStoryQuestBoxHitWithATool()
+    {
+        // off to the first quest's boxes, the axe in hand (a tap on its icon in the tool tray)
+        QuestControl quest = pbs.qc;
+        Assert.Equal(0, quest.questNumber);
+        Assert.Equal(0, quest.questPhase);
+        Vector3 boxes = quest.boxes.transform.position;
+        RunTowards(boxes);
+        int axe = pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.TOOL, 15);
+        for (int taps = 0; !pbs.playerHasAxe; taps++)
+        {
+            Assert.True(taps < 5, "the axe is not taken in hand");
+            TownTests.CloseTutorial(pbs);
+            Program.Step(Tap(ShowInventoryIcon(axe)));
+        }
+
+        // the boxes hit (a double tap on them): "You found the ...!", and the quest goes on
+        DragMapTo(boxes);
+        for (int taps = 0; !pbs.axePending && !pbs.usingAxe; taps++)
+        {
+            Assert.True(taps < 5, "the axe is not swung");
+            Program.Step(Tap(Camera.main.WorldToScreenPoint(boxes)));
+            Program.Step(Tap(Camera.main.WorldToScreenPoint(boxes)));
+            Program.Step("frames 30");
+        }
+        TownTests.RunUntil(() => quest.questPhase > 0, 60 * 30);
+        Assert.False(quest.boxes.activeSelf);
+        Program.Step("frames 2");
+        Assert.Contains(GUI.labelsThisFrame, l => l.StartsWith("You found the"));
+    }
 }
+
