@@ -182,7 +182,7 @@ public class BugTests : IClassFixture<BugTown>
     {
         // in the town hall, Mrs. Mottershead (tapped after her welcome) offers the day's task
         HoldNet(pbs, false);
-        Program.Step("tapon TownHall");
+        TownTests.TapOn(pbs, GameObject.Find("TownHall"));
         TownTests.RunUntil(() => pbs.isInside && pbs.insideRoomID == PlayerBehaviourScript.ROOMIDS.TOWN_HALL && pbs.playerEntersHousePhase == 0, 60 * 60);
         TownTests.TalkThrough(pbs);
         Program.Step("tapon Mrs Mottershead");

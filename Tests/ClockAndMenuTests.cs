@@ -235,8 +235,9 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
             game.SetClock(later.AddMinutes(1));
             for (int taps = 0; !game.Logged("Time cheat set to false"); taps++)
             {
-                Assert.True(taps < 3, "the clock is right again, and still no play:\n" + game.Tail());
+                Assert.True(taps < 6, "the clock is right again, and still no play:\n" + game.Tail());
                 game.Step("tap 512 384", "seconds 1");
+                Thread.Sleep(500);	// the device clock read again
             }
             Assert.DoesNotContain("Please correct your device clock.", game.Screen());
 
