@@ -391,6 +391,7 @@ public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
         for (int taps = 0; !pbs.axePending && !pbs.usingAxe; taps++)
         {
             Assert.True(taps < 5, "the axe is not swung");
+            TownTests.CloseTutorial(pbs);	// the axe's tutorial panel, when it opens, takes the taps
             Program.Step(Tap(Camera.main.WorldToScreenPoint(boxes)));
             Program.Step(Tap(Camera.main.WorldToScreenPoint(boxes)));
             Program.Step("frames 30");
