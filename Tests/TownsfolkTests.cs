@@ -323,9 +323,16 @@ public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
         // the lumber of four felled trees, taken to the town hall
         for (int log = 0; log < pbs.tutorialControl.getTotalLumberNeeded(); log++)
             pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.QUEST_OBJECTS, 5);
-        TownTests.CloseTutorial(pbs);
-        TownTests.TapOn(pbs, GameObject.Find("TownHall"));
-        TownTests.RunUntil(() => pbs.isInside && pbs.insideRoomID == PlayerBehaviourScript.ROOMIDS.TOWN_HALL && pbs.playerEntersHousePhase == 0, 60 * 60);
+        Func<bool> inside = () => pbs.isInside && pbs.insideRoomID == PlayerBehaviourScript.ROOMIDS.TOWN_HALL && pbs.playerEntersHousePhase == 0;
+        for (int taps = 0; !inside(); taps++)	// a tutorial panel that opens on the way holds the walk: closed, the door tapped again
+        {
+            Assert.True(taps < 3, "the town hall is not entered");
+            TownTests.CloseTutorial(pbs);
+            if (pbs.playerEntersHousePhase == 0)
+                TownTests.TapOn(pbs, GameObject.Find("TownHall"));
+            for (int frame = 0; frame < 60 * 30 && !inside(); frame++)
+                EngineLoop.Step();
+        }
         TownTests.TalkThrough(pbs);	// Mrs. Mottershead's welcome
 
         // Mrs. Mottershead welcomes the mayor, then takes the lumber for a house deed
