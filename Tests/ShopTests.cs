@@ -85,8 +85,14 @@ public class ShopTests : IClassFixture<ShopTests.Town>
         var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
         var ids = (int[])typeof(HUDControl).GetField("uiIconID", flags).GetValue(pbs.hudcontrol);
         var icons = (GUITexture[])typeof(HUDControl).GetField("uiIcons", flags).GetValue(pbs.hudcontrol);
-        Rect icon = icons[Enumerable.Range(0, ids.Length).First(i => ids[i] == (int)id && pbs.hudcontrol.uiIconTypeID[i] == type)].pixelInset;
-        return FormattableString.Invariant($"{icon.x + icon.width / 2:0} {icon.y + icon.height / 2:0}");
+        return CentreOf(icons[Enumerable.Range(0, ids.Length).First(i => ids[i] == (int)id && pbs.hudcontrol.uiIconTypeID[i] == type)]);
+    }
+
+    /// <summary>The screen point of a GUI texture's centre: "X Y".</summary>
+    static string CentreOf(GUITexture texture)
+    {
+        Rect rect = texture.pixelInset;
+        return FormattableString.Invariant($"{rect.x + rect.width / 2:0} {rect.y + rect.height / 2:0}");
     }
 
     /// <summary>Drags an item of the HUD's bar to the side panel (selling or donating).</summary>
@@ -169,6 +175,44 @@ public class ShopTests : IClassFixture<ShopTests.Town>
         Assert.True(world.Logged("Swrve: event VT.ECONOMY.BUY_TOOL {itemId=Silver Axe}"));
         Program.Step(CloseStore);
         Program.Step("seconds 2");
+        Leave();
+    }
+
+    [Fact]
+    public void J18_AtTheClothesStoreVictorSellsAndTheMayorTriesClothesOn()
+    {
+        pbs.hudcontrol.addToCoins(5000);	// as the mayor's salary pays
+        TownFeatureUI store = pbs.townFeatureUI;
+        CharacterGeneration hudBody = pbs.hudcontrol.playerBodyHUD;
+
+        // Victor welcomes the mayor, and his clothes store opens
+        Enter("Clothes Store");
+        Talk();
+        Assert.True(store.clothesStoreOn && store.townStoreUIOn);
+
+        // an item is tried on (Try): the mayor's figure in the HUD wears it
+        if (!store.tryButton.gameObject.activeSelf)	// a mayoress tries on from the second box
+        {
+            Program.Step("tap " + CentreOf(store.categoryBox[1]));
+            Program.Step("seconds 0.5");
+        }
+        int[] worn = { hudBody.randomTop, hudBody.randomBottom, hudBody.randomSuit };
+        Program.Step("tap " + CentreOf(store.tryButton));
+        Program.Step("frames 2");
+        Assert.True(world.Logged("TRY THIS!!"));
+        Assert.NotEqual(worn, new[] { hudBody.randomTop, hudBody.randomBottom, hudBody.randomSuit });
+
+        // and bought
+        int coins = pbs.hudcontrol.coins;
+        Program.Step(TapItem);
+        Program.Step("seconds 0.5");
+        Assert.Contains("Buy the ", Screen());
+        Program.Step(Confirm);
+        Program.Step("seconds 0.5");
+        Assert.True(pbs.hudcontrol.coins < coins);
+        Assert.True(world.Logged("Swrve: event VT.ECONOMY.BUY_CLOTHING"));
+        Program.Step(CloseStore);
+        Program.Step("seconds 1");
         Leave();
     }
 
