@@ -177,6 +177,46 @@ public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
         return InventoryIcon(slot);
     }
 
+    /// <summary>A tap on the town hall walks the mayor in (tapped again if a panel or a talk on the way stopped the walk).</summary>
+    void EnterTheTownHall()
+    {
+        Func<bool> inside = () => pbs.isInside && pbs.insideRoomID == PlayerBehaviourScript.ROOMIDS.TOWN_HALL && pbs.playerEntersHousePhase == 0;
+        for (int tries = 0; !inside(); tries++)
+        {
+            Assert.True(tries < 3, "the town hall is not entered");
+            TownTests.CloseTutorial(pbs);
+            if (pbs.speechDialogOn)
+                TownTests.TalkThrough(pbs);
+            TownTests.TapOn(pbs, GameObject.Find("TownHall"));
+            for (int frame = 0; frame < 60 * 40 && !inside(); frame++)
+                EngineLoop.Step();
+        }
+    }
+
+    /// <summary>A tap behind the town hall desk: the mayor walks round and sits down, and the town hall menu opens.</summary>
+    void SitAtTheDesk()
+    {
+        Program.Step(Tap(Camera.main.WorldToScreenPoint(pbs.townhallCurator.transform.position + new Vector3(0, 0, 4))));
+        TownTests.RunUntil(() => pbs.menuControl.getOpenMenu() == MenuControl.Menus.TOWNHALL_MENU, 60 * 10);
+        Program.Step("seconds 1");
+    }
+
+    /// <summary>A tap on the floor beside the desk stands the mayor up, another walks back towards the exit, and out.</summary>
+    void LeaveTheTownHallDesk()
+    {
+        GameObject exit = GameObject.Find("Exit");
+        Program.Step(Tap(Camera.main.WorldToScreenPoint(pbs.player.transform.position + new Vector3(-6, 0, -3))));
+        Program.Step("seconds 2");
+        for (int steps = 0; !OnScreen(exit); steps++)
+        {
+            Assert.True(steps < 8, "the exit is not reached");
+            Program.Step(Tap(Camera.main.WorldToScreenPoint(pbs.player.transform.position + new Vector3(0, 0, -3))));
+            Program.Step("seconds 2");
+        }
+        Program.Step(Tap(ScreenPoint(exit)));
+        TownTests.RunUntil(() => !pbs.isInside && pbs.playerEntersHousePhase == 0, 60 * 30);
+    }
+
     [Fact]
     public void J7_TalkToATownspersonAndTakeAFavour()
     {
@@ -315,6 +355,30 @@ public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
         Assert.False(pbs.mayorAdoptionControl.successionAdoptionScreenOn);
         Assert.Equal(childName, pbs.hudcontrol.playerName.text);
         Assert.False(pbs.childAdopted);
+
+        // once: too few coins. At the town hall desk the new mayor asks for the adoption woman, and the 200 coins are refused
+        pbs.hudcontrol.spendCoins(Math.Max(0, pbs.hudcontrol.coins - 150));
+        int coins = pbs.hudcontrol.coins;
+        EnterTheTownHall();
+        TownTests.TalkThrough(pbs);
+        SitAtTheDesk();
+        Program.Step(TapOn(pbs.menuControl.townHallAdoptionButton));
+        TownTests.RunUntil(() => pbs.menuControl.getOpenMenu() == MenuControl.Menus.ADOPTION_WOMAN_MENU, 60 * 5);
+        Program.Step("seconds 1");
+        Program.Step(TapOn(pbs.menuControl.adoptionConfirmButton));
+        Assert.Equal(pbs.dialogControl.dt.cantAffordItem, pbs.hudcontrol.actiontext.text);
+        Assert.Equal(coins, pbs.hudcontrol.coins);
+        Assert.False(pbs.adoptionWomanCalled);
+        Program.Step(TapOn(pbs.menuControl.adoptionCancelButton));
+        for (int taps = 0; pbs.menuControl.isMenuOpen() || pbs.hudcontrol.menuActivated >= 0 || pbs.hudcontrol.isMessageOn(); taps++)
+        {
+            Assert.True(taps < 8, "a menu stays open");	// the town hall menu again, and the coins menu once the message is over
+            Program.Step("seconds 1");
+            if (pbs.menuControl.isMenuOpen())
+                Program.Step("tap 850 600");
+            Program.Step("seconds 1");
+        }
+        LeaveTheTownHallDesk();
     }
 
     [Fact]
@@ -323,9 +387,7 @@ public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
         // the lumber of four felled trees, taken to the town hall
         for (int log = 0; log < pbs.tutorialControl.getTotalLumberNeeded(); log++)
             pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.QUEST_OBJECTS, 5);
-        TownTests.CloseTutorial(pbs);
-        TownTests.TapOn(pbs, GameObject.Find("TownHall"));
-        TownTests.RunUntil(() => pbs.isInside && pbs.insideRoomID == PlayerBehaviourScript.ROOMIDS.TOWN_HALL && pbs.playerEntersHousePhase == 0, 60 * 60);
+        EnterTheTownHall();
         TownTests.TalkThrough(pbs);	// Mrs. Mottershead's welcome
 
         // Mrs. Mottershead welcomes the mayor, then takes the lumber for a house deed
@@ -340,10 +402,7 @@ public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
         Assert.True(world.Logged("Get daily salary dialog"));
 
         // a tap behind the desk: the mayor walks round and sits down, and the town hall menu opens
-        Program.Step(Tap(Camera.main.WorldToScreenPoint(pbs.townhallCurator.transform.position + new Vector3(0, 0, 4))));
-        TownTests.RunUntil(() => pbs.menuControl.getOpenMenu() == MenuControl.Menus.TOWNHALL_MENU, 60 * 10);
-        Program.Step("seconds 1");
-
+        SitAtTheDesk();
         Program.Step("tap 850 600");
         TownTests.RunUntil(() => !pbs.menuControl.isMenuOpen(), 60 * 5);
 
@@ -355,18 +414,7 @@ public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
         Assert.Contains(GUI.labelsThisFrame, l => l.Contains(pbs.hudcontrol.playerName.text));
         Program.Step("tap 850 600");
         TownTests.RunUntil(() => !pbs.menuControl.isMenuOpen(), 60 * 5);
-        // a tap on the floor beside the desk stands the mayor up, another walks back towards the exit, and out
-        GameObject exit = GameObject.Find("Exit");
-        Program.Step(Tap(Camera.main.WorldToScreenPoint(pbs.player.transform.position + new Vector3(-6, 0, -3))));
-        Program.Step("seconds 2");
-        for (int steps = 0; !OnScreen(exit); steps++)
-        {
-            Assert.True(steps < 8, "the exit is not reached");
-            Program.Step(Tap(Camera.main.WorldToScreenPoint(pbs.player.transform.position + new Vector3(0, 0, -3))));
-            Program.Step("seconds 2");
-        }
-        Program.Step(Tap(ScreenPoint(exit)));
-        TownTests.RunUntil(() => !pbs.isInside && pbs.playerEntersHousePhase == 0, 60 * 30);
+        LeaveTheTownHallDesk();
     }
 
     [Fact]
@@ -391,6 +439,7 @@ public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
         for (int taps = 0; !pbs.axePending && !pbs.usingAxe; taps++)
         {
             Assert.True(taps < 5, "the axe is not swung");
+            TownTests.CloseTutorial(pbs);
             Program.Step(Tap(Camera.main.WorldToScreenPoint(boxes)));
             Program.Step(Tap(Camera.main.WorldToScreenPoint(boxes)));
             Program.Step("frames 30");
