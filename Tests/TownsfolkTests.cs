@@ -279,9 +279,6 @@ public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
     public void J9_FeedATownspersonAndStarvation()
     {
         NPCControl npc = Townsperson(n => true);
-        Vector3 at = ScreenPoint(npc.gameObject);
-        if (at.y < 480)	// the open inventory covers the lower screen, and food dropped there stays in it: the map dragged up
-            Program.Step("drag " + (int)at.x + " " + (int)at.y + " " + (int)at.x + " 540 10");
         int slot = pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.FRUITANDVEG, 0);
         Vector3 from = ShowInventoryIcon(slot), to = ScreenPoint(npc.gameObject);
         Program.Step("drag " + (int)from.x + " " + (int)from.y + " " + (int)to.x + " " + (int)to.y + " 5");
