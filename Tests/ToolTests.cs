@@ -4,29 +4,20 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One town for the tool jobs: a new player free to walk, with its own server stand-in and save folder.</summary>
-public class ToolTown : IDisposable
-{
-    public readonly TestWorld World = new TestWorld();
-    public PlayerBehaviourScript Pbs = TownTests.StartPlaying();
-
-    public void Dispose() { World.Dispose(); }
-}
-
 /// <summary>
 /// The tools and the land (J11-J16) in one town, through the start's own input lines: taps on the ground and on the
 /// tool tray, a double tap to swing a tool. What a new player finds only after long play (a tool, a seed, a rock or a
 /// tree beside them) comes from the game's own methods that give it in play.
 /// </summary>
-public class ToolTests : IClassFixture<ToolTown>
+public class ToolTests : IClassFixture<PlayingTown>
 {
     const HUDControl.UIObjectID TOOL = HUDControl.UIObjectID.TOOL;
     const int SHOVEL = 3, MACHETE = 6, PICKAXE = 9, WATERINGCAN = 12, AXE = 15;
 
-    readonly ToolTown town;
+    readonly PlayingTown town;
     PlayerBehaviourScript pbs { get { return town.Pbs; } }
 
-    public ToolTests(ToolTown town) { this.town = town; }
+    public ToolTests(PlayingTown town) { this.town = town; }
 
     static T Field<T>(object o, string name)
     {

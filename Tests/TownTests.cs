@@ -203,3 +203,12 @@ public class TownTests : IDisposable
         Assert.True(world.Logged("Swrve: receipt not valid"));
     }
 }
+
+/// <summary>One town for a class of jobs: a new player free to walk, with its own server stand-in and save folder.</summary>
+public class PlayingTown : IDisposable
+{
+    public readonly TestWorld World = new TestWorld();
+    public PlayerBehaviourScript Pbs = TownTests.StartPlaying();
+
+    public void Dispose() { World.Dispose(); }
+}

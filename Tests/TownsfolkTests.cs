@@ -12,7 +12,7 @@ using Xunit.Sdk;
 /// quests, played in one town through the start's input lines.
 /// </summary>
 [TestCaseOrderer("TownsfolkTests+ByName", "Tests")]
-public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
+public class TownsfolkTests : IClassFixture<PlayingTown>
 {
     /// <summary>The tests play on in job order (a townsperson's death, in J9, is mourned in the talks after it; J33
     /// ends far out of town).</summary>
@@ -24,19 +24,10 @@ public class TownsfolkTests : IClassFixture<TownsfolkTests.Town>
         }
     }
 
-    /// <summary>One new player's town, free to walk, for all the tests of the class.</summary>
-    public class Town : IDisposable
-    {
-        public readonly TestWorld World = new TestWorld();
-        public readonly PlayerBehaviourScript Pbs = TownTests.StartPlaying();
-
-        public void Dispose() { World.Dispose(); }
-    }
-
     readonly TestWorld world;
     readonly PlayerBehaviourScript pbs;
 
-    public TownsfolkTests(Town town)
+    public TownsfolkTests(PlayingTown town)
     {
         world = town.World;
         pbs = town.Pbs;

@@ -8,22 +8,13 @@ using Xunit;
 /// inventory and the storage chest (J17), decorating the house (J31). The jobs share one town (a second start goes on
 /// in it): each begins with the mayor outside and free to walk.
 /// </summary>
-public class WalkAndHouseTests : IClassFixture<WalkAndHouseTests.Town>
+public class WalkAndHouseTests : IClassFixture<PlayingTown>
 {
-    /// <summary>A new mayor in town, the tour over.</summary>
-    public class Town : IDisposable
-    {
-        public readonly TestWorld World = new TestWorld();
-        public PlayerBehaviourScript Pbs = TownTests.StartPlaying();
-
-        public void Dispose() { World.Dispose(); }
-    }
-
-    readonly Town town;
+    readonly PlayingTown town;
     readonly TestWorld world;
     PlayerBehaviourScript pbs;
 
-    public WalkAndHouseTests(Town town)
+    public WalkAndHouseTests(PlayingTown town)
     {
         this.town = town;
         world = town.World;
