@@ -57,7 +57,8 @@ public class TownsfolkTests : IClassFixture<PlayingTown>
 
     /// <summary>
     /// A townsperson that suits, the nearest out of doors (one at home comes out, as when its time at home is up: at
-    /// night they stay in for minutes), on screen (one far off is called over, as the town's gatherings call them).
+    /// night they stay in for minutes), on screen (one far off is called over, as the town's gatherings call them, which
+    /// give them five minutes).
     /// </summary>
     NPCControl Townsperson(Func<NPCControl, bool> suits)
     {
@@ -71,7 +72,7 @@ public class TownsfolkTests : IClassFixture<PlayingTown>
         if (!OnScreen(npc.gameObject) || Vector3.Distance(npc.transform.position, pbs.player.transform.position) > 30f)
             npc.gotoTownSquare(new[] { 0, 45, -45, 90, -90, 135, -135 }.Select(a => pbs.player.transform.position + Quaternion.Euler(0, a, 0) * new Vector3(0, 0, 8))
                 .First(p => pbs.pfc.getWalkableLarge(p, 6f) && OnScreen(p)));
-        TownTests.RunUntil(() => OnScreen(npc.gameObject) && npc.currentBehaviour != NPCControl.behaviours.TOWN_SQUARE_EVENT, 60 * 90);
+        TownTests.RunUntil(() => OnScreen(npc.gameObject) && npc.currentBehaviour != NPCControl.behaviours.TOWN_SQUARE_EVENT, 60 * 300);	// a cranky one walks at half pace: from across the town, over two minutes
         return npc;
     }
 
@@ -158,8 +159,9 @@ public class TownsfolkTests : IClassFixture<PlayingTown>
     /// <summary>An item shown: on the tool tray, or else in the inventory, opened by its pull tab.</summary>
     Vector3 ShowInventoryIcon(int slot)
     {
-        TownTests.RunUntil(() => InventoryIcon(slot).y > 0, 60 * 10);	// the tool tray back on screen
-        if (InventoryIcon(slot).y > 100)	// not on the tool tray: the inventory opens
+        Program.Step("frames 1");	// a new icon is laid out
+        TownTests.RunUntil(() => Field<float>(pbs.hudcontrol, "uiSlideOff") == 0, 60 * 10);	// the tool tray back on screen (sliding in, its icons take no touch)
+        if ((Field<int[]>(pbs.hudcontrol, "uiIconsGridPos")[slot] < 30) != pbs.hudcontrol.UIOpen)	// not on the tool tray: the inventory opens (open, it covers the lower screen: closed for one on the tray)
         {
             Rect tab = pbs.hudcontrol.uiPullTab.pixelInset;
             Program.Step(Tap(new Vector3(tab.x + tab.width / 2, tab.y + tab.height / 2, 0)));
@@ -238,8 +240,8 @@ public class TownsfolkTests : IClassFixture<PlayingTown>
         TalkTo(npc.gameObject);
         TalkUntil(() => !pbs.speechDialogOn);
 
-        // a parcel to take to someone else comes from the townsperson; a thing they asked for is found (into the inventory)
-        NPCControl to = npc.taskNPC ?? npc;
+        // a parcel to take to someone else (who is called over) comes from the townsperson; a thing they asked for is found (into the inventory)
+        NPCControl to = npc.taskNPC == null ? npc : Townsperson(n => n == npc.taskNPC);
         HUDControl.UIObjectID item = (HUDControl.UIObjectID)(to == npc ? npc.favourType : to.taskType);
         int type = to == npc ? npc.favourObject : to.taskObject;
         int slot = to == npc ? pbs.hudcontrol.addObjectToInventory(item, type) : pbs.hudcontrol.getIsFedexObject(to, (int)item, type);
