@@ -118,7 +118,9 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
             var process = new Process { StartInfo = new ProcessStartInfo("faketime", "-f +0 env -u FAKETIME dotnet " +
                 program.Assembly.Location + " " + arguments) { RedirectStandardInput = true, RedirectStandardOutput = true } };
             process.StartInfo.Environment["FAKETIME_TIMESTAMP_FILE"] = clock;
-            process.StartInfo.Environment["FAKETIME_CACHE_DURATION"] = "1";
+            // faketime reads the clock file again once the whole seconds since its last read pass the duration: 0 keeps
+            // it within a second, inside SetClock's wait (with 1 it took up to 2 s, and the clock moved at a random frame)
+            process.StartInfo.Environment["FAKETIME_CACHE_DURATION"] = "0";
             process.StartInfo.Environment["VT_SOCIALAPI_SERVER"] = "http://127.0.0.1:" + port;
             process.StartInfo.Environment["VT_SAVE_DIR"] = folder;
             process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (output) output.Add(e.Data); };
@@ -228,9 +230,12 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
             Assert.True(game.Logged("VT: INIT RANDOM PICKUPS"));
             Assert.True(game.Logged("Swrve: user update {population="));
 
-            // the device clock 20 hours on: play stops until it is right again and a tap checks it
+            // the device clock 20 hours on: play stops until it is right again and a tap checks it (first the town fades in
+            // and the panel that brings opens: one still on its way when the clock moves replaces the clock's panel later)
+            PlayUntil(game, "VT: Sound init");
+            game.Step("seconds 2");
             game.SetClock(later.AddHours(20), later);
-            game.Step("seconds 2", "tap 512 384", "seconds 1");
+            game.Step("tap 512 384", "seconds 1");
             Assert.Contains("Please correct your device clock.", game.Screen());
             game.SetClock(later.AddMinutes(1));
             for (int taps = 0; !game.Logged("Time cheat set to false"); taps++)
