@@ -27,9 +27,10 @@ public class ShopTests : IClassFixture<ShopTests.Town>
         public void Dispose() { World.Dispose(); }
     }
 
-    // the taps: the store's carousel item and its close button, a popup's Confirm, a menu's exit; the side panel (selling,
-    // donating): where an icon is dropped, its Sell and Donate, a buy-back box and its Buy, its close button
-    const string TapItem = "tap 512 312", CloseStore = "tap 805 633", Confirm = "tap 352 242", ExitMenu = "tap 850 620";
+    // the taps: the store's carousel item and its close button (the tent's store stands lower), a popup's Confirm, a menu's
+    // exit; the side panel (selling, donating): where an icon is dropped, its Sell and Donate, a buy-back box and its Buy,
+    // its close button
+    const string TapItem = "tap 512 312", CloseStore = "tap 805 633", CloseTentStore = "tap 805 554", Confirm = "tap 352 242", ExitMenu = "tap 850 620";
     const string Sell = "tap 860 300", Donate = "tap 860 246", BuyBackBox = "tap 860 160", BuyBack = "tap 860 355", ClosePanel = "tap 960 530";
 
     readonly Town town;
@@ -100,6 +101,18 @@ public class ShopTests : IClassFixture<ShopTests.Town>
     {
         Program.Step("drag " + IconOf(id, type) + " 860 400 20");
         Program.Step("seconds 0.5");
+    }
+
+    /// <summary>Taps the carousel's item and confirms the popup; returns the coins it cost.</summary>
+    int Buy()
+    {
+        int coins = pbs.hudcontrol.coins;
+        Program.Step(TapItem);
+        Program.Step("seconds 0.5");
+        Assert.Contains("Buy the ", Screen());
+        Program.Step(Confirm);
+        Program.Step("seconds 0.5");
+        return coins - pbs.hudcontrol.coins;
     }
 
     string Screen()
@@ -179,7 +192,7 @@ public class ShopTests : IClassFixture<ShopTests.Town>
     }
 
     [Fact]
-    public void J18_AtTheClothesStoreVictorSellsAndTheMayorTriesClothesOn()
+    public void J18_AtTheClothesStoreVictorSellsAndTheMayorTriesClothesOnAndATravellerSellsInHisTent()
     {
         pbs.hudcontrol.addToCoins(5000);	// as the mayor's salary pays
         TownFeatureUI store = pbs.townFeatureUI;
@@ -203,15 +216,25 @@ public class ShopTests : IClassFixture<ShopTests.Town>
         Assert.NotEqual(worn, new[] { hudBody.randomTop, hudBody.randomBottom, hudBody.randomSuit });
 
         // and bought
-        int coins = pbs.hudcontrol.coins;
-        Program.Step(TapItem);
-        Program.Step("seconds 0.5");
-        Assert.Contains("Buy the ", Screen());
-        Program.Step(Confirm);
-        Program.Step("seconds 0.5");
-        Assert.True(pbs.hudcontrol.coins < coins);
+        Assert.True(Buy() > 0);
         Assert.True(world.Logged("Swrve: event VT.ECONOMY.BUY_CLOTHING"));
         Program.Step(CloseStore);
+        Program.Step("seconds 1");
+        Leave();
+
+        // a traveller pitches his tent (the debug menu's knob, until the flea market's comes); he talks, his store opens,
+        // and a piece of furniture is bought: the tap on it is not one on him, so he does not talk again
+        do
+            pbs.testForNewTraveller(true);
+        while (pbs.tentControl.currentTrader != 3);
+        Enter("Tent Door");
+        Talk();
+        Assert.True(store.townStoreUIOn);
+        Assert.True(Buy() > 0);
+        Assert.False(pbs.speechDialogOn);
+        string bought = world.Log.Last(line => line.StartsWith("Swrve: event VT.ECONOMY.BUY_FURNITURE"));
+        Assert.True(pbs.hudcontrol.doesPlayerHaveThis(HUDControl.UIObjectID.FURNITURE, int.Parse(bought.Split('=', '}')[1])));
+        Program.Step(CloseTentStore);
         Program.Step("seconds 1");
         Leave();
     }

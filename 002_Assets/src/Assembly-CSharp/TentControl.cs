@@ -33,7 +33,7 @@ public class TentControl : MonoBehaviour {
 		
 		pbs.dialogSpeechControl.testDialogNeeded(20);
 		
-		if(pbs.testTapOnObject(tentCharacter.transform.position, 5)!=-1 && Input.GetMouseButtonUp(0) && !pbs.hudcontrol.hudIsActive|| talkPhase==0){
+		if(pbs.testTapOnObject(tentCharacter.transform.position, 5)!=-1 && Input.GetMouseButtonUp(0) && !pbs.hudcontrol.hudIsActive && !pbs.hudcontrol.uiIsActive2()|| talkPhase==0){
 			tentCharacter.initTalkToPlayer(talkPhase);
 			pbs.interiorSpeechTarget=tentCharacter.gameObject.transform.position;
 			pbs.npcTarget=tentCharacter.gameObject;
