@@ -129,6 +129,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 		if (PlayerPrefs.GetString("Adopted") != null) {
 			adoptedChild = (GameObject)Instantiate(NPC);
 			adoptedChild.SetActive(true);
+			adoptedChild.transform.position = player.transform.position;	// the child comes out with the mayor
 			NPCControl child = adoptedChild.GetComponent<NPCControl>();
 			child.loadAdoptedChild();
 			child.initAdoptedChild(false);
