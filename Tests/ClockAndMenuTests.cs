@@ -210,7 +210,7 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
         for (int seconds = 0; !game.Logged(text) && !game.Screen().Contains(text); seconds += 5)
         {
             Assert.True(seconds < 60, "not seen: " + text + ":\n" + game.Tail());
-            game.Step("seconds 5");
+            game.Step("seconds 5", game.Screen().Contains("Good Luck!") ? "tap 512 133" : "frames 1");	// a lottery's panel may come first
         }
     }
 
@@ -311,6 +311,11 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
         // the bug net picked up: its tutorial pays 500 coins and opens the next panel
         int coins = pbs.hudcontrol.coins;
         pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.TOOL, 0);
+        for (int seconds = 0; pbs.hudcontrol.coins == coins; seconds++)
+        {
+            Assert.True(seconds < 20, "the bug net's tutorial did not pay");
+            TownTests.CloseTutorial(pbs);	// the lottery's reminder may come first
+        }
         TownTests.RunUntil(() => pbs.menuControl.getOpenMenu() == MenuControl.Menus.TUTORIAL_MENU, 60 * 20);
         Assert.Equal(coins + 500, pbs.hudcontrol.coins);
         Assert.True(pbs.tutorialControl.getTutorialPointCompleted(TutorialControl.BUG_NET_TUTORIAL));

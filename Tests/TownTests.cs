@@ -107,6 +107,8 @@ public class TownTests : IDisposable
     {
         for (int drag = 0; ; drag++)
         {
+            if (pbs.menuControl.isMenuOpen())
+                CloseTutorial(pbs);	// a panel (the lottery's hourly reminder) holds the map
             Vector3 point = pbs.maincamera.WorldToScreenPoint(target.transform.position);
             if (point.z > 0 && point.x > 150 && point.x < Screen.width - 150 && point.y > 130 && point.y < Screen.height - 100)
             {
