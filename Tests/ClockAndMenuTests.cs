@@ -210,7 +210,8 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
         for (int seconds = 0; !game.Logged(text) && !game.Screen().Contains(text); seconds += 5)
         {
             Assert.True(seconds < 60, "not seen: " + text + ":\n" + game.Tail());
-            game.Step("seconds 5", game.Screen().Contains("Good Luck!") ? "tap 512 133" : "frames 1");	// a lottery's panel may come first
+            string screen = game.Screen();
+            game.Step("seconds 5", screen.Contains("Good Luck!") || screen.Contains("Found A Tool!") ? "tap 512 133" : "frames 1");	// a lottery's or the tools' panel may come first
         }
     }
 
