@@ -277,8 +277,8 @@ public class TownsfolkTests : IClassFixture<PlayingTown>
         Program.Step("drag " + (int)from.x + " " + (int)from.y + " " + (int)to.x + " " + (int)to.y + " 5");
         Assert.True(world.Logged("VT: Drop food on NPC"));
         Assert.True(world.Logged("Swrve: event VT.FOOD.GIVEN"));
+        npc = pbs.otherCharacters.Take(pbs.totalNPCs).Select(o => o.GetComponent<NPCControl>()).Single(n => n.forceFedToday == 1);	// the first within reach of the drop eats (one called over by J8 may stand by)
         Assert.Equal(NPCControl.behaviours.EATING, npc.currentBehaviour);
-        Assert.Equal(1, npc.forceFedToday);
         Assert.False(pbs.hudcontrol.doesPlayerHaveThis(HUDControl.UIObjectID.FRUITANDVEG, 0));
 
         // with a fourth in town (fewer never starve), one left day after day with nothing to eat starves and is gone
