@@ -207,11 +207,15 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
     /// <summary>Plays until the text is logged or on screen; fails after a minute of play.</summary>
     internal static void PlayUntil(StartAt game, string text)
     {
-        for (int seconds = 0; !game.Logged(text) && !game.Screen().Contains(text); seconds += 5)
+        for (int seconds = 0; ; seconds += 5)
         {
-            Assert.True(seconds < 60, "not seen: " + text + ":\n" + game.Tail());
             string screen = game.Screen();
-            game.Step("seconds 5", screen.Contains("Good Luck!") || screen.Contains("Found A Tool!") ? "tap 512 133" : "frames 1");	// a lottery's or the tools' panel may come first
+            if (game.Logged(text) || screen.Contains(text))
+                return;
+            Assert.True(seconds < 60, "not seen: " + text + ":\n" + game.Tail());
+            game.Step("seconds 5");
+            if (screen.Contains("Good Luck!") || screen.Contains("Found A Tool!"))	// a lottery's or the tools' panel may come first
+                game.Step("tap 512 133");
         }
     }
 
@@ -312,10 +316,13 @@ public class ClockAndMenuTests : IClassFixture<ClockAndMenuTests.NewMayorsTown>,
         // the bug net picked up: its tutorial pays 500 coins and opens the next panel
         int coins = pbs.hudcontrol.coins;
         pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.TOOL, 0);
-        for (int seconds = 0; pbs.hudcontrol.coins == coins; seconds++)
+        for (int frames = 0; pbs.hudcontrol.coins == coins; frames++)
         {
-            Assert.True(seconds < 20, "the bug net's tutorial did not pay");
-            TownTests.CloseTutorial(pbs);	// the lottery's reminder may come first
+            Assert.True(frames < 60 * 20, "the bug net's tutorial did not pay");
+            if (pbs.menuControl.isMenuOpen())
+                TownTests.CloseTutorial(pbs);	// the lottery's reminder may come first (the net's tutorial waits behind it)
+            else
+                EngineLoop.Step();
         }
         TownTests.RunUntil(() => pbs.menuControl.getOpenMenu() == MenuControl.Menus.TUTORIAL_MENU, 60 * 20);
         Assert.Equal(coins + 500, pbs.hudcontrol.coins);

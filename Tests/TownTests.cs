@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -123,9 +124,14 @@ public class TownTests : IDisposable
         }
     }
 
+    internal static IEnumerable<NPCControl> Townsfolk(PlayerBehaviourScript pbs)
+    {
+        return pbs.otherCharacters.Take(pbs.totalNPCs).Select(npc => npc.GetComponent<NPCControl>());
+    }
+
     static string[] TownsfolkNames(PlayerBehaviourScript pbs)
     {
-        return pbs.otherCharacters.Take(pbs.totalNPCs).Select(npc => npc.GetComponent<NPCControl>().characterName).ToArray();
+        return Townsfolk(pbs).Select(npc => npc.characterName).ToArray();
     }
 
     [Fact]

@@ -62,7 +62,7 @@ public class TownsfolkTests : IClassFixture<PlayingTown>
     /// </summary>
     NPCControl Townsperson(Func<NPCControl, bool> suits)
     {
-        NPCControl npc = pbs.otherCharacters.Take(pbs.totalNPCs).Select(o => o.GetComponent<NPCControl>()).Where(suits)
+        NPCControl npc = TownTests.Townsfolk(pbs).Where(suits)
             .OrderBy(n => n.atHome ? 1e6f : Vector3.Distance(n.transform.position, pbs.player.transform.position)).First();
         if (npc.atHome)
         {
@@ -277,7 +277,7 @@ public class TownsfolkTests : IClassFixture<PlayingTown>
         Program.Step("drag " + (int)from.x + " " + (int)from.y + " " + (int)to.x + " " + (int)to.y + " 5");
         Assert.True(world.Logged("VT: Drop food on NPC"));
         Assert.True(world.Logged("Swrve: event VT.FOOD.GIVEN"));
-        npc = pbs.otherCharacters.Take(pbs.totalNPCs).Select(o => o.GetComponent<NPCControl>()).Single(n => n.forceFedToday == 1);	// the first within reach of the drop eats (one called over by J8 may stand by)
+        npc = TownTests.Townsfolk(pbs).Single(n => n.forceFedToday == 1);	// the first within reach of the drop eats (one called over by J8 may stand by)
         Assert.Equal(NPCControl.behaviours.EATING, npc.currentBehaviour);
         Assert.False(pbs.hudcontrol.doesPlayerHaveThis(HUDControl.UIObjectID.FRUITANDVEG, 0));
 

@@ -197,7 +197,7 @@ public class WalkAndHouseTests : IClassFixture<PlayingTown>
     [Fact]
     public void AHomeWhoseOwnerIsOutIsNotEntered()
     {
-        NPCControl owner = pbs.otherCharacters.Take(pbs.totalNPCs).Select(npc => npc.GetComponent<NPCControl>()).First(npc => !npc.atHome);
+        NPCControl owner = TownTests.Townsfolk(pbs).First(npc => !npc.atHome);
         GameObject door = GameObject.FindGameObjectsWithTag("Door").Where(d => Vector3.Distance(d.transform.position, owner.bp.transform.position) < 20f)
             .OrderBy(d => d.transform.position.z).First();	// the front door, the one the camera sees
         TapOn(door);
