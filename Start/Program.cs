@@ -61,7 +61,7 @@ public static class Program
                 if (target == null)
                     Debug.Log("start: no object named " + line.Substring(6).Trim());
                 else
-                    Tap(Camera.main.WorldToScreenPoint(target.transform.position));
+                    Tap(Vector3.Scale(Camera.main.WorldToScreenPoint(target.transform.position), new Vector3(1, 1, 0)));	// a touch has no depth
                 break;
             case "drag":
                 Vector3 from = new Vector3(Arg(words, 1), Arg(words, 2), 0), to = new Vector3(Arg(words, 3), Arg(words, 4), 0);
