@@ -154,7 +154,7 @@ public class BuildingTests : IClassFixture<BuildingTests.NewMayorsTown>, IDispos
         Program.Step("seconds 3");
         Assert.Equal(CapitalProjectsControl.capitalProjects.REPAIR_LAKE, projects.currentProject);
         Assert.Equal(coins - 400, pbs.hudcontrol.coins);
-        Assert.Contains(pbs.otherCharacters.Take(pbs.totalNPCs), npc => npc.GetComponent<NPCControl>().currentBehaviour == NPCControl.behaviours.WORKONCAPITALPROJECT);
+        Assert.Contains(TownTests.Townsfolk(pbs), npc => npc.currentBehaviour == NPCControl.behaviours.WORKONCAPITALPROJECT);
         projects.completeCapitalProject(CapitalProjectsControl.capitalProjects.REPAIR_LAKE);
         Assert.True(pbs.cutsceneOn);
         TownTests.RunUntil(() => !pbs.cutsceneOn, 60 * 30);
