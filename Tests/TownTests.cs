@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -100,6 +101,19 @@ public class TownTests : IDisposable
         RunUntil(() => pbs.menuControl.delayBeforeInput < Time.time, 60 * 10);
         Program.Step("tap 512 133");
         RunUntil(() => !pbs.menuControl.isMenuOpen(), 60 * 5);
+    }
+
+    /// <summary>Closes the curator's donate panel, which his talk ends on, by its corner (open, it holds the taps).</summary>
+    internal static void CloseDonatePanel(PlayerBehaviourScript pbs)
+    {
+        if (!pbs.hudcontrol.isDonateOn())
+            return;
+        Program.Step("seconds 1");
+        float[] panel = new[] { "donatePanelX", "donatePanelY", "donatePanelWidth", "donatePanelHeight" }
+            .Select(f => (float)typeof(HUDControl).GetField(f, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pbs.hudcontrol)).ToArray();
+        Program.Step(FormattableString.Invariant($"tap {panel[0] + panel[2] - 64:0} {panel[1] + panel[3] - 24:0}"));
+        Program.Step("seconds 1");
+        Assert.False(pbs.hudcontrol.isDonateOn());
     }
 
     /// <summary>Taps an object as a player does: dragging the map toward it first until it is on screen (above the

@@ -411,7 +411,7 @@ public class TownsfolkTests : IClassFixture<PlayingTown>
     }
 
     [Fact]
-    public void J33_AStoryQuestBoxHitWithATool()
+    public void J33_TheStoryQuestBoxesHitAndTheCuratorTalkedTo()
     {
         // off to the first quest's boxes, the axe in hand (a tap on its icon in the tool tray)
         QuestControl quest = pbs.qc;
@@ -441,6 +441,32 @@ public class TownsfolkTests : IClassFixture<PlayingTown>
         Assert.False(quest.boxes.activeSelf);
         Program.Step("frames 2");
         Assert.Contains(GUI.labelsThisFrame, l => l.StartsWith("You found the"));
+
+        // on to phase 8 (the frame, the bottle, the envelope and the seed handed on in play), the Legendary Black Orchid
+        // picked: handed to the curator in the museum, and when his talk ends he leads the mayor out to where it grew
+        for (int phase = 1; phase < 8; phase++)
+            quest.advanceAndSaveQuest();
+        int orchid = pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.PLANT, 29);
+        Program.Step("frames 1");
+        TownTests.TapOn(pbs, GameObject.Find("Museum Door"));
+        TownTests.RunUntil(() => pbs.isInside && pbs.insideRoomID == PlayerBehaviourScript.ROOMIDS.MUSEUM_LOBBY && pbs.playerEntersHousePhase == 0, 60 * 60);
+        TownTests.TalkThrough(pbs);	// his welcome, the first time
+        TownTests.CloseDonatePanel(pbs);
+        MuseumCurator curator = pbs.museumCurator;
+        TalkTo(curator.museumCurator.gameObject);
+        TalkUntil(() => pbs.objectHandOver && pbs.hudcontrol.UIOpen);
+        Program.Step("seconds 1");
+        if (pbs.hudcontrol.isMessageOn())	// the first delivery's hint
+            Program.Step("tap 512 400");
+        Program.Step(Tap(InventoryIcon(orchid)));
+        TownTests.RunUntil(() => !pbs.objectHandOver, 60 * 5);
+        Assert.False(pbs.hudcontrol.doesPlayerHaveThis(HUDControl.UIObjectID.PLANT, 29));
+        TalkUntil(() => !pbs.speechDialogOn);
+        Assert.True(quest.questPhase >= 9);
+        TownTests.RunUntil(() => !pbs.isInside && curator.museumCurator.currentAnimation == NPCControl.npcAnimations.WALK, 60 * 30);
+        Assert.Equal(2, curator.mcQuestPhase);
+        Assert.Equal(10, quest.questPhase);	// the next find dropped by the place the curator walks to
+        Assert.Contains(Enumerable.Range(0, pbs.totalDroppedObjects), i => pbs.droppedObjectID[i] == 19 && pbs.droppedObjectTypeID[i] == 4);
     }
 }
 

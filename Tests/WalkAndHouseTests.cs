@@ -46,15 +46,7 @@ public class WalkAndHouseTests : IClassFixture<PlayingTown>
         TapOn(door);
         TownTests.RunUntil(() => pbs.isInside && pbs.insideRoomID == room && pbs.playerEntersHousePhase == 0, 60 * 60);
         TownTests.TalkThrough(pbs);
-        if (pbs.hudcontrol.isDonateOn())	// the curator's talk ends on his donate panel: closed by its corner
-        {
-            Program.Step("seconds 1");
-            float[] panel = new[] { "donatePanelX", "donatePanelY", "donatePanelWidth", "donatePanelHeight" }
-                .Select(f => (float)typeof(HUDControl).GetField(f, NonPublic).GetValue(pbs.hudcontrol)).ToArray();
-            Tap(new Vector3(panel[0] + panel[2] - 64, panel[1] + panel[3] - 24, 0));
-            Program.Step("seconds 1");
-            Assert.False(pbs.hudcontrol.isDonateOn());
-        }
+        TownTests.CloseDonatePanel(pbs);
     }
 
     /// <summary>Taps "Exit" and waits until the player has left the room.</summary>

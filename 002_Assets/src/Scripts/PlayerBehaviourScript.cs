@@ -455,6 +455,11 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 		this.dialogSpeechControl.resetVoices();
 		this.mrsMottershead.holdPlayer = false;
 		this.menuControl.createReviewList();
+		if (this.qc.questTalk)
+		{
+			this.qc.questTalk = false;
+			this.qc.questTalkEnded();
+		}
 	}
 
 	public void tutorialHandOverObject(NPCControl npc, int item, int type)

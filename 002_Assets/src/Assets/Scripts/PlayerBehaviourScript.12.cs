@@ -59,7 +59,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 
 	#region Camera, touch and limits
 	// limits are {left, right, forward, back}; rooms and museum halls are offsets from roomStartPosX/Z
-	public float[] townPlayerLimits = {-240f, 245f, 195f, -200f};
+	public float[] townPlayerLimits = {-240f, 245f, 195f, -210f};	// back: the first quest buries its item at z -206
 	public float[] townCameraLimits = {-240f, 245f, 170f, -225f};
 	public float[] room1PlayerLimits = {-18f, 18f, 20f, 1f};
 	public float[] room1CameraLimits = {-10f, 10f, -6f, -24f};
