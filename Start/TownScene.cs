@@ -367,6 +367,7 @@ public static class TownScene
         lobbyBeams.materials = lobbyBeams.materials.Append(new Material(lobbyBeams.sharedMaterial)).ToArray();
         // who the interiors' characters are (TentControl's traders in their order: fortune teller, artist, botanist, flea market)
         curator.museumCurator.characterID = NPCControl.characterType.MUSEUM_CURATOR;
+        curator.museumCurator.transform.SetParent(null, true);	// he also walks the town (MuseumCurator): not a part of the lobby, which is off outside
         FindScript<StoreInteractionControl>().storeSeller.characterID = NPCControl.characterType.SHOPKEEPER;
         FindScript<StoreInteractionControl>().storeBuyer.characterID = NPCControl.characterType.SELLKEEPER;
         FindScript<ClothesStoreInteractionControl>().storeSeller.characterID = NPCControl.characterType.CLOTHESSTOREKEEPER;
