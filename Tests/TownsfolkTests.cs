@@ -149,6 +149,18 @@ public class TownsfolkTests : IClassFixture<PlayingTown>
         }
     }
 
+    /// <summary>Talks on until the hand-over opens the inventory, then taps the item in it (after the first delivery's
+    /// hint, shown once, is tapped away), and waits until it is handed over.</summary>
+    void HandOver(int slot)
+    {
+        TalkUntil(() => pbs.objectHandOver && pbs.hudcontrol.UIOpen);
+        Program.Step("seconds 1");
+        if (pbs.hudcontrol.isMessageOn())
+            Program.Step("tap 512 400");
+        Program.Step(Tap(InventoryIcon(slot)));
+        TownTests.RunUntil(() => !pbs.objectHandOver, 60 * 5);
+    }
+
     /// <summary>The screen point of an item in the inventory.</summary>
     Vector3 InventoryIcon(int slot)
     {
@@ -251,12 +263,7 @@ public class TownsfolkTests : IClassFixture<PlayingTown>
         // the townsperson sees it: the inventory opens and a tap on the item hands it over
         int hearts = to.heartScale;
         TalkTo(to.gameObject);
-        TalkUntil(() => pbs.objectHandOver && pbs.hudcontrol.UIOpen);
-        Program.Step("seconds 1");
-        if (pbs.hudcontrol.isMessageOn())
-            Program.Step("tap 512 400");
-        Program.Step(Tap(InventoryIcon(slot)));
-        TownTests.RunUntil(() => !pbs.objectHandOver, 60 * 5);
+        HandOver(slot);
         Assert.True(world.Logged("VT: Hand over object complete"));
         Assert.False(pbs.hudcontrol.doesPlayerHaveThis(item, type));
         Assert.Equal(hearts + 20, to.heartScale);
@@ -454,12 +461,7 @@ public class TownsfolkTests : IClassFixture<PlayingTown>
         TownTests.CloseDonatePanel(pbs);
         MuseumCurator curator = pbs.museumCurator;
         TalkTo(curator.museumCurator.gameObject);
-        TalkUntil(() => pbs.objectHandOver && pbs.hudcontrol.UIOpen);
-        Program.Step("seconds 1");
-        if (pbs.hudcontrol.isMessageOn())	// the first delivery's hint
-            Program.Step("tap 512 400");
-        Program.Step(Tap(InventoryIcon(orchid)));
-        TownTests.RunUntil(() => !pbs.objectHandOver, 60 * 5);
+        HandOver(orchid);
         Assert.False(pbs.hudcontrol.doesPlayerHaveThis(HUDControl.UIObjectID.PLANT, 29));
         TalkUntil(() => !pbs.speechDialogOn);
         Assert.True(quest.questPhase >= 9);
