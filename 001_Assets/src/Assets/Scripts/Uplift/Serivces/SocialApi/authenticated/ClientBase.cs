@@ -446,7 +446,10 @@ namespace Veltalia.SocialApi
 	        {
 	            if (e.StatusCode == System.Net.HttpStatusCode.Unauthorized) // new account, no save data has been saved yet for this game (if it had, merge would have been notified)
 	            {
-	            	_LinkFacebook_LoginOther(fbId, fbTkn, fname, lname, success, failed);
+	            	_LinkFacebook_SaveGameData(
+	            			null,
+	            			sessionKey, flTkn, uuid, fbId, fbTkn,
+	            			success, failed);
 	            }
                 else
                 {
