@@ -221,7 +221,7 @@ public class CapitalProjectsControl : MonoBehaviour {
         {
             for (i = 0; i < npcWorkers.Length; i++)
             {
-                if (pbs.otherCharacters[npcWorkers[i]] == null || npcWorkers[i] >= pbs.totalNPCs)
+                if (npcWorkers[i] < 0 || npcWorkers[i] >= pbs.totalNPCs || pbs.otherCharacters[npcWorkers[i]] == null)
                 {
                     continue;
                 }
@@ -892,7 +892,7 @@ public class CapitalProjectsControl : MonoBehaviour {
 
             NPCControl npc;
 
-            if ((pbs.otherCharacters[npcWorkers[0]] != null) && (npcWorkers[0] < pbs.totalNPCs))
+            if ((npcWorkers[0] >= 0) && (npcWorkers[0] < pbs.totalNPCs) && (pbs.otherCharacters[npcWorkers[0]] != null))
             {
                 npc = pbs.otherCharacters[npcWorkers[0]].GetComponent<NPCControl>();
                 npc.capitalProjectLocation = capitalProjectsLocations[projectIndex];
@@ -900,7 +900,7 @@ public class CapitalProjectsControl : MonoBehaviour {
                 npc.justInitialised = true;
             }
 
-            if ((pbs.otherCharacters[npcWorkers[1]] != null) && (npcWorkers[1] < pbs.totalNPCs))
+            if ((npcWorkers[1] >= 0) && (npcWorkers[1] < pbs.totalNPCs) && (pbs.otherCharacters[npcWorkers[1]] != null))
             {
                 npc = pbs.otherCharacters[npcWorkers[1]].GetComponent<NPCControl>();
                 npc.capitalProjectLocation = capitalProjectsLocations[projectIndex + 1];
@@ -908,7 +908,7 @@ public class CapitalProjectsControl : MonoBehaviour {
                 npc.justInitialised = true;
             }
 
-            if ((pbs.otherCharacters[npcWorkers[2]] == null) || (npcWorkers[2] >= pbs.totalNPCs))
+            if ((npcWorkers[2] < 0) || (npcWorkers[2] >= pbs.totalNPCs) || (pbs.otherCharacters[npcWorkers[2]] == null))
             {
                 return;
             }
