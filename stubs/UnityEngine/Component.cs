@@ -1,5 +1,5 @@
 // Stand-in for part of Unity's UnityEngine (not the real engine; written from the game's calls):
-// Component, Behaviour, MonoBehaviour and the attributes scripts put on their fields and classes.
+// Component, Behaviour, MonoBehaviour (coroutines: WaitForEndOfFrame) and the attributes scripts put on their fields and classes.
 using System;
 using System.Collections.Generic;
 
@@ -62,6 +62,21 @@ namespace UnityEngine
         {
             Debug.Log(message);
         }
+
+        // Runs to its first yield now; the loop resumes it at the end of each frame while this behaviour lives.
+        public Coroutine StartCoroutine(System.Collections.IEnumerator routine)
+        {
+            if (routine.MoveNext()) EngineLoop.Resume(this, routine);
+            return new Coroutine();
+        }
+    }
+
+    public sealed class Coroutine
+    {
+    }
+
+    public sealed class WaitForEndOfFrame
+    {
     }
 
     [AttributeUsage(AttributeTargets.Field)]

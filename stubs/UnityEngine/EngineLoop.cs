@@ -16,6 +16,7 @@ namespace UnityEngine
         private static readonly HashSet<Animation> animations = new HashSet<Animation>(); // those with states
         private static readonly List<Camera> cameras = new List<Camera>();
         private static readonly HashSet<Collider> colliders = new HashSet<Collider>();
+        private static readonly List<KeyValuePair<MonoBehaviour, System.Collections.IEnumerator>> coroutines = new List<KeyValuePair<MonoBehaviour, System.Collections.IEnumerator>>();
         private static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<(Type, string, int), MethodInfo> messageCache = new Dictionary<(Type, string, int), MethodInfo>();
 
@@ -50,7 +51,9 @@ namespace UnityEngine
         internal static IReadOnlyCollection<Component> AllComponents() => components;
         internal static IReadOnlyCollection<Collider> AllColliders() => colliders;
 
-        // One frame: input edges, time, Start (once), Update, LateUpdate, OnGUI, then the deferred Destroys.
+        internal static void Resume(MonoBehaviour b, System.Collections.IEnumerator routine) => coroutines.Add(new KeyValuePair<MonoBehaviour, System.Collections.IEnumerator>(b, routine));
+
+        // One frame: input edges, time, Start (once), Update, LateUpdate, rendering, OnGUI, the coroutines, then the deferred Destroys.
         public static void Step()
         {
             Input.BeginFrame();
@@ -79,6 +82,19 @@ namespace UnityEngine
                 if (!b.started || !Runs(b)) continue;
                 GUI.BeginBehaviour();
                 Send(b, "OnGUI");
+            }
+            var waiting = coroutines.ToArray();
+            coroutines.Clear();
+            foreach (var c in waiting)
+            {
+                try
+                {
+                    if (!c.Key.destroyed && c.Value.MoveNext()) Resume(c.Key, c.Value);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError(e.GetType().Name + ": " + e.Message + " (in a coroutine of " + c.Key.GetType().Name + ")\n" + e.StackTrace);
+                }
             }
             ProcessDestroys(false);
         }
@@ -120,6 +136,7 @@ namespace UnityEngine
             cameras.Clear();
             colliders.Clear();
             pendingDestroys.Clear();
+            coroutines.Clear();
             Time.Reset();
             Input.Reset();
             Resources.Reset();
