@@ -81,6 +81,7 @@ public class DialogControl : MonoBehaviour
         otherDialog = npc.otherDialog;
         initDialog();
         splitString(getNPCSalutation(npc));
+        hungerFavorSet = false;
         string addstring = getNPCFavor(npc, -1, -1);
         if (hungerFavorSet == true)
         {
@@ -461,7 +462,7 @@ public class DialogControl : MonoBehaviour
                         t = t.Replace("*",pbs.mineralControl.getMineralName(pbs.tentControl.fortuneTellerObject));
                         splitStringMaxLines(t, 4);
                         pbs.tentControl.talkPhase = 4;
-                        PreviewLabs.PlayerPrefs.SetInt("tentTalk", talkPhase);
+                        PreviewLabs.PlayerPrefs.SetInt("tentTalk", 4);
                         pbs.luckValue = 0.05f;
                         //INSERT FAKE DIALOG OPTIONS
                         splitStringMaxLines(getNPCParting(npc) + END_SPEECH_DIALOG,3);
@@ -1270,9 +1271,9 @@ public class DialogControl : MonoBehaviour
 
     public string getNPCChildDialog(NPCControl npc)
     {
-        initDialog();
         npc.dialogPending = true;
         otherDialog = npc.otherDialog;
+        initDialog();
         string od = dt.child_talking[(int)(UnityEngine.Random.value * dt.child_talking.Length)];
 
         if (pbs.playerOPC.cg.npcGender == CharacterGeneration.gender.MALE)
@@ -1318,8 +1319,8 @@ public class DialogControl : MonoBehaviour
 
     public void setUpBestieQuestion(NPCControl npc)
     {
-        initDialog();
         otherDialog = npc.otherDialog;
+        initDialog();
         splitString(string.Empty);
         string addstring = dt.bestieQuestions[(int)(UnityEngine.Random.value * dt.bestieQuestions.Length)]+ANSWER_YES_NO;
         splitStringMaxLines(addstring, 4);
@@ -1913,6 +1914,7 @@ public class DialogControl : MonoBehaviour
         splitnum = 0;
         while (od.Length > maxLength)
         {
+            j = 0;
             for (i=0; i < maxLength && j < 100; i++, j++)
             {
                 lastindex = i;
@@ -2081,6 +2083,7 @@ public class DialogControl : MonoBehaviour
         splitnum = 0;
         while (od.Length > maxLength)
         {
+            j = 0;
             for (i =0; i < maxLength && j < 100; i++, j++)
             {
                 lastindex = i;
