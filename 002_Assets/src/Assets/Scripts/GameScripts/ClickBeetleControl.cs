@@ -177,7 +177,7 @@ public class ClickBeetleControl : MonoBehaviour {
 			newtarget.z = newtarget.z + d * 5.0f;
 			
 			target.y = treeBeetleObject.transform.position.y;
-			Ray ray = new Ray(target, newtarget);
+			Ray ray = new Ray(target, newtarget - transform.position);
 			bool didHit = false;
 			if (Physics.Raycast(ray, out info)) {
 				didHit = true;
@@ -185,7 +185,7 @@ public class ClickBeetleControl : MonoBehaviour {
 			
 			if (info.distance < 5.0f && didHit && waitForUncollide < Time.time) {
 				getGotoPosition(transform.position);
-				targetDirection = gotoPosition;
+				targetDirection = gotoPosition-transform.position;
 				waitForUncollide = Time.time + 0.25f;
 			}
 			else {
