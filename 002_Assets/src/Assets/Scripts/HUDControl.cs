@@ -954,10 +954,10 @@ public class HUDControl : MonoBehaviour {
 			}
         } else if(dragAndDropStorageIcon >= 0) {
 			if(dragAndDropStorageIcon >= 128) {
-				showIconID(dragAndDropIcon, 
-					getObjectStringID(uiStorageIconID[dragAndDropStorageIcon-128], uiStorageIconTypeID[dragAndDropStorageIcon-128]),2);
+				showIconID(dragAndDropStorageIcon + 128, 
+					getObjectStringID(uiStorageIconID[dragAndDropStorageIcon], uiStorageIconTypeID[dragAndDropStorageIcon]),2);
 			} else {
-				showIconID(dragAndDropStorageIcon, 
+				showIconID(dragAndDropStorageIcon + 128, 
 					getObjectStringID(uiStorageIconID[dragAndDropStorageIcon], uiStorageIconTypeID[dragAndDropStorageIcon]),2);
 			}
 		}
@@ -1137,6 +1137,9 @@ public class HUDControl : MonoBehaviour {
         numbutterfliestext.enabled = false;
         timeofday.enabled = false;
 		for(int i = 0; i < totalIcons; i++) {
+			if(uiIcons[i] == null) {
+				continue;
+			}
 			uiIcons[i].enabled = false;
 			uiIcons[i] = null;
 		}
@@ -1196,7 +1199,7 @@ public class HUDControl : MonoBehaviour {
         string s = PreviewLabs.PlayerPrefs.GetString("Storage");
         if(s.Length != 0) {
             dc = s.ToCharArray();
-            while(i < s.Length) {
+            while(i < s.Length && p < 250) {
                 if(dc[i] == 'Ç') {
                     uiStorageIconID[p] = -1;
                 } else {
@@ -1737,7 +1740,7 @@ public class HUDControl : MonoBehaviour {
 			    				    int iused = uiIconUsed[i];
                                     uiIconID[i] = uiStorageIconID[dragAndDropStorageIcon];
                                     uiIconTypeID[i] = uiStorageIconTypeID[dragAndDropStorageIcon];
-                                    uiIconCount[i] = uiStorageIconCount[dragAndDropStorageIcon];
+                                    uiIconCount[i] = dragAndDropStorageIconCount;
                                     uiIcons[i].texture = getToolTexture(uiIconID[i], uiIconTypeID[i]);
 								    if(uiIconID[i] == 0) {
 									    uiIcons[i].texture = getToolUsedTexture(uiIconTypeID[i], uiStorageIconUsed[dragAndDropStorageIcon]);
