@@ -2133,7 +2133,7 @@ public partial class NPCControl : MonoBehaviour
                     {
                         AnimationState anim1 = cg.GetComponent<Animation>()["pullweed"];
                         float sfxTime = anim1.time * anim1.clip.frameRate;
-                        if (sfxTime > 20 && pbs.plantControl.plantObject[objectToInteractWith] != null)
+                        if (sfxTime > 20 && pbs.farmingControl.vegObjects[objectToInteractWith] != null)
                         {
                             pbs.farmingControl.removeVeg(objectToInteractWith);
                             changeHitPoints(1);
