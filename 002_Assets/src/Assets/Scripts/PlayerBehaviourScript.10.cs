@@ -351,6 +351,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 
 			for(int pickups=0;pickups<totalDroppedObjects;pickups++)
 			{
+				if(droppedObjects[pickups]==null){continue;}
 				if(Vector3.Distance(pos,droppedObjects[pickups].transform.position)<4)
 				{
 					bad=true;
@@ -421,6 +422,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 
 			for(int plants=0;plants<plantControl.totalPlants;plants++)
 			{
+				if(plantControl.plantObject[plants]==null){continue;}
 				if(Vector3.Distance(plantControl.plantObject[plants].transform.position,pos)<4)
 				{
 					bad=true;
@@ -430,6 +432,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 
 			for(int pickups=0;pickups<totalDroppedObjects;pickups++)
 			{
+				if(droppedObjects[pickups]==null){continue;}
 				if(Vector3.Distance(droppedObjects[pickups].transform.position,pos)<4)
 				{
 					bad=true;
@@ -816,6 +819,11 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 		
 		if(systemTime>=rggTime)
 		{
+			gg=0;
+			for(g=0;g<totalGrass;g++)
+			{
+				if(grassObject[g]!=null){gg++;}
+			}
 			Debug.Log("VT: Total Grass Exists = "+gg);
 			if(totalGrass<20 || gg<20)
 			{
