@@ -92,8 +92,10 @@ public partial class PlayerBehaviourScript : UnityEngine.MonoBehaviour
 	
 	private void removeGrassAt(int pos)
 	{
-		for (int n = pos; n < this.totalGrass; n++)
+		for (int n = pos; n < this.totalGrass - 1; n++)
 		{
+			this.grassPlantedTime[n] = this.grassPlantedTime[n + 1];
+			this.grassHeight[n] = this.grassHeight[n + 1];
 			this.grassID[n] = this.grassID[n + 1];
 			this.grassX[n] = this.grassX[n + 1];
 			this.grassZ[n] = this.grassZ[n + 1];
@@ -820,11 +822,11 @@ public partial class PlayerBehaviourScript : UnityEngine.MonoBehaviour
 				",",
 				col,
 				",",
-				this.roomObjects[z, n].transform.position.x,
+				this.roomObjects[z, n].transform.position.x.ToString(System.Globalization.CultureInfo.InvariantCulture),
 				",",
-				this.roomObjects[z, n].transform.position.y,
+				this.roomObjects[z, n].transform.position.y.ToString(System.Globalization.CultureInfo.InvariantCulture),
 				",",
-				this.roomObjects[z, n].transform.position.z,
+				this.roomObjects[z, n].transform.position.z.ToString(System.Globalization.CultureInfo.InvariantCulture),
 				",",
 				y,
 				","

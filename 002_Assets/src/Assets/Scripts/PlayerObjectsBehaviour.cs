@@ -50,13 +50,13 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 					tempColor=temp;
 				}
 				if(order==3){
-					float.TryParse(roomObjectsSave.Substring(start,length),out tempPosX);
+					float.TryParse(roomObjectsSave.Substring(start,length),System.Globalization.NumberStyles.Float,System.Globalization.CultureInfo.InvariantCulture,out tempPosX);
 				}
 				if(order==4){
-					float.TryParse(roomObjectsSave.Substring(start,length),out tempPosY);
+					float.TryParse(roomObjectsSave.Substring(start,length),System.Globalization.NumberStyles.Float,System.Globalization.CultureInfo.InvariantCulture,out tempPosY);
 				}
 				if(order==5){
-					float.TryParse(roomObjectsSave.Substring(start,length),out tempPosZ);
+					float.TryParse(roomObjectsSave.Substring(start,length),System.Globalization.NumberStyles.Float,System.Globalization.CultureInfo.InvariantCulture,out tempPosZ);
 				}
 				if(order==6){
 					int.TryParse(roomObjectsSave.Substring(start,length),out temp);
