@@ -181,9 +181,9 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 		
 		if(Input.touchCount == 2 )
 		{
-			if(Input.GetTouch(0).phase == TouchPhase.Stationary)
+			if(Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(1).phase == TouchPhase.Moved)
 			{
-				if(Input.GetTouch(1).phase == TouchPhase.Stationary && !isInside)
+				if(!isInside)
 				{
 					Vector2 pos = new Vector2(Input.mousePosition.x,Input.mousePosition.y);
 					curDist = (Input.GetTouch(0).position - Input.GetTouch(1).position)*5.0f;
