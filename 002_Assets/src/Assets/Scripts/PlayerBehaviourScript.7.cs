@@ -191,7 +191,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 							furnitureCollisionCheckObject = furnitureSelected.GetComponent<Collider>().bounds;
 							furnitureSelected.transform.position = new Vector3(1000,0,0);
 							Physics.Raycast (ray, out hit);
-							Debug.Log ("VT: Hit = " + hit.collider.gameObject.name);
+							if (hit.collider!=null) Debug.Log ("VT: Hit = " + hit.collider.gameObject.name);
 							if (Physics.Raycast (ray, out hit)){
 								if (hit.collider.gameObject.tag=="Left Wall" + (roomNumber+1)){
 									movingtoblockerX = hit.collider.bounds.center.x+hit.collider.bounds.size.x;
@@ -358,7 +358,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 			furnitureGlowTime = Time.time + 5;
 			interactedWithFurniture = true;
 			furnitureSelected.transform.rotation = newFurnitureRot;
-			int room = roomNumber;
+			int room = 0;
 			for (int k = 0;k<totalRoomObjects[room];k++){
 
 				if (roomObjects[room,k]!=null){

@@ -225,7 +225,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 		int k;
 		float snapdist = 1000;
 		bool overlap = false;
-		int roomNum = roomNumber;
+		int roomNum = 0;
 		
 		GameObject leftwall = GameObject.FindGameObjectWithTag("Left Wall" + (roomNumber + 1));
 		GameObject rightwall = GameObject.FindGameObjectWithTag("Right Wall" + (roomNumber + 1));
