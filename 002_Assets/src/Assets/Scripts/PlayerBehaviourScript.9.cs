@@ -463,10 +463,10 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 								//get closest middle..
 								for(t=0;t<totalFoundHoles;t++)
 								{
-									midTiles = getGridPos(holes[t].transform.position);
+									midTiles = getGridPos(holes[foundHolesPnt[t]].transform.position);
 									if(playerTiles.x == midTiles.x && playerTiles.z == midTiles.z+1)
 									{
-										holePos = t;
+										holePos = foundHolesPnt[t];
 										break;
 									}
 								}
@@ -696,10 +696,10 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 						//get closest middle..
 						for(t=0;t<totalFoundHoles;t++)
 						{
-							midTiles = getGridPos(holes[t].transform.position);
+							midTiles = getGridPos(holes[foundHolesPnt[t]].transform.position);
 							if(playerTiles.x == midTiles.x && playerTiles.z == midTiles.z+1)
 							{
-								holePos = t;
+								holePos = foundHolesPnt[t];
 								break;
 							}
 						}
@@ -796,10 +796,10 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 						//get closest middle..
 						for(t=0;t<totalFoundHoles;t++)
 						{
-							midTiles = getGridPos(holes[t].transform.position);
+							midTiles = getGridPos(holes[foundHolesPnt[t]].transform.position);
 							if(playerTiles.x == midTiles.x && playerTiles.z == midTiles.z+1)
 							{
-								holePos = t;
+								holePos = foundHolesPnt[t];
 								break;
 							}
 						}
