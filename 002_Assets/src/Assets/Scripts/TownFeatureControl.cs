@@ -768,7 +768,7 @@ public class TownFeatureControl : MonoBehaviour {
 		string restorestr = PreviewLabs.PlayerPrefs.GetString("TownFeatures");
 		if(restorestr != null) {
 			restorer = restorestr.ToCharArray();
-			for(;t<restorer.Length;t+=4) {
+			for(;t<restorer.Length && restorer[t] != '\0';t+=4) {
                 ftype = restorer[t] - 1;
                 x = restorer[t + 1] - 1;
                 if((x & 1) == 1) { x--; x = -x; }
@@ -983,7 +983,7 @@ public class TownFeatureControl : MonoBehaviour {
 			string restorestr = PreviewLabs.PlayerPrefs.GetString("TownHouses");
 			if(restorestr != null) {
 				restorer = restorestr.ToCharArray();
-				while(c < restorer.Length) {
+				while(c < restorer.Length && totalNewHouses < housesID.Length) {
 					tm = 0;
 					int hid = restorer[c] - 1;
 					housesID[totalNewHouses] = hid;
