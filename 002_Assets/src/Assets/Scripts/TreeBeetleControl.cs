@@ -144,7 +144,7 @@ public class TreeBeetleControl : MonoBehaviour {
 
 				facingCheckLow.y = treeBeetleObject.transform.position.y;
 
-				Ray ray = new Ray(facingCheckLow, -facingCheckHigh);
+				Ray ray = new Ray(facingCheckLow, facingCheckHigh-base.transform.position);
 				RaycastHit hit;
 
 				bool facingCollide = false;
@@ -156,7 +156,7 @@ public class TreeBeetleControl : MonoBehaviour {
 
 				if(hit.distance < 5 && facingCollide && waitForUncollide < Time.time){
 					getGotoPosition(transform.position, 10);
-					targetDirection = gotoPosition;
+					targetDirection = gotoPosition-transform.position;
 					waitForUncollide = Time.time+0.25f;
 					moveSpeed = 1;
 				}else{
