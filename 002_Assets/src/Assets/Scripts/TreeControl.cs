@@ -698,7 +698,7 @@ public partial class TreeControl : MonoBehaviour {
 
 		Debug.Log ( "Load Trees testBytes = " + bytes.Length );
 
-	    for ( n = 0; n < bytes.Length; n++ ) {
+	    for ( n = 0; n < bytes.Length && bytes[n] != '\0'; n++ ) {
 				
 				tindex = bytes[n] - 1;
 				t++;
