@@ -1080,7 +1080,7 @@ public class DialogSpeechControl : MonoBehaviour
 			{
 				playerBubbleTicker+=dialogSpeed;
 				
-				if (playerBubbleTicker == speechContent.text.Length || stopTalking)
+				if (playerBubbleTicker >= speechContent.text.Length || stopTalking)
 				{
 					//Stop the Player speaks!
 					pbs.sfx.stopPlayerVoice();
@@ -1126,7 +1126,7 @@ public class DialogSpeechControl : MonoBehaviour
 
 				npcBubbleTicker+=dialogSpeed;
 				
-				if (npcBubbleTicker == speechContent.text.Length || stopTalking)
+				if (npcBubbleTicker >= speechContent.text.Length || stopTalking)
 				{
 					//Stop the NPC speaks!
 					pbs.sfx.stopVoice(npcCtrl);
@@ -1396,7 +1396,7 @@ public class DialogSpeechControl : MonoBehaviour
 			{
 				playerBubbleTicker+=dialogSpeed;
 				
-				if (playerBubbleTicker == speechContent.text.Length || stopTalking)
+				if (playerBubbleTicker >= speechContent.text.Length || stopTalking)
 				{
 					//Stop the Player speaks!
 					pbs.sfx.stopPlayerVoice();
@@ -1440,7 +1440,7 @@ public class DialogSpeechControl : MonoBehaviour
 				someoneIsTalking = true;
 
 				npcBubbleTicker+=dialogSpeed;
-				if (npcBubbleTicker == speechContent.text.Length || stopTalking)
+				if (npcBubbleTicker >= speechContent.text.Length || stopTalking)
 				{
 					//Stop the NPC speaks!
 					pbs.sfx.stopVoice(npcCtrl);
