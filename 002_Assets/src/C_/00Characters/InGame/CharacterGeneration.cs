@@ -1053,7 +1053,7 @@ public class CharacterGeneration : MonoBehaviour
             }
             ethnicity = BLACK;
         }
-        else if (randType < 14 + ethProb)
+        else if (randType < 14 + CACProb + ethProb)
         {
             faceID = 7 + (int)(Random.value * 2);
             skinToneLevelValue = 0.6f + Random.value * 0.2f;
