@@ -236,7 +236,7 @@ public class LadyBugControl : MonoBehaviour
 			if(hit.distance < 5 && hitObject && waitForUncollide < Time.time)
 			{
 				getGotoPosition(transform.position);
-				targetDirection = gotoPosition;
+				targetDirection = gotoPosition-transform.position;
 				waitForUncollide = Time.time + 0.25f;
 			}
 			else
