@@ -162,6 +162,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 					
 					if (roomObjects[roomNum, num] == null)
 					{
+						dragAndDropFurniture = false;
 						return;
 					}
 					
