@@ -176,7 +176,7 @@ public class CraneFlyControl : MonoBehaviour
 		{
 			flag = true;
 		}
-		if (raycastHit.distance < 5f)
+		if (flag && raycastHit.distance < 5f)
 		{
 			this.timeToDirectionChange = 0f;
 			this.vMove = 0f;
