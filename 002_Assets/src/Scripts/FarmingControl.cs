@@ -198,7 +198,7 @@ public class FarmingControl : MonoBehaviour {
 		
 		if (data != null) {
 			saveData = data.ToCharArray ();
-			while (i < saveData.Length) {
+			while (i < saveData.Length && saveData[i] != '\0') {
 				type = (int)(saveData[i]-1);
 				gridx = (int)(saveData[i+1]-1);
 				if ((gridx & 1) == 1) {
