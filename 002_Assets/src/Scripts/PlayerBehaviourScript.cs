@@ -348,6 +348,10 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 			this.thoughtBubblePending = false;
 			if (component.favourIsFedEx)
 			{
+				if (component.taskNPC == null)
+				{
+					component.taskNPC = this.otherCharacters[component.taskNPCNo].GetComponent<NPCControl>();
+				}
 				component.taskNPC.resetTask();
 			}
 			this.askingFavour = false;
