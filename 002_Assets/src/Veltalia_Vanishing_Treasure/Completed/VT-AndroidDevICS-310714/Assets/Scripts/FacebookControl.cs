@@ -73,6 +73,7 @@ public class FacebookControl : MonoBehaviour {
 	public void initFB(bool login) {
 		fbresult = 0;
 		postTimeout = 0f;
+		posting = false;
 		if(login) {
 			fbActionPending = true;
 		}
