@@ -639,6 +639,11 @@ public partial class NPCControl : MonoBehaviour
                     else
                     {
                         objectToInteractWith = pbs.garbageControl.getNearestGarbage(base.transform.position, 30f);
+                        if (objectToInteractWith < 0)
+                        {
+                            setActionIdle(1f);
+                            break;
+                        }
                         positionToFollow = pbs.garbageControl.garbageObjects[objectToInteractWith].transform.position;
                     }
                     behaviourTime = 0f;
