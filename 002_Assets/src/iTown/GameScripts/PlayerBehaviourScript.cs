@@ -600,7 +600,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 		if(str!=null)
 		{
 			testBytes = str.ToCharArray();
-			for(;j<testBytes.Length;j++)
+			for(;j<testBytes.Length&&testBytes[j]!='\0';j++)
 			{
 				i = testBytes[j]-1;
 				location = testBytes[j+1]-1;
@@ -630,7 +630,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 		if(str!=null)
 		{
 			testBytes = str.ToCharArray();
-			while(j<testBytes.Length-3)
+			while(j<testBytes.Length-3&&testBytes[j]!='\0')
 			{
 				int loc = testBytes[j]-1;
 				if((loc&1)==1)
@@ -656,7 +656,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 		if(str!=null)
 		{
 			testBytes = str.ToCharArray();
-			for(;j<testBytes.Length;j+=2)
+			for(;j<testBytes.Length&&testBytes[j]!='\0';j+=2)
 			{
 				int loc = testBytes[j]-1;
 				if((loc&1)==1)
@@ -682,7 +682,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 			testBytes = str.ToCharArray();
 			Debug.Log("VT: Loading objects Length = "+testBytes.Length);
 
-			for(;j<testBytes.Length;j+=11)
+			for(;j<testBytes.Length&&testBytes[j]!='\0';j+=11)
 			{
 				i = testBytes[j]-1;
 				stime = testBytes[j+1]-1;
