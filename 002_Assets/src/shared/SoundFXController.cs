@@ -404,6 +404,7 @@ public class SoundFXController : MonoBehaviour {
 
 	public void setMusicVolume(float value)
 	{
+		maxMusicVolume = value;
 		if(menuMusicOn)
 		{
 			menumusic.volume = maxMusicVolume;
