@@ -226,6 +226,17 @@ public class TownsfolkTests : IClassFixture<PlayingTown>
     public void J7_TalkToATownspersonAndTakeAFavour()
     {
         PortraitGrabber portraits = pbs.portraitGrabber;
+
+        // a hungry townsperson asks for food, with no question to answer
+        NPCControl hungry = Townsperson(n => !n.favourAskedToday);
+        hungry.hitPoints = 1;	// as days without food leave them, and nothing eaten today
+        hungry.eatenToday = 0;
+        hungry.getNextBehaviour(true, NPCControl.behaviours.ASKAFAVOUR);
+        TalkTo(hungry.gameObject);
+        TalkUntil(() => !pbs.speechDialogOn);
+        Assert.True(hungry.favourAskedTodayComplete);
+
+        // the next one asks a favour, and asks whether the mayor will do it
         NPCControl npc = Townsperson(n => !n.favourAskedToday);
         int conversations = portraits.pmStats[portraits.totalPortraits - 1, PortraitGrabber.TOTALCONVERSATIONS];
         npc.getNextBehaviour(true, NPCControl.behaviours.ASKAFAVOUR);
