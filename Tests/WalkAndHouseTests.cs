@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -245,8 +246,11 @@ public class WalkAndHouseTests : IClassFixture<PlayingTown>
     [Fact]
     public void J31_FurnitureDraggedIntoTheHouseStaysAndIsUsed()
     {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");	// a device that writes decimals with a comma
         EnterHome();
         GameObject bed = Furnish(10, new Vector3(420, 250, 0));	// a Gothic Single Bed
+        Vector3 placed = bed.transform.position;
         Tap(pbs.maincamera.WorldToScreenPoint(bed.transform.position));
         Assert.True(world.Logged("VT: Tap bed"));
         Program.Step("seconds 5");
@@ -263,6 +267,7 @@ public class WalkAndHouseTests : IClassFixture<PlayingTown>
             EnterHome();
         Assert.Contains(world.Log, line => line.StartsWith("VT: restored RoomObjects = ") && line.Contains("3,10,0,"));
         Assert.True(world.Logged("VT: Room Dec load = 3,"));
-        Assert.NotNull(GameObject.Find("Furniture10(Clone)"));
+        Assert.True(Vector3.Distance(placed, GameObject.Find("Furniture10(Clone)").transform.position) < 0.01f);
+        CultureInfo.CurrentCulture = culture;
     }
 }
