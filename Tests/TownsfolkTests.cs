@@ -466,6 +466,8 @@ public class TownsfolkTests : IClassFixture<PlayingTown>
             quest.advanceAndSaveQuest();
         int orchid = pbs.hudcontrol.addObjectToInventory(HUDControl.UIObjectID.PLANT, 29);
         Program.Step("frames 1");
+        while (!pbs.isStoreOpen())
+            pbs.timeAdvance();	// the museum keeps the shops' hours (at night the game's own clock advance)
         TownTests.TapOn(pbs, GameObject.Find("Museum Door"));
         TownTests.RunUntil(() => pbs.isInside && pbs.insideRoomID == PlayerBehaviourScript.ROOMIDS.MUSEUM_LOBBY && pbs.playerEntersHousePhase == 0, 60 * 60);
         TownTests.TalkThrough(pbs);	// his welcome, the first time
