@@ -20,7 +20,7 @@ public class BugTown : IDisposable
 }
 
 /// <summary>
-/// Bugs and wildlife (issue 9): the net catches and releases bugs (J10), the wildlife and effects of the town run
+/// Bugs and wildlife: the net catches and releases bugs (J10), the wildlife and effects of the town run
 /// (J40), the daily swarm task (J28); through the start's scene and input lines.
 /// </summary>
 public class BugTests : IClassFixture<BugTown>

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Building the town (issue 13) through the start's own scene and input lines: town upgrades, a house from a deed,
+/// Building the town through the start's own scene and input lines: town upgrades, a house from a deed,
 /// ordinances, capital projects, the lottery. Every test starts from the town a new mayor left (the class fixture);
 /// what play hands over (a scroll as bought, a deed, coins, a lottery ticket) is given by the game's own code that
 /// gives it in play; later device clocks run the start and its server as child processes under faketime.

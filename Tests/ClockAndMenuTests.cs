@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The clock, the menus and the services (issue 14): the 5 o'clock reset, the time and online checks, holidays,
+/// The clock, the menus and the services: the 5 o'clock reset, the time and online checks, holidays,
 /// tutorials and help, screenshot and share, Facebook and support, settings and pause, analytics and notifications.
 /// Every test starts from the town a new mayor left (the class fixture); a test that needs another date runs the start
 /// and its server as child processes under faketime.

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 12, shops and money, as the start plays them: buying (J18), selling (J19), the bank and the estate agent (J20),
+/// Shops and money, as the start plays them: buying (J18), selling (J19), the bank and the estate agent (J20),
 /// museum donations (J21), coin purchases (J22). The jobs share one town: a new mayor, the tour over, each test leaving
 /// the mayor outside and free to walk. The shops keep their hours: at night the game's own clock advance (its debug
 /// menu's) moves the day on to their opening. What play hands over (a deed, a bug, coins) is given by the game's own

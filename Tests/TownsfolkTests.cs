@@ -8,7 +8,7 @@ using Xunit.Abstractions;
 using Xunit.Sdk;
 
 /// <summary>
-/// The townsfolk (issue 11): talking, favours and deliveries, feeding, the town hall, adoption and succession, story
+/// The townsfolk: talking, favours and deliveries, feeding, the town hall, adoption and succession, story
 /// quests, played in one town through the start's input lines.
 /// </summary>
 [TestCaseOrderer("TownsfolkTests+ByName", "Tests")]

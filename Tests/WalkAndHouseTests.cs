@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 8, as the start plays it: walking and the camera (J5), entering and leaving the buildings (J6), the
+/// As the start plays it: walking and the camera (J5), entering and leaving the buildings (J6), the
 /// inventory and the storage chest (J17), decorating the house (J31). The jobs share one town (a second start goes on
 /// in it): each begins with the mayor outside and free to walk.
 /// </summary>
