@@ -1847,7 +1847,7 @@ public class DialogControl : MonoBehaviour
     public bool addCommandResponse(NPCControl npc, NPCControl.childCommands command)
     {
         Debug.Log("add child command response");
-        bool hungerFavourSet = false;
+        bool childIsHungry = false;
         otherDialog = npc.otherDialog;
         initDialog();
         string xx = string.Empty;
@@ -1859,11 +1859,11 @@ public class DialogControl : MonoBehaviour
             int max = (6 - npc.hitPoints) * 20;
 			if ((int)(UnityEngine.Random.value * 100f) < max)
             {
-                hungerFavourSet = true;
+                childIsHungry = true;
 
             }
         }
-        if (hungerFavourSet == true)
+        if (childIsHungry == true)
         {
             xx = dt.getChildHungerResponses();
         }
@@ -1881,7 +1881,7 @@ public class DialogControl : MonoBehaviour
             xx = xx.Replace("*", "Mommy");
         }
         splitString(xx + END_SPEECH_DIALOG);
-        return hungerFavourSet;
+        return childIsHungry;
     }
 
     public void addPartingFavourAffirmative(NPCControl npc, int pos)

@@ -916,7 +916,7 @@ public class DialogSpeechControl : MonoBehaviour
 			pnpcSpeechPnt = npcSpeechPnt;
 		}
 
-		float currentLlength = 0.0f;
+		float currentLineLength = 0.0f;
 		float currentHeight = 0.0f;
 
 		//Dont do anything
@@ -953,9 +953,9 @@ public class DialogSpeechControl : MonoBehaviour
 
 		//check for width, update the value while still less than maxsize (widescreen 1280 wide)
 		
-		while(currentLlength < s.x && lineCharCount<120)
+		while(currentLineLength < s.x && lineCharCount<120)
 		{
-			currentLlength = speechLongSize+speechLongSize+speechShortSize*lineCharCount-speechBubbleBorderAdj*2.0f;
+			currentLineLength = speechLongSize+speechLongSize+speechShortSize*lineCharCount-speechBubbleBorderAdj*2.0f;
 			lineCharCount+=1;
 		}
 		
@@ -1237,7 +1237,7 @@ public class DialogSpeechControl : MonoBehaviour
 			pnpcSpeechPnt = npcSpeechPnt;
 		}
 
-		float currentLlength = 0.0f;
+		float currentLineLength = 0.0f;
 		float currentHeight = 0.0f;
 
 		//Dont do anything
@@ -1274,9 +1274,9 @@ public class DialogSpeechControl : MonoBehaviour
 		
 		//check for width, update the value while still less than maxsize (widescreen 1280 wide)
 		
-		while(currentLlength < s.x && lineCharCount<120)
+		while(currentLineLength < s.x && lineCharCount<120)
 		{
-			currentLlength = speechLongSize+speechLongSize+speechShortSize*lineCharCount-speechBubbleBorderAdj*2.0f;
+			currentLineLength = speechLongSize+speechLongSize+speechShortSize*lineCharCount-speechBubbleBorderAdj*2.0f;
 			lineCharCount+=1;
 		}
 		

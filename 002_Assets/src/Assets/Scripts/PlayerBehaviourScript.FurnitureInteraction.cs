@@ -50,22 +50,22 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 		    furnitureSelected.name == "Furniture8" || furnitureSelected.name.Contains ("Furniture21"))
 		{
 			roomHit.y = 1f;
-			Quaternion rrupright = furnitureSelected.transform.rotation;
-			Vector3 eruright = new Vector3(-30f, 180f, 0f);
+			Quaternion wallRotation = furnitureSelected.transform.rotation;
+			Vector3 wallEuler = new Vector3(-30f, 180f, 0f);
 			if (furnitureSelected.name.Contains ("Wall"))
 			{
-				eruright.y = 0f;
-				eruright.x = 30f;
+				wallEuler.y = 0f;
+				wallEuler.x = 30f;
 			}
 			if (furnitureSelected.name.Contains ("Furniture21"))
 			{
 				roomHit.y = 0.2f;
-				eruright.y = 90f;
-				eruright.z = 0f;
-				eruright.x = 0f;
+				wallEuler.y = 90f;
+				wallEuler.z = 0f;
+				wallEuler.x = 0f;
 			}
-			rrupright.eulerAngles = eruright;
-			furnitureSelected.transform.rotation = rrupright;
+			wallRotation.eulerAngles = wallEuler;
+			furnitureSelected.transform.rotation = wallRotation;
 		}
 		
 		else
@@ -159,10 +159,10 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 		
 		// Try and find an appropriate empty furniture position
 		Debug.Log ("VT: Long Furn Test!!!");
-		bool ifminor = false;
+		bool isMisc = false;
 		if (furnitureSelected.gameObject.name.Contains ("Misc"))
 		{
-			ifminor = true;
+			isMisc = true;
 		}
 
 		int n = 0;
@@ -268,7 +268,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 					{
 						hitSomething = true;
 					}
-					if (ifminor)
+					if (isMisc)
 					{
 						if  (xbocenter.x +
 						    xbosize.x * 0.5f >
@@ -424,24 +424,24 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 
 		if (goingToBed)
 		{
-			AnimationState asdo;
+			AnimationState bedAnim;
 			if (goingToBedSide == 0)
 			{
-				asdo = playerOPC.cg.GetComponent<Animation> ()["bed"];
+				bedAnim = playerOPC.cg.GetComponent<Animation> ()["bed"];
 			}
 			else
 			{
-				asdo = playerOPC.cg.GetComponent<Animation> ()["bed2"];
+				bedAnim = playerOPC.cg.GetComponent<Animation> ()["bed2"];
 			}
-			int af = (int) (asdo.length * asdo.clip.frameRate);
-			int sf = (int) (asdo.time * asdo.clip.frameRate);
+			int af = (int) (bedAnim.length * bedAnim.clip.frameRate);
+			int sf = (int) (bedAnim.time * bedAnim.clip.frameRate);
 
 
 			if (goingToBedPhase == 0)
 			{
 				if (Vector3.Distance (player.transform.position, goingToBedPos) < 1.5f)
 				{
-					asdo.speed = 1f;
+					bedAnim.speed = 1f;
 					Quaternion r = player.transform.rotation;
 					Vector3 e = r.eulerAngles;
 					
@@ -474,21 +474,21 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 				}
 				if (sf >= 45)
 				{
-					asdo.speed = 0f;
+					bedAnim.speed = 0f;
 					goingToBedPhase = 2;
 				}
 			}
 			
 			if (goingToBedPhase >= 3)
 			{
-				asdo.speed = 1f;
+				bedAnim.speed = 1f;
 				if (sf >= 65)
 				{
 					playerOPC.height = Mathf.Lerp (playerOPC.height, 0.15f, worktime);
 				}
 				if (sf >= 75)
 				{
-					asdo.speed = 0f;
+					bedAnim.speed = 0f;
 					goingToBedPhase = 0;
 					goingToBed = false;
 					playerOPC.height = 0f;
@@ -500,15 +500,15 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 		}
 		if (goingToOpenSomething)
 		{
-			AnimationState asdo = playerOPC.cg.GetComponent<Animation> ()["opencupboard"];
-			int af = (int) (asdo.length * asdo.clip.frameRate);
-			int sf = (int) (asdo.time * asdo.clip.frameRate);
+			AnimationState bedAnim = playerOPC.cg.GetComponent<Animation> ()["opencupboard"];
+			int af = (int) (bedAnim.length * bedAnim.clip.frameRate);
+			int sf = (int) (bedAnim.time * bedAnim.clip.frameRate);
 			if (goingToOpenSomethingPhase == 0)
 			{
 
 				if (Vector3.Distance (player.transform.position, goingToOpenSomethingPos) < 2f)
 				{
-				asdo.speed = 1f;
+				bedAnim.speed = 1f;
 					Quaternion r = player.transform.rotation;
 					Vector3 e = r.eulerAngles;
 					
@@ -538,7 +538,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 			
 			if (goingToOpenSomethingPhase >= 3)
 			{
-				asdo.speed = 1f;
+				bedAnim.speed = 1f;
 				
 				Quaternion r = cupboardDoor.rotation;
 				Vector3 e = r.eulerAngles;
@@ -563,7 +563,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 				Debug.Log ("VT: openSomethingFrame = " + sf);
 				if (sf >= 38)
 				{
-					asdo.speed = 0f;
+					bedAnim.speed = 0f;
 					goingToOpenSomethingPhase = 0;
 
 					goingToOpenSomething = false;

@@ -360,10 +360,10 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 			}
 
 
-            for(int picups=0;picups<mineralControl.mineralObjects.Length;picups++)
+            for(int minerals=0;minerals<mineralControl.mineralObjects.Length;minerals++)
             {
-                if(mineralControl.mineralObjects[picups]==null){continue;}
-                if(Vector3.Distance(pos,mineralControl.mineralObjects[picups].transform.position)<5)
+                if(mineralControl.mineralObjects[minerals]==null){continue;}
+                if(Vector3.Distance(pos,mineralControl.mineralObjects[minerals].transform.position)<5)
                 {
                     bad=true;
                     break;
@@ -441,10 +441,10 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 			}
 
 
-            for(int picups=0;picups<mineralControl.mineralObjects.Length;picups++)
+            for(int minerals=0;minerals<mineralControl.mineralObjects.Length;minerals++)
             {
-                if(mineralControl.mineralObjects[picups]==null){continue;}
-                if(Vector3.Distance(pos,mineralControl.mineralObjects[picups].transform.position)<5)
+                if(mineralControl.mineralObjects[minerals]==null){continue;}
+                if(Vector3.Distance(pos,mineralControl.mineralObjects[minerals].transform.position)<5)
                 {
                     bad=true;
                     break;
@@ -507,10 +507,10 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 				bad=true;
 			}
 			
-			for(int picups=0;picups<mineralControl.mineralObjects.Length;picups++)
+			for(int minerals=0;minerals<mineralControl.mineralObjects.Length;minerals++)
 			{
-				if(mineralControl.mineralObjects[picups]==null){continue;}
-				if(Vector3.Distance(pos,mineralControl.mineralObjects[picups].transform.position)<5)
+				if(mineralControl.mineralObjects[minerals]==null){continue;}
+				if(Vector3.Distance(pos,mineralControl.mineralObjects[minerals].transform.position)<5)
 				{
 					bad=true;
 					break;
@@ -562,10 +562,10 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 				bad=true;
 			}
 			
-			for(int picups=0;picups<mineralControl.mineralObjects.Length;picups++)
+			for(int minerals=0;minerals<mineralControl.mineralObjects.Length;minerals++)
 			{
-				if(mineralControl.mineralObjects[picups]==null){continue;}
-				if(Vector3.Distance(pos,mineralControl.mineralObjects[picups].transform.position)<5)
+				if(mineralControl.mineralObjects[minerals]==null){continue;}
+				if(Vector3.Distance(pos,mineralControl.mineralObjects[minerals].transform.position)<5)
 				{
 					bad=true;
 					break;
@@ -662,48 +662,48 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 
 	public int[] getRandomWalkToPosition(bool init = false)
 	{
-		int[] posia=new int[2];
+		int[] walkTo=new int[2];
 		int pos=(int)(UnityEngine.Random.value*256);
-		bool bad=false;
+		bool found=false;
 		Vector3 walktoPos=Vector3.zero;
-		for(int f=0;!bad && f<1000;f++)
+		for(int f=0;!found && f<1000;f++)
 		{
-		bad=true;
+		found=true;
 		pos=(int)(UnityEngine.Random.value*totalWalkToPositions);
-		posia[0]=walkToX[pos];
-		posia[1]=walkToZ[pos];
-		walktoPos.x=posia[0];
-		walktoPos.z=posia[1];
+		walkTo[0]=walkToX[pos];
+		walkTo[1]=walkToZ[pos];
+		walktoPos.x=walkTo[0];
+		walktoPos.z=walkTo[1];
 		for(int npcs=0;npcs<totalNPCs;npcs++)
 		{
 			if(otherCharacters[npcs]==null){continue;}
-			if(Vector3.Distance(walktoPos,otherCharacters[npcs].transform.position)<5){bad=false;}
-			if(Vector3.Distance(walktoPos,otherCharacters[npcs].GetComponent<NPCControl>().pathTarget)<5){bad=false;}
+			if(Vector3.Distance(walktoPos,otherCharacters[npcs].transform.position)<5){found=false;}
+			if(Vector3.Distance(walktoPos,otherCharacters[npcs].GetComponent<NPCControl>().pathTarget)<5){found=false;}
 		}
-		if(Vector3.Distance(walktoPos,generatedTown.tent.transform.position)<25){bad=false;}
+		if(Vector3.Distance(walktoPos,generatedTown.tent.transform.position)<25){found=false;}
 		if(!pfc.getWalkable(walktoPos))
 		{
-			bad=false;
+			found=false;
 		}
 		}
-		return posia;
+		return walkTo;
 	}
 	
 	public Vector3 findRandomGrassPosition()
 	{
-		bool bad=false;
+		bool found=false;
 		int index=0;
-		for(int f=0;!bad && f<100;f++)
+		for(int f=0;!found && f<100;f++)
 		{
-			bad=true;
+			found=true;
 			index=(int)(UnityEngine.Random.value*totalGrass);
-			if(grassObject[index]==null){bad=false;}
+			if(grassObject[index]==null){found=false;}
 			else if(!bridgeIsFixed)
 			{
-				if(grassObject[index].transform.position.z>-30){bad=false;}
+				if(grassObject[index].transform.position.z>-30){found=false;}
 			}
 		}
-		if(bad)
+		if(found)
 		{return grassObject[index].transform.position;}
 		else{return Vector3.zero;}
 	}

@@ -159,24 +159,24 @@ public partial class PlayerBehaviourScript : MonoBehaviour
                     return;
                 }
                 speechBubbleTransferObject.GetComponent<Renderer>().material.mainTexture = hudcontrol.getToolTexture(handOverObject,handOverType);
-                Vector3 botttlepos;
+                Vector3 handOverFromPos;
                 if (handOverFrom == player)
                 {
-                    botttlepos = playerOPC.cg.npcRightShoulder.transform.position;
-                    botttlepos.z--;
-                    speechBubbleTransferObject.transform.position = botttlepos;
+                    handOverFromPos = playerOPC.cg.npcRightShoulder.transform.position;
+                    handOverFromPos.z--;
+                    speechBubbleTransferObject.transform.position = handOverFromPos;
                     handOverToPos = npcTarget.transform.position;
                 }
                 else
                 {
-                    botttlepos = npcTarget.GetComponent<NPCControl>().cg.npcRightShoulder.transform.position;
-                    botttlepos.z--;
-                    speechBubbleTransferObject.transform.position = botttlepos;
+                    handOverFromPos = npcTarget.GetComponent<NPCControl>().cg.npcRightShoulder.transform.position;
+                    handOverFromPos.z--;
+                    speechBubbleTransferObject.transform.position = handOverFromPos;
                     handOverToPos = player.transform.position;
                 }
                 handOverToPos.z--;
-                handOverToPos.y = botttlepos.y;
-                handOverYPos = botttlepos.y;
+                handOverToPos.y = handOverFromPos.y;
+                handOverYPos = handOverFromPos.y;
                 hudcontrol.closeTheUI();
                 handOverToPosYAdj = 0.4f;
                 handOverPhase++;

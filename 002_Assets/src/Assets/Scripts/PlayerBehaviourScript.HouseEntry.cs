@@ -24,13 +24,13 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 
                 if (childAdopted)
                 {
-                    NPCControl ncCHild = adoptedChild.GetComponent<NPCControl>();
-                    if (ncCHild.atHome && !isInside)
+                    NPCControl childNpc = adoptedChild.GetComponent<NPCControl>();
+                    if (childNpc.atHome && !isInside)
                     {
                         //stay there if at home and going from outside to inside
                     } else
                     { 
-                        if (ncCHild.currentChildCommand == NPCControl.childCommands.GO_PLAY && Vector3.Distance(adoptedChild.transform.position, player.transform.position) < 30)
+                        if (childNpc.currentChildCommand == NPCControl.childCommands.GO_PLAY && Vector3.Distance(adoptedChild.transform.position, player.transform.position) < 30)
                         {
                             adoptedChild.GetComponent<NPCControl>().getNextBehaviour(true, NPCControl.behaviours.FOLLOWPLAYERHOME);
                         }
