@@ -10,8 +10,8 @@ using UnityEngine;
 
 namespace PreviewLabs {
 public static class PlayerPrefs {
-	private const char PARAMETERS_SEPERATOR = ';';
-	private const char KEY_VALUE_SEPERATOR = ':';
+	private const char PARAMETERS_SEPARATOR = ';';
+	private const char KEY_VALUE_SEPARATOR = ':';
 	private const char ESCAPE = '\\';
 
 	private static readonly Dictionary<string, object> playerPrefsHashtable = new Dictionary<string, object>();
@@ -85,11 +85,11 @@ public static class PlayerPrefs {
 				continue;
 			}
 			escape(sb, entry.Key);
-			sb.Append(KEY_VALUE_SEPERATOR);
+			sb.Append(KEY_VALUE_SEPARATOR);
 			sb.Append(typeName(entry.Value));
-			sb.Append(KEY_VALUE_SEPERATOR);
+			sb.Append(KEY_VALUE_SEPARATOR);
 			escape(sb, valueString(entry.Value));
-			sb.Append(PARAMETERS_SEPERATOR);
+			sb.Append(PARAMETERS_SEPARATOR);
 		}
 		return sb.ToString();
 	}
@@ -107,10 +107,10 @@ public static class PlayerPrefs {
 				} else {
 					field.Append(input[i]);
 				}
-			} else if (c == KEY_VALUE_SEPERATOR) {
+			} else if (c == KEY_VALUE_SEPARATOR) {
 				fields.Add(field.ToString());
 				field.Length = 0;
-			} else if (c == PARAMETERS_SEPERATOR) {
+			} else if (c == PARAMETERS_SEPARATOR) {
 				fields.Add(field.ToString());
 				field.Length = 0;
 				if (fields.Count == 3) {
@@ -127,7 +127,7 @@ public static class PlayerPrefs {
 
 	private static void escape(StringBuilder sb, string s) {
 		foreach (char c in s) {
-			if (c == ESCAPE || c == KEY_VALUE_SEPERATOR || c == PARAMETERS_SEPERATOR) {
+			if (c == ESCAPE || c == KEY_VALUE_SEPARATOR || c == PARAMETERS_SEPARATOR) {
 				sb.Append(ESCAPE).Append(c);
 			} else if (c < ' ' || char.IsSurrogate(c)) {
 				sb.Append(ESCAPE).Append('u').Append(((int)c).ToString("X4"));
