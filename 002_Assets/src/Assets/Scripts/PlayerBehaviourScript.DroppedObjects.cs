@@ -39,7 +39,7 @@ public partial class PlayerBehaviourScript : UnityEngine.MonoBehaviour
 			{
 				continue;
 			}
-			if (this.collisionObjects[n].gameObject.layer == 15)
+			if (this.collisionObjects[n].gameObject.layer == (int)Layers.TERRAIN)
 			{
 				continue;
 			}

@@ -303,7 +303,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 			{
 				if(collisionObjects[j]==null){continue;}
 				if(collisionObjects[j].gameObject==null){continue;}
-				if(collisionObjects[j].gameObject.layer==15){continue;}
+				if(collisionObjects[j].gameObject.layer==(int)Layers.TERRAIN){continue;}
 				if(collisionObjects[j].bounds.Intersects(boundsCharacter))
 				{
 					bad=true;
@@ -392,7 +392,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 			{
 				if(collisionObjects[j]==null){continue;}
 				if(collisionObjects[j].gameObject==null){continue;}
-				if(collisionObjects[j].gameObject.layer==15){continue;}
+				if(collisionObjects[j].gameObject.layer==(int)Layers.TERRAIN){continue;}
 				if(collisionObjects[j].bounds.Intersects(boundsCharacter))
 				{
 					bad=true;
@@ -483,7 +483,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 			{
 				if(collisionObjects[j]==null){continue;}
 				if(collisionObjects[j].gameObject==null){continue;}
-				if(collisionObjects[j].gameObject.layer==15){continue;}
+				if(collisionObjects[j].gameObject.layer==(int)Layers.TERRAIN){continue;}
 				if(collisionObjects[j].gameObject.layer==16){continue;}
 				if(collisionObjects[j].gameObject.layer==29){continue;}
 				if(collisionObjects[j].bounds.Intersects(boundsCharacter))
@@ -539,7 +539,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 			{
 				if(collisionObjects[j]==null){continue;}
 				if(collisionObjects[j].gameObject==null){continue;}
-				if(collisionObjects[j].gameObject.layer==15){continue;}
+				if(collisionObjects[j].gameObject.layer==(int)Layers.TERRAIN){continue;}
 				if(collisionObjects[j].gameObject.layer==29){continue;}
 				if(collisionObjects[j].bounds.Intersects(boundsCharacter))
 				{

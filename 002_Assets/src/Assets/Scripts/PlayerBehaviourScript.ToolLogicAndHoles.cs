@@ -126,7 +126,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
                     }
                     else
                     {
-                        if (hit.collider.gameObject.layer == 15 || hit.collider.gameObject.layer == 9) ///////////////exclude raycast hiting road
+                        if (hit.collider.gameObject.layer == (int)Layers.TERRAIN || hit.collider.gameObject.layer == (int)Layers.PATH) ///////////////exclude raycast hiting road
                         {
                         }
                         else

@@ -981,7 +981,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 			Collider c = collisionObjects[j];
 			if(c == null || c.gameObject == null || !c.gameObject.activeInHierarchy)
 				continue;
-			if(c.gameObject.layer == 15 || c.gameObject.layer == 9)		// ground and roads
+			if(c.gameObject.layer == (int)Layers.TERRAIN || c.gameObject.layer == (int)Layers.PATH)		// ground and roads
 				continue;
 
 			bool isOwn = false;
