@@ -168,8 +168,8 @@ public class CoackRoachControl : MonoBehaviour
 			}
 			Vector3 position7 = this.transform.position;
 			float y = this.transform.rotation.eulerAngles.y;
-			position7.x += Mathf.Sin(y * 0.0174532924f) * 5f;
-			position7.z += Mathf.Cos(y * 0.0174532924f) * 5f;
+			position7.x += Mathf.Sin(y * Mathf.Deg2Rad) * 5f;
+			position7.z += Mathf.Cos(y * Mathf.Deg2Rad) * 5f;
 			Vector3 vector2 = position7 - this.transform.position;
 			vector2.Normalize();
 			this.controller.SimpleMove(vector2 * this.moveSpeed * 1.4f);
@@ -202,8 +202,8 @@ public class CoackRoachControl : MonoBehaviour
 			this.moveSpeed = 3f;
 			Vector3 position8 = this.transform.position;
 			float y2 = this.transform.rotation.eulerAngles.y;
-			position8.x += Mathf.Sin(y2 * 0.0174532924f) * 0.1f;
-			position8.z += Mathf.Cos(y2 * 0.0174532924f) * 0.1f;
+			position8.x += Mathf.Sin(y2 * Mathf.Deg2Rad) * 0.1f;
+			position8.z += Mathf.Cos(y2 * Mathf.Deg2Rad) * 0.1f;
 			this.treeBeetleObject.GetComponent<Animation>()["Walk"].speed = this.moveSpeed * 3f;
 			this.RotateTowards(this.gotoPosition - this.transform.position, this.moveSpeed);
 			Vector3 normalized = position8 - this.transform.position;

@@ -161,10 +161,10 @@ public class CraneFlyControl : MonoBehaviour
 		position.y = this.craneFlyObject.transform.position.y;
 		Vector3 position2 = base.transform.position;
 		float y = base.transform.rotation.eulerAngles.y;
-		position2.x = Mathf.Sin(y * 0.0174532924f) * this.flySpeed;
+		position2.x = Mathf.Sin(y * Mathf.Deg2Rad) * this.flySpeed;
 		position2.y = 0f;
-		position2.z = Mathf.Cos(y * 0.0174532924f) * this.flySpeed;
-		Vector3 a = position2 * Mathf.Sin(this.vMove * 0.0174532924f) * 0.5f;
+		position2.z = Mathf.Cos(y * Mathf.Deg2Rad) * this.flySpeed;
+		Vector3 a = position2 * Mathf.Sin(this.vMove * Mathf.Deg2Rad) * 0.5f;
 		if (this.swoopOnPlayer)
 		{
 			position2 += a;
@@ -194,7 +194,7 @@ public class CraneFlyControl : MonoBehaviour
 			this.controller.SimpleMove(position2 * 10f);
 		}
 		position2 = this.craneFlyObject.transform.localPosition;
-		position2.y = Mathf.Lerp(position2.y, 4f + Mathf.Sin(this.vMove2 * 0.0174532924f) * 1.5f, 0.1f);
+		position2.y = Mathf.Lerp(position2.y, 4f + Mathf.Sin(this.vMove2 * Mathf.Deg2Rad) * 1.5f, 0.1f);
 		this.craneFlyObject.transform.localPosition = position2;
 		position2 = this.craneFlyObject.transform.position;
 		position2.y = 0.35f;

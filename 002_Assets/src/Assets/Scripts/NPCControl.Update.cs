@@ -2796,8 +2796,8 @@ public partial class NPCControl : MonoBehaviour
 
                     // run in circle
                     float runCircleRadius = 5.0f;
-                    float x = Mathf.Cos((runCircleAngle) * 0.017453292519943295f) * runCircleRadius;
-                    float z = Mathf.Sin((runCircleAngle) * 0.017453292519943295f) * runCircleRadius;
+                    float x = Mathf.Cos((runCircleAngle) * Mathf.Deg2Rad) * runCircleRadius;
+                    float z = Mathf.Sin((runCircleAngle) * Mathf.Deg2Rad) * runCircleRadius;
                     runCircleAngle += 5.0f * runCircleDir;
                     currentDir = new Vector3(x, 0, z) * currentSpeed * heightSpeedAdjust * personalitySpeedAdjust;
 
