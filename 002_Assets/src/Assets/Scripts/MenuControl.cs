@@ -2536,9 +2536,9 @@ public class MenuControl : MonoBehaviour {
 		float xx;
 		float yy;
 		int balance = pbs.hudcontrol.coins;
-		float intRate = (float)((float)balance * (float)pbs.interestValue / 7f);
+		float intRate = balance * pbs.interestValue / 7f;
 	
-		int projbal = (int)((float)balance + (float)intRate*7f);
+		int projbal = (int)(balance + intRate*7f);
 		
 		menuTextures[0].pixelInset = new Rect(menuXPos, menuYPosStop + menuYPos[0], menuWidth, menuHeight);
 	

@@ -127,16 +127,16 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 				break;
 		case 4:
 	
-				maincamera = (Camera)maincameraobject.GetComponent<Camera>();
+				maincamera = maincameraobject.GetComponent<Camera>();
 		
 				playertarget.position = player.transform.position;
 	
-				cameramainpos = ((Component) maincamera).transform.position;
+				cameramainpos = maincamera.transform.position;
 				camerayposinit = 20;
 				zoomin = 15;
-				cameramainpos.x += (float) ((double) (player.transform.position.x - cameramainpos.x) / 1.0);
+				cameramainpos.x += player.transform.position.x - cameramainpos.x;
 				cameramainpos.y = camerayposinit;// MANUAL SETTING Y NOT ADJUSTED BY Z
-				cameramainpos.z += (player.transform.position.z - zoomin - cameramainpos.z)/1;
+				cameramainpos.z += player.transform.position.z - zoomin - cameramainpos.z;
 				cameraZdistance = cameramainpos.y*1.5f;
 				cameramainposcopy = cameramainpos;
 	

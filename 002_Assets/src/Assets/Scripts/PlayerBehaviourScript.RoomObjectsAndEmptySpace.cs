@@ -435,7 +435,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 	
 	void setInteriorLighting() {
 		int i , j ,k;
-		float lightVal = (float)outsideLight * 1.0f;
+		float lightVal = outsideLight;
 		if(hudcontrol.timeofdayhours>7 && hudcontrol.timeofdayhours<17){
 			interiorDaylightOn=1;
 		}
