@@ -187,7 +187,7 @@ public class BuildingPlotControl : MonoBehaviour {
 			pbs.doors = GameObject.FindGameObjectsWithTag("Door");
 			pbs.collisionObjects = (Collider[]) FindObjectsOfType(typeof(Collider));
 			pbs.houses = GameObject.FindGameObjectsWithTag("House");
-			pbs.setOpeningDoor();
+			pbs.findClosestDoor();
 			pbs.saveHouseShaders();
 
 			Debug.Log ("houses length = " + pbs.houses.Length);
@@ -336,7 +336,7 @@ public class BuildingPlotControl : MonoBehaviour {
 		pbs.doors = GameObject.FindGameObjectsWithTag("Door");
 		pbs.collisionObjects = (Collider[]) FindObjectsOfType(typeof(Collider));
 		pbs.houses = GameObject.FindGameObjectsWithTag("House");
-		pbs.setOpeningDoor();
+		pbs.findClosestDoor();
 		pbs.saveHouseShaders();
 
 		b = GetComponent<Collider>().bounds;

@@ -246,7 +246,7 @@ public partial class NPCControl : MonoBehaviour {
 			currentDir = CalculateVelocity(GetFeetPosition()) * currentSpeed * heightSpeedAdjust*personalitySpeedAdjust*(1f-(0.5f*cg.ageDiff));
 		}
 		if(Vector3.Distance(transform.position, pathTarget) < 1f) {
-			setActionIdle(followSAWT);
+			setActionIdle(followStandAndWaitTime);
 			RotateTowards(pbs.player.transform.position-transform.position, 5f);
 			return false;
 		} else {
@@ -271,7 +271,7 @@ public partial class NPCControl : MonoBehaviour {
 		currentSpeed = 2.5f;
 		currentDir = CalculateVelocity(GetFeetPosition()) * currentSpeed * heightSpeedAdjust*personalitySpeedAdjust*(1f-(0.5f*cg.ageDiff));
 		if(Vector3.Distance(transform.position, pathTarget) < 1f) {
-			setActionIdle(followSAWT);
+			setActionIdle(followStandAndWaitTime);
 			RotateTowards(pbs.player.transform.position-transform.position, 5f);
 			return false;
 		} else {

@@ -192,7 +192,7 @@ public partial class NPCControl : MonoBehaviour
     
     public int NPCToFollow = -1;
     float followClosestDistance = 5;
-    float followSAWT = 5;
+    float followStandAndWaitTime = 5;
     float projectSpeed = 1f;
     public int hitPoints = 10;
 

@@ -21,7 +21,7 @@ public partial class NPCControl : MonoBehaviour {
 			return;
 		}
 		if (characterID == characterType.NPC) {
-			setActionIdle(followSAWT);
+			setActionIdle(followStandAndWaitTime);
 		} else {
 			// shopkeepers, clerks, travellers... stay where they are (and seated if they sit)
 			currentBehaviour = behaviours.IDLE;
@@ -37,7 +37,7 @@ public partial class NPCControl : MonoBehaviour {
 	}
 
 	public void tutorialMakeIdle() {
-		setActionIdle(followSAWT);
+		setActionIdle(followStandAndWaitTime);
 		facePlayer();
 	}
 

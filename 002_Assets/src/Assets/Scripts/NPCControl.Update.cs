@@ -105,7 +105,7 @@ public partial class NPCControl : MonoBehaviour
                     // collision test
                     if (Time.time > standAndWaitTime)
                     {
-                        followSAWT = 5.0f;
+                        followStandAndWaitTime = 5.0f;
                         if (npcHasCollided)
                             waitForUncollide = Time.time + 2.0f;
                         npcHasCollided = false;
@@ -114,19 +114,19 @@ public partial class NPCControl : MonoBehaviour
 
                 case behaviours.STANDANDWAIT:
                     if (Time.time > behaviourTime)
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                     break;
 
                 case behaviours.DEPRESSED:
                 case behaviours.FEELINGHUNGRY:
                 case behaviours.MOURNING:
                     if (Time.time > behaviourTime)
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                     break;
 
                 case behaviours.STARINGATTHECLOUDS:
                     if (Time.time > behaviourTime)
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                     break;
 
                 case behaviours.HAPPY:
@@ -162,7 +162,7 @@ public partial class NPCControl : MonoBehaviour
 
                     // stop?
                     if (Vector3.Distance(transform.position, pathTarget) < followClosestDistance)
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                     break;
 
                 case behaviours.CHAT:
@@ -260,7 +260,7 @@ public partial class NPCControl : MonoBehaviour
 
                     // stop?
                     if (Vector3.Distance(transform.position, pathTarget) < followClosestDistance)
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                     break;
 
                 case behaviours.GOTOBANK:
@@ -424,13 +424,13 @@ public partial class NPCControl : MonoBehaviour
                     if (cg.spinArmsAngle < 0)
                     {
                         cg.spinArmsAngle = 0;
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                     }
                     break;
 
                 case behaviours.LOOKINGATTHEMOONORSUNSET:
                     if (Time.time > behaviourTime)
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                     RotateTowards(new Vector3(0, 0, 100), 5.0f);
                     break;
 
@@ -448,7 +448,7 @@ public partial class NPCControl : MonoBehaviour
                     positionToFollow = pbs.otherCharacters[NPCToFollow].transform.position;
                     pathTarget = positionToFollow;
                     if (behaviourTime > 0 && Time.time > behaviourTime)
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
 
                     currentDir = CalculateVelocity(GetFeetPosition()) * currentSpeed * heightSpeedAdjust * personalitySpeedAdjust * (1.0f - 0.5f * cg.ageDiff);
                     if (targetDirection != Vector3.zero)
@@ -466,7 +466,7 @@ public partial class NPCControl : MonoBehaviour
                         if (Vector3.Distance(bridgePos, transform.position) < 30.0f)
                             timeToNextMove = Time.time + 10.0f;
                         followClosestDistance = 5.0f;
-                        followSAWT = 2.0f;
+                        followStandAndWaitTime = 2.0f;
                         if (Vector3.Distance(transform.position, positionToFollow) > 30.0f)
                         {
                             if (doSearchPath(true, true))
@@ -519,7 +519,7 @@ public partial class NPCControl : MonoBehaviour
                     // apply
                     if (behaviourTime > 0 && Time.time > behaviourTime)
                     {
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                     }
                     else
                     {
@@ -551,7 +551,7 @@ public partial class NPCControl : MonoBehaviour
                                 followClosestDistance = 6.0f;
                             else
                                 followClosestDistance = 8.0f;
-                            followSAWT = 2.0f;
+                            followStandAndWaitTime = 2.0f;
                             if (Vector3.Distance(transform.position, positionToFollow) > runDistance)
                             {
                                 if (doSearchPath(true, true))
@@ -723,7 +723,7 @@ public partial class NPCControl : MonoBehaviour
                             followClosestDistance = 3.0f;
                         else
                             followClosestDistance = 5.0f;
-                        followSAWT = 2.0f;
+                        followStandAndWaitTime = 2.0f;
                         if (Vector3.Distance(transform.position, positionToFollow) > minDist)
                         {
                             if (doSearchPath(true, false))
@@ -864,7 +864,7 @@ public partial class NPCControl : MonoBehaviour
                             followClosestDistance = 3.0f;
                         else
                             followClosestDistance = 5.0f;
-                        followSAWT = 2.0f;
+                        followStandAndWaitTime = 2.0f;
                         if (Vector3.Distance(transform.position, positionToFollow) > minDist)
                         {
                             if (doSearchPath(true, false))
@@ -997,7 +997,7 @@ public partial class NPCControl : MonoBehaviour
                         if (Vector3.Distance(bridgePos, transform.position) < 30.0f)
                             timeToNextMove = Time.time + 10.0f;
 
-                        followSAWT = 2.0f;
+                        followStandAndWaitTime = 2.0f;
                         if (Vector3.Distance(transform.position, positionToFollow) > minDist)
                         {
                             if (doSearchPath(true, false))
@@ -1090,7 +1090,7 @@ public partial class NPCControl : MonoBehaviour
                             timeToNextMove = Time.time + 10.0f;
 
                         followClosestDistance = 5.0f;
-                        followSAWT = 2.0f;
+                        followStandAndWaitTime = 2.0f;
                         if (Vector3.Distance(transform.position, positionToFollow) > followClosestDistance)
                         {
                             // while walking if at a tunnel turn off the motion, at the end turn back on
@@ -1184,7 +1184,7 @@ public partial class NPCControl : MonoBehaviour
                     // update destination
                     pathTarget = positionToFollow;
                     if (behaviourTime > 0 && Time.time > behaviourTime)
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
 
                     currentDir = CalculateVelocity(GetFeetPosition()) * currentSpeed * heightSpeedAdjust * personalitySpeedAdjust * (1.0f - 0.5f * cg.ageDiff);
                     if (targetDirection != Vector3.zero)
@@ -1205,7 +1205,7 @@ public partial class NPCControl : MonoBehaviour
                         if (Vector3.Distance(bridgePos, transform.position) < 30.0f)
                             timeToNextMove = Time.time + 10.0f;
                         followClosestDistance = 3.0f;
-                        followSAWT = 2.0f;
+                        followStandAndWaitTime = 2.0f;
                         if (Vector3.Distance(transform.position, positionToFollow) > minDist2)
                         {
                             if (doSearchPath(true, true))
@@ -1329,7 +1329,7 @@ public partial class NPCControl : MonoBehaviour
                             followClosestDistance = 2.0f;
                         else
                             followClosestDistance = 5.0f;
-                        followSAWT = 2.0f;
+                        followStandAndWaitTime = 2.0f;
 
                         // inside through the door
                         if (Vector3.Distance(transform.position, positionToFollow) > dist6)
@@ -1492,7 +1492,7 @@ public partial class NPCControl : MonoBehaviour
                                 followClosestDistance = 2.0f;
                             else
                                 followClosestDistance = 5.0f;
-                            followSAWT = 2.0f;
+                            followStandAndWaitTime = 2.0f;
 
                             // inside through the door
                             if (Vector3.Distance(transform.position, positionToFollow) > dist6)
@@ -1640,7 +1640,7 @@ public partial class NPCControl : MonoBehaviour
                     {
                         timeToNextMove = Time.time + 1.0f;
                         followClosestDistance = 3.0f;
-                        followSAWT = 2.0f;
+                        followStandAndWaitTime = 2.0f;
 
                         // inside through the door
                         if (Vector3.Distance(transform.position, positionToFollow) > dist7)
@@ -1708,7 +1708,7 @@ public partial class NPCControl : MonoBehaviour
                     {
                         timeToNextMove = Time.time + 1.0f;
                         followClosestDistance = 3.0f;
-                        followSAWT = 2.0f;
+                        followStandAndWaitTime = 2.0f;
 
                         // inside through the door
                         if (Vector3.Distance(transform.position, positionToFollow) > followClosestDistance)
@@ -1751,7 +1751,7 @@ public partial class NPCControl : MonoBehaviour
                     cc.enabled = true;
                     if (pbs.aic.insectObjects[bugToExamine] == null)
                     {
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                     }
                     else
                     {
@@ -1762,7 +1762,7 @@ public partial class NPCControl : MonoBehaviour
                         // stopchasing
                         if (behaviourTime > 0 && Time.time > behaviourTime)
                         {
-                            setActionIdle(followSAWT);
+                            setActionIdle(followStandAndWaitTime);
                         }
                         else
                         {
@@ -1789,7 +1789,7 @@ public partial class NPCControl : MonoBehaviour
                                     followClosestDistance = 3.0f;
                                 else
                                     followClosestDistance = 5.0f;
-                                followSAWT = 2.0f;
+                                followStandAndWaitTime = 2.0f;
 
                                 // inside through the door
                                 if (Vector3.Distance(transform.position, positionToFollow) > dist7)
@@ -1858,7 +1858,7 @@ public partial class NPCControl : MonoBehaviour
 
                     if (pbs.aic.insectObjects[bugToExamine] == null)
                     {
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                     }
                     else
                     {
@@ -1898,7 +1898,7 @@ public partial class NPCControl : MonoBehaviour
                                     followClosestDistance = 3.0f;
                                 else
                                     followClosestDistance = 5.0f;
-                                followSAWT = 2.0f;
+                                followStandAndWaitTime = 2.0f;
 
                                 // inside through the door
                                 if (Vector3.Distance(transform.position, positionToFollow) > followClosestDistance)
@@ -1972,7 +1972,7 @@ public partial class NPCControl : MonoBehaviour
                     cg.GetComponent<Animation>()["walk"].speed = footSpeed * normalWalkAnimAdjust;
                     moveNPC(currentDir * npcHeight);
                     if (Vector3.Distance(transform.position, pathTarget) < 3.0f)
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                     break;
 
                 // assign a random position and walk there
@@ -1986,7 +1986,7 @@ public partial class NPCControl : MonoBehaviour
                     moveNPC(currentDir * npcHeight);
                     if (Vector3.Distance(transform.position, pathTarget) < followClosestDistance)
                     {
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                         Debug.Log("Reached target point for walk to point");
                     }
                     break;
@@ -2197,7 +2197,7 @@ public partial class NPCControl : MonoBehaviour
 
                     // stop
                     if (Vector3.Distance(transform.position, pathTarget) < followClosestDistance || Time.time > behaviourTime)
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                     break;
 
                 case behaviours.ADMIRINGTREES:
@@ -2404,7 +2404,7 @@ public partial class NPCControl : MonoBehaviour
 
                         // when looking at an object
                         if (timeToNextAnimationChange < Time.time)
-                            setActionIdle(followSAWT);
+                            setActionIdle(followStandAndWaitTime);
                     }
                     else
                         moveNPC(currentDir * npcHeight);
@@ -2488,7 +2488,7 @@ public partial class NPCControl : MonoBehaviour
                     cg.GetComponent<Animation>()["run"].speed = footSpeed * normalRunAnimAdjust;
                     moveNPC(currentDir * npcHeight);
                     if (Vector3.Distance(transform.position, pathTarget) < followClosestDistance || behaviourTime < Time.time)
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                     break;
 
                 case behaviours.TOWN_SQUARE_EVENT:
@@ -2588,7 +2588,7 @@ public partial class NPCControl : MonoBehaviour
                         jogPoint++;
                         if (jogPoint == 4)
                         {
-                            setActionIdle(followSAWT);
+                            setActionIdle(followStandAndWaitTime);
                             break;
                         }
                         if (pbs.bridgeIsFixed)
@@ -2616,7 +2616,7 @@ public partial class NPCControl : MonoBehaviour
 
                     // stop?
                     if (Vector3.Distance(transform.position, pathTarget) < followClosestDistance)
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                     break;
 
                 case behaviours.TALKTOPLAYER:
@@ -2698,7 +2698,7 @@ public partial class NPCControl : MonoBehaviour
                     cc.enabled = true;
                     if (behaviourTime > 0 && Time.time > behaviourTime)
                     {
-                        setActionIdle(followSAWT);
+                        setActionIdle(followStandAndWaitTime);
                     }
                     else
                     {

@@ -270,7 +270,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
         return DEBUGENABLED;
     }
 
-    public int setOpeningDoor()
+    public int findClosestDoor()
     {
         int t;
         float closest = 999999;

@@ -584,15 +584,15 @@ public partial class PlayerBehaviourScript : MonoBehaviour {
 			}
 		}
 		else if (checkForTimeCheat) {
-			if (socialAPIControl.gettingServerTime == false && cftc == 0) {
+			if (socialAPIControl.gettingServerTime == false && serverTimeRequested == 0) {
 					socialAPIControl.getServerTime();
-					cftc = 1;
+					serverTimeRequested = 1;
 			}	
 			else {
 				if (socialAPIControl.serverTimeReceived == true) {
 					checkForTimeCheat = false;
 					Debug.Log("server time received");
-					cftc = 0;
+					serverTimeRequested = 0;
 				}
 			}
 		}

@@ -493,7 +493,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 
 	private float linkToFBTimeLimit=0;
 	
-	int cftc=0;
+	int serverTimeRequested=0;
 	
 	long timePaused=0;
 	

@@ -217,9 +217,9 @@ public partial class TownFeatureUI : MonoBehaviour{
 		float scale = 1f;
 		float heightAdjust = 0.4f;
 
-		int houseEdthing = 0;
+		int houseExtra = 0;
 		if(pbs.tfc.getPlayerHouse() >=0 ){
-			houseEdthing = pbs.tfc.housesExtra[pbs.tfc.getPlayerHouse()];
+			houseExtra = pbs.tfc.housesExtra[pbs.tfc.getPlayerHouse()];
 		}
 
 
