@@ -500,15 +500,15 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 		}
 		if (goingToOpenSomething)
 		{
-			AnimationState bedAnim = playerOPC.cg.GetComponent<Animation> ()["opencupboard"];
-			int af = (int) (bedAnim.length * bedAnim.clip.frameRate);
-			int sf = (int) (bedAnim.time * bedAnim.clip.frameRate);
+			AnimationState cupboardAnim = playerOPC.cg.GetComponent<Animation> ()["opencupboard"];
+			int af = (int) (cupboardAnim.length * cupboardAnim.clip.frameRate);
+			int sf = (int) (cupboardAnim.time * cupboardAnim.clip.frameRate);
 			if (goingToOpenSomethingPhase == 0)
 			{
 
 				if (Vector3.Distance (player.transform.position, goingToOpenSomethingPos) < 2f)
 				{
-				bedAnim.speed = 1f;
+				cupboardAnim.speed = 1f;
 					Quaternion r = player.transform.rotation;
 					Vector3 e = r.eulerAngles;
 					
@@ -538,7 +538,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 			
 			if (goingToOpenSomethingPhase >= 3)
 			{
-				bedAnim.speed = 1f;
+				cupboardAnim.speed = 1f;
 				
 				Quaternion r = cupboardDoor.rotation;
 				Vector3 e = r.eulerAngles;
@@ -563,7 +563,7 @@ public partial class PlayerBehaviourScript : MonoBehaviour
 				Debug.Log ("VT: openSomethingFrame = " + sf);
 				if (sf >= 38)
 				{
-					bedAnim.speed = 0f;
+					cupboardAnim.speed = 0f;
 					goingToOpenSomethingPhase = 0;
 
 					goingToOpenSomething = false;
