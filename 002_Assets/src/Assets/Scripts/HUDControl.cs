@@ -953,13 +953,8 @@ public class HUDControl : MonoBehaviour {
 					getObjectStringID(uiIconID[dragAndDropIcon], uiIconTypeID[dragAndDropIcon]),2);
 			}
         } else if(dragAndDropStorageIcon >= 0) {
-			if(dragAndDropStorageIcon >= 128) {
-				showIconID(dragAndDropStorageIcon + 128, 
-					getObjectStringID(uiStorageIconID[dragAndDropStorageIcon], uiStorageIconTypeID[dragAndDropStorageIcon]),2);
-			} else {
-				showIconID(dragAndDropStorageIcon + 128, 
-					getObjectStringID(uiStorageIconID[dragAndDropStorageIcon], uiStorageIconTypeID[dragAndDropStorageIcon]),2);
-			}
+			showIconID(dragAndDropStorageIcon + 128, 
+				getObjectStringID(uiStorageIconID[dragAndDropStorageIcon], uiStorageIconTypeID[dragAndDropStorageIcon]),2);
 		}
         
         if(iconIDOn) {
